@@ -1,10 +1,8 @@
 using UnityEngine;
 using DORRATEC;
-using VSB.Remote;
 using System.Collections.Generic;
 using TMPro;
 using VSBCommon.Remote.Types;
-using VSB.Utilities;
 using System;
 using Debug = UnityEngine.Debug;
 using UI = UnityEngine.UI;

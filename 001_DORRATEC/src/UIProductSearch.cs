@@ -8,10 +8,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using DORRATEC;
 using DORRATEC.NetworkService;
-using VSBCommon.Network.Requests;
-using VSBCommon.Remote.Loader;
 using VSBCommon.Remote.Types;
-using VSBCommon.WebRequests;
 using Debug = UnityEngine.Debug;
 
 public class UIProductSearch : MonoBehaviour

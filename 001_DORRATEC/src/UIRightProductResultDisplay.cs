@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using UnityEngine.Networking;
-using DORRATECCommon.Remote.Types;
+using VSBCommon.Remote.Types;
 using TMPro;
 using System.Linq;
 using DG.Tweening;
@@ -38,8 +38,8 @@ public class UIRightProductResultDisplay : MonoBehaviour
     public GameObject canadaFlagPanel;
     public GameObject unitedStatesFlagPanel;
 
-    private DORRATECCommon.Remote.Types.ProductResult[] viableProductsInSeries;
-    private DORRATECCommon.Remote.Types.SeriesResult series;
+    private VSBCommon.Remote.Types.ProductResult[] viableProductsInSeries;
+    private VSBCommon.Remote.Types.SeriesResult series;
     private UIProductEditorController productToReplace;
 
     public UIProductEditorController _productToReplace => productToReplace;
@@ -415,7 +415,7 @@ public class UIRightProductResultDisplay : MonoBehaviour
     /// </summary>
     protected async void CompleteCreateNewDrawing()
     {
-        StateManager.Instance.EnterStateTrigger(DORRATECState.InitializeDrawingEditor);
+        StateManager.Instance.EnterStateTrigger(VSBState.InitializeDrawingEditor);
         bool test = await DrawingEditorManager.Instance.CreateDrawing();
         if (test)
         {
@@ -424,7 +424,7 @@ public class UIRightProductResultDisplay : MonoBehaviour
         }
         else
         {
-            StateManager.Instance.EnterStateTrigger(DORRATECState.RoomEdit3D);
+            StateManager.Instance.EnterStateTrigger(VSBState.RoomEdit3D);
         }
 
     }

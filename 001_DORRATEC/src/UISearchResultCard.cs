@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using DORRATECCommon.Remote.Types;
+using VSBCommon.Remote.Types;
 using DG.Tweening;
 using TMPro;
 using System;
@@ -133,7 +133,7 @@ public class UISearchResultCard : MonoBehaviour
         
         if (products == null)
         {
-            products = await UIManager.Instance.remoteDataService.SearchProductsAsync(NetworkService.RequestQueries.ProductSearchBySeriesID(seriesID), cts.Token);
+            products = await UIManager.Instance.remoteDataService.SearchProductsAsync(DORRATEC.NetworkService.RequestQueries.ProductSearchBySeriesID(seriesID), cts.Token);
         }
         
         // The sprite shown on the card may still be null if its image load has not finished.

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using VSBCommon.Remote.Types;
 using System.Linq;
 using Newtonsoft.Json;
-using StateManagement;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;

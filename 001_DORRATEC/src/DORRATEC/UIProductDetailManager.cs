@@ -127,7 +127,7 @@ namespace DORRATEC
                 containerColumn2.GetComponent<VerticalLayoutGroup>().enabled = false;
             }
 
-            productTitle.text = VSBCommon.Utils.TruncateString(prodTitle, productTitleMaxChars);
+            productTitle.text = DORRATEC.Utils.TruncateString(prodTitle, productTitleMaxChars);
             imgIcon.sprite = img;
             productNumber.text = prodNo;
             manufacturerName.text = manName;

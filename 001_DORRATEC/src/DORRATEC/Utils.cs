@@ -298,13 +298,11 @@ namespace DORRATEC
 
             for (int i = 0; i < incompatibleChars.Length; i++)
             {
-                // Escapes each quote and backslash with a backslash. Already escaped pairs are
-                // parked in the placeholder first so they are not escaped twice.
+                // Escapes each backslash, then each quote, with a backslash, so that the string
+                // reads back as it was given.
                 if (originalString.Contains(incompatibleChars[i].ToString()))
                 {
-                    result = result.Replace(@"\" + incompatibleChars[i].ToString(), replaceIncompatiblecharsPlaceholderString);
                     result = result.Replace(incompatibleChars[i].ToString(), @"\" + incompatibleChars[i].ToString());
-                    result = result.Replace(replaceIncompatiblecharsPlaceholderString, @"\" + incompatibleChars[i].ToString());
                 }
             }
 

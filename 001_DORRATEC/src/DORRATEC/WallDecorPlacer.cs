@@ -29,7 +29,7 @@ namespace DORRATEC
 
         private void Update()
         {
-            if (StateManager.Instance.isCurrentState(DORRATECState.RoomEdit2D))
+            if (StateManager.Instance.isCurrentState(VSBState.RoomEdit2D))
             {
                 if (draggingWallObj && Input.GetMouseButtonUp(0))
                 {
@@ -99,7 +99,7 @@ namespace DORRATEC
                     {
                         // Holding mode also ends if the app leaves 2D room editing, so the
                         // unplaced instance doesn't remain.
-                        if (Input.GetMouseButtonDown(1) || !StateManager.Instance.isCurrentState(DORRATECState.RoomEdit2D))
+                        if (Input.GetMouseButtonDown(1) || !StateManager.Instance.isCurrentState(VSBState.RoomEdit2D))
                         {
                             //exit wall decor mode
                             CancelPlacingHeldObj();

@@ -3,7 +3,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.Networking;
-using DORRATECCommon.Remote.Types;
+using VSBCommon.Remote.Types;
 
 
 namespace DORRATEC.NetworkService

@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
-using DORRATECCommon.Remote.Types;
+using VSBCommon.Remote.Types;
 using Debug = UnityEngine.Debug;
 
 namespace DORRATEC.NetworkService

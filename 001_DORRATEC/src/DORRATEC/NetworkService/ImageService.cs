@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.Networking;
 using DORRATEC.Download;
-using DORRATECCommon.Remote.Types;
+using VSBCommon.Remote.Types;
 
 namespace DORRATEC.NetworkService
 {

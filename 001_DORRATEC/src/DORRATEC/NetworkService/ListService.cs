@@ -1,6 +1,6 @@
 using System.Threading.Tasks;
 using UnityEngine;
-using DORRATECCommon.Remote.Types;
+using VSBCommon.Remote.Types;
 
 namespace DORRATEC.NetworkService {
     public class ListService : WebService {

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine;
-using DORRATECCommon.Remote.Types;
+using VSBCommon.Remote.Types;
 
 namespace DORRATEC.NetworkService
 {
