@@ -31,7 +31,7 @@ public class UIWarningWindow : MonoBehaviour
     /// An empty buttonText centres the Cancel button. A warning icon moves the title to the
     /// left-aligned slot, and an image moves the message to the left-aligned slot.
     /// </summary>
-    public void Init(string title, string message, string buttonText, bool showWarningIcon, Sprite image = null )
+    public void Init(string title, string message, string buttonText = "", bool showWarningIcon = false, Sprite image = null )
     {
         ContinueButtonText.text = buttonText;
         CenterCancelButton(string.IsNullOrEmpty(buttonText));
@@ -62,6 +62,16 @@ public class UIWarningWindow : MonoBehaviour
             // hidden by the transparent colour.
             MainImage.sprite = image;
         }
+    }
+
+    /// <summary>
+    /// The warning form: allowCancel shows or hides Cancel, and yesLoseDataAction runs on Continue.
+    /// </summary>
+    public void Init(string title, string warningMsgBody, string continueButtonMsg, bool allowCancel, System.Action yesLoseDataAction)
+    {
+        Init(title, warningMsgBody, continueButtonMsg, true);
+        CancelButton.gameObject.SetActive(allowCancel);
+        OnWarningWindowContinue += yesLoseDataAction;
     }
 
     public void OnContinueButtonClicked()

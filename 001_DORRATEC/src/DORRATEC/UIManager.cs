@@ -12,6 +12,7 @@ namespace DORRATEC
 
         public RemoteDataService remoteDataService;
         public UIProductCatalogManager uiProductCatalogManager;
+        public UIWarningWindow warningPopUp;
 
         private void Awake()
         {

@@ -239,9 +239,10 @@ namespace UnityEngine
             }
             finishSent = true;
             bool received = false;
+            string finishEvent = current.finishEvent;
             foreach (MonoBehaviour receiver in gameObject.GetComponents<MonoBehaviour>())
             {
-                MethodInfo method = EngineLoop.FindMethod(receiver.GetType(), current.finishEvent);
+                MethodInfo method = EngineLoop.FindMethod(receiver.GetType(), finishEvent);
                 if (method == null)
                 {
                     continue;
@@ -258,7 +259,7 @@ namespace UnityEngine
             }
             if (!received)
             {
-                Debug.LogWarning("Animation event '" + current?.finishEvent + "' on " + name + " has no receiver");
+                Debug.LogWarning("Animation event '" + finishEvent + "' on " + name + " has no receiver");
             }
             return isActiveAndEnabled && current != null;
         }

@@ -1,0 +1,30 @@
+using Player;
+using UnityEngine;
+
+namespace AssemblyCSharp.Tests
+{
+    /// <summary>
+    /// Base of the tests that run the program as the player lays it out: the backend of
+    /// BackendTest, then the player's scene, activated but not started, so that a test can set
+    /// inspector values or the backend's data before Start() runs the first frames.
+    /// </summary>
+    public abstract class SceneTest : BackendTest
+    {
+        protected readonly Scene Scene;
+
+        protected SceneTest()
+        {
+            Scene = new Scene();
+        }
+
+        /// <summary>The first frames: the program's start (config, palette, first state).</summary>
+        protected void Start() => Scene.Settle();
+
+        /// <summary>Runs player commands, one a line; returns what they printed.</summary>
+        protected string Do(string commands) => Scene.Do(commands);
+
+        protected T Get<T>(string path) where T : Component => Scene.Find(path).GetComponent<T>();
+
+        protected string State => StateManager.Instance.animator.currentStateName;
+    }
+}
