@@ -12,7 +12,8 @@
 // - The Wiring table then sets, per class, the inspector values and listeners the jobs read; the
 //   Screens table gives each screen its states (UiTransition fades or SetActive by StateListeners)
 //   and the handlers the states start (StateListener.OnStateEnter).
-// A later step adds its screen with one line in Screens and, if needed, one Wire<T> in the static
+// A later step adds its screens and Wire<T> calls in a partial file, in a static method Area<Name>(),
+// or here: one line in Screens and, if needed, one Wire<T> in the static
 // constructor.
 using System;
 using System.Collections;
@@ -37,7 +38,7 @@ namespace Player
         // The screens: class, how it shows in its states (Always: always there; Fade: a UiTransition
         // fades its CanvasGroup; Active: StateListeners activate it in its states and deactivate it
         // in the others; Popup: starts hidden), and the handlers that entering a state calls.
-        static readonly (string type, Show show, VSBState[] states, (VSBState state, string method)[] handlers)[] Screens =
+        static readonly List<(string type, Show show, VSBState[] states, (VSBState state, string method)[] handlers)> Screens = new List<(string, Show, VSBState[], (VSBState, string)[])>
         {
             ("UIWarningWindow", Show.Popup, null, null),
             ("UISaveEffects", Show.Always, null, null),
@@ -59,6 +60,10 @@ namespace Player
         // makes, after the generic filling.
         static Scene()
         {
+            // Each area of the program adds its screens and wiring in a partial file of its own,
+            // in a static method named Area<Name>.
+            foreach (MethodInfo area in typeof(Scene).GetMethods(BindingFlags.Static | BindingFlags.NonPublic).Where(m => m.Name.StartsWith("Area")))
+                area.Invoke(null, null);
             Wire<StateManager>((s, m) =>
             {
                 // One state per VSBState, Init first (the default), each entered from any state by its
