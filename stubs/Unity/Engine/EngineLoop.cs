@@ -60,6 +60,7 @@ namespace UnityEngine
             FrameEnded = null;
             Time.Reset();
             Input.Reset();
+            XR.InputDevices.Reset();
         }
 
         internal static void Register(Behaviour behaviour) => behaviours.Add(behaviour);

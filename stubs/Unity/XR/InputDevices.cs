@@ -30,6 +30,8 @@ namespace UnityEngine.XR
             inputDevices.AddRange(connected);
         }
 
+        internal static void Reset() => connected.Clear();
+
         /// <summary>For the host: a device (e.g. a headset) connects; deviceConnected is raised.</summary>
         public static InputDevice SimulateDeviceConnected(string name)
         {

@@ -1,0 +1,30 @@
+// Stand-in for the host's part: the view button of the room (VR or first person) in the scene.
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Player
+{
+    public sealed partial class Scene
+    {
+        static void AreaView()
+        {
+            Screens.Add(("UIVRButtonImageController", Show.Always, null, null));
+            Wire<UIVRButtonImageController>((s, b) =>
+            {
+                b.gameObject.AddComponent<Image>();
+                b.vrButtonSprite = Blank("VR");
+                b.fpvButtonSprite = Blank("FirstPerson");
+                b.vrTooltipText = "VR view";
+                b.fpvTooltipText = "First person view";
+            });
+        }
+
+        /// <summary>A blank placeholder sprite (the art is not in the sources).</summary>
+        static Sprite Blank(string name)
+        {
+            var sprite = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
+            sprite.name = name;
+            return sprite;
+        }
+    }
+}
