@@ -16,6 +16,7 @@ public class OffsetHeight
         OBCHeight,
         ADAHeight,
         NBCHeight,
+        None = Undefined,
     };
 
     // Public Variables

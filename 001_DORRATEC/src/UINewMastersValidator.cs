@@ -194,13 +194,13 @@ public class UINewMastersValidator : MonoBehaviour
     public void OnContinueButtonStepOne()
     {
         //Check that the required fields are filled out
-        if (string.IsNullOrEmpty(newProjectNameField.text) || string.IsNullOrEmpty(countriesField.text))
+        if (string.IsNullOrEmpty(newProjectNameField.text) || string.IsNullOrEmpty(countriesField.text) || selectedCountry == null)
         {
             if (string.IsNullOrEmpty(newProjectNameField.text))
             {
                 newProjectNameField.GetComponent<UINewMastersRequiredField>().ShowError();
             }
-            if (string.IsNullOrEmpty(countriesField.text))
+            if (string.IsNullOrEmpty(countriesField.text) || selectedCountry == null)
             {
                 countriesField.GetComponent<UINewMastersRequiredField>().ShowError();
             }

@@ -15,7 +15,7 @@ public class UINewProjectIndexController : MonoBehaviour
         rectTransform = gameObject.GetComponent<RectTransform>();
     }
 
-    public void ResetToExpand(bool enable)
+    public void ResetToExpand(bool enable = true)
     {
         collapsePanel.SetActive(false);
         rectTransform.sizeDelta = new Vector2(rectTransform.sizeDelta.x, expandHeight);
@@ -29,12 +29,12 @@ public class UINewProjectIndexController : MonoBehaviour
         expandPanel.SetActive(enable);
     }
 
-    public void Expand(bool enable)
+    public void Expand(bool enable = true)
     {
         StartCoroutine(I_Expand(enable));
     }
 
-    public void Collapse(bool enable)
+    public void Collapse(bool enable = true)
     {
         StartCoroutine(I_Collapse(enable));
     }

@@ -570,6 +570,7 @@ public class UIProductSearch : MonoBehaviour
         // The token source is cancelled, then disposed and replaced, so later searches get a live
         // token instead of one already cancelled.
         cts.Cancel();
+        search.CancelSearch();
         UIManager.Instance.uiProductCatalogManager.ProductSearch.DisplayCategoryBrowser();
         UISearchFilter.FilterData pcData = new UISearchFilter.FilterData();
         pcData.filterTypeLabel = "Product Category";

@@ -61,7 +61,7 @@ public class UIResetPassword : MonoBehaviour
         // Compares against the field text, not newPassword, so a match is accepted even after the
         // rules check failed.
         if (confirmPass.Equals(newPasswordField.text)) {
-            // The value sent is set here, so the confirm check decides it in the end.
+            // The value sent is set here; OnSaveButton's rules check then clears a weak one.
             newPassword = confirmPass;
         }
         else {
@@ -117,9 +117,9 @@ public class UIResetPassword : MonoBehaviour
         ClearErrors(0);
         ClearErrors(1);
 
-        // Order matters: the confirm check runs last and decides newPassword.
-        SetNewPassword(newPasswordField.text);
+        // Order matters: the rules check runs last, so a weak password that matches is not sent.
         SetConfirmPassword(confirmPasswordField.text);
+        SetNewPassword(newPasswordField.text);
 
         if (!string.IsNullOrEmpty(newPassword)) {
             bool check = await DORRATEC.NetworkService.RemoteDataService.Instance.ResetPassword(hubspotKey, newPassword);

@@ -318,7 +318,7 @@ public class UISpecSelectionManager : MonoBehaviour {
             // Near the end the window is pinned so it stops at the last page. With 100 items, 10
             // per page and currentPage 8, (8+5)*10 > 100, so pageShift = 10 - 7 = 3.
             if ((currentPage + 5) * maxItemsPerPage > totalItems) {
-                pageShift = totalItems / maxItemsPerPage - 7;
+                pageShift = Mathf.CeilToInt(totalItems / (float)maxItemsPerPage) - 7;
             }
             else {
                 pageShift = currentPage - 3;
@@ -824,6 +824,7 @@ public class UISpecSelectionManager : MonoBehaviour {
             Debug.Log("removing specs that don't match " + _nameToSearch);
             specs.RemoveAll(x => !x.name.ToLower().Contains(_nameToSearch.ToLower()));
             totalItems = specs.Count;
+            minimumPage = totalItems > 0 ? 1 : 0;
 
             loadingPanel.SetActive(false);
 

@@ -22,13 +22,18 @@ namespace Player
             "type Object/path text              type into an input field (its value-changed and end-edit listeners fire)\n" +
             "click Object/path                  click a button, toggle or other clickable object\n" +
             "mouse x y [Object/path]            move the mouse, over that object (pointer enter/exit) or over none\n" +
-            "press left|right, release left|right, key NAME   mouse buttons and keys (KeyCode names)\n" +
+            "press left|right, release left|right, key NAME   mouse buttons and keys (KeyCode names); a left press on the\n" +
+            "                                   hovered object is its pointer down, mouse moves then drag it, the release ends\n" +
+            "                                   the drag or, without one, clicks it\n" +
             "wait seconds                       run the frames for that game time, then until async work settles\n" +
             "show Object[/path]                 print the object and what is under it\n" +
             "state                              print the current VSBState\n" +
             "quit                               end the session";
 
         GameObject hovered;
+        // The object a left press went down on, and whether the mouse has moved since (a drag).
+        GameObject pressed;
+        bool dragging;
 
         /// <summary>Runs commands (one a line) and returns what they printed.</summary>
         public string Do(string commands)
@@ -61,10 +66,11 @@ namespace Player
                         break;
                     case "mouse":
                         Input.SetMousePosition(new Vector3(Number(words[1]), Number(words[2]), 0f));
+                        Drag();
                         Hover(words.Count > 3 ? Object(words[3]) : null);
                         break;
-                    case "press": Input.PressMouse(words[1] == "right" ? 1 : 0); break;
-                    case "release": Input.ReleaseMouse(words[1] == "right" ? 1 : 0); break;
+                    case "press": Input.PressMouse(words[1] == "right" ? 1 : 0); Press(words[1] != "right", true); break;
+                    case "release": Input.ReleaseMouse(words[1] == "right" ? 1 : 0); Press(words[1] != "right", false); break;
                     case "key":
                         var key = (KeyCode)Enum.Parse(typeof(KeyCode), words[1], true);
                         Input.PressKey(key);
@@ -115,6 +121,38 @@ namespace Player
         GameObject Object(string path) => Find(path) ?? throw new ArgumentException("No object " + path);
 
         static float Number(string text) => float.Parse(text, CultureInfo.InvariantCulture);
+
+        /// <summary>
+        /// The EventSystem's part in a left press: pointer down on the hovered object; on release,
+        /// pointer up, then end of drag, or a click when the mouse is still over the object.
+        /// </summary>
+        void Press(bool left, bool down)
+        {
+            if (!left) return;
+            var data = new PointerEventData(EventSystem.current) { position = Input.mousePosition };
+            if (down)
+            {
+                pressed = hovered;
+                dragging = false;
+                if (pressed) foreach (IPointerDownHandler h in pressed.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
+                return;
+            }
+            if (!pressed) return;
+            foreach (IPointerUpHandler h in pressed.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
+            if (dragging) foreach (IEndDragHandler h in pressed.GetComponents<IEndDragHandler>()) h.OnEndDrag(data);
+            else if (pressed == hovered) foreach (IPointerClickHandler h in pressed.GetComponents<IPointerClickHandler>()) h.OnPointerClick(data);
+            pressed = null;
+        }
+
+        /// <summary>Moving the mouse with the left button down on an object drags it (begin drag first).</summary>
+        void Drag()
+        {
+            if (!pressed) return;
+            var data = new PointerEventData(EventSystem.current) { position = Input.mousePosition };
+            if (!dragging) foreach (IBeginDragHandler h in pressed.GetComponents<IBeginDragHandler>()) h.OnBeginDrag(data);
+            dragging = true;
+            foreach (IDragHandler h in pressed.GetComponents<IDragHandler>()) h.OnDrag(data);
+        }
 
         void Hover(GameObject over)
         {

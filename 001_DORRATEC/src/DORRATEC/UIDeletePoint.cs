@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using VSB.UndoRedo;
+using DORRATEC.UndoRedo;
 
 namespace DORRATEC
 {

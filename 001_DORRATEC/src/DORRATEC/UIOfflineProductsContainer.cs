@@ -10,8 +10,8 @@ namespace DORRATEC
 	{
 		public void SelectedDrawingProductsContainer()
 		{
-			// Only acts in single placement mode; in any other mode a click does nothing.
-			if (DrawingPlacer.Instance.placementMode == PlacementMode.Single)
+			// Only acts while nothing is being placed; during a placement a click does nothing.
+			if (DrawingPlacer.Instance.placementMode == PlacementMode.None)
 			{
 				// Switches to the 3D room edit state first so the new drawing is placed in that
 				// view.

@@ -162,20 +162,21 @@ namespace DORRATEC
 
         /// <summary>
         /// Only two country ids get a price: one shows the CAD list price, the other the USD list
-        /// price. A missing currency or list value, or any other country, gives "Price : - ".
+        /// price. A missing currency or list value, no location or any other country, gives
+        /// "Price : - ".
         /// </summary>
         private void SetupPricing(ProductResult.Price price)
         {
-            print(NetworkService.RequestQueries.Location.country.id);
+            print(NetworkService.RequestQueries.Location?.country?.id);
             string priceTitle = "Price : ";
 
-            if (NetworkService.RequestQueries.Location.country.id == 6251999)
+            if (NetworkService.RequestQueries.Location?.country?.id == 6251999)
             {
                 if (price.@default.CAD != null && price.@default.CAD.list != null)
                     priceTitle += price.@default.CAD.list + " CAD";
             }
 
-            if (NetworkService.RequestQueries.Location.country.id == 6252001)
+            if (NetworkService.RequestQueries.Location?.country?.id == 6252001)
             {
                 if (price.@default.USD != null && price.@default.USD.list != null)
                     priceTitle += price.@default.USD.list + " USD";

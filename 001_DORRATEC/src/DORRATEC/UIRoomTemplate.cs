@@ -1,7 +1,7 @@
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using VSB.UndoRedo;
+using DORRATEC.UndoRedo;
 using UnityEngine.UI;
 
 namespace DORRATEC

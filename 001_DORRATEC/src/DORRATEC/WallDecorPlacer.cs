@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
-using DORRATEC.RoomSystem;
 using DORRATEC.UndoRedo;
 
 namespace DORRATEC
@@ -150,6 +149,8 @@ namespace DORRATEC
         void StartDraggingWallDecorMode(GameObject wallDecor)
         {
             heldObj = wallDecor;
+            // The decor's own wall, not the last one hovered while other decor was held.
+            lastHitWall = wallDecor.transform.parent.gameObject;
             Debug.Log(heldObj.gameObject.name);
             draggingWallObj = true;
             // Taken out of MeshCreator while it is dragged and added back in

@@ -23,10 +23,10 @@ namespace DORRATEC.NetworkService
         {
             // The trailing separator matters: file paths are built by plain string concatenation
             // with the file name, not by Path.Combine.
-            revitFilesPath = Path.Combine(Application.persistentDataPath, @"Revit\");
+            revitFilesPath = Path.Combine(Application.persistentDataPath, "Revit") + Path.DirectorySeparatorChar;
             // Both folders are created at start so the later writes need not check for them.
             Utils.EnsureDirectoryExists(revitFilesPath);
-            specSheetsPath = Path.Combine(Application.persistentDataPath, @"Spec Sheets\");
+            specSheetsPath = Path.Combine(Application.persistentDataPath, "Spec Sheets") + Path.DirectorySeparatorChar;
             Utils.EnsureDirectoryExists(specSheetsPath);
         }
 

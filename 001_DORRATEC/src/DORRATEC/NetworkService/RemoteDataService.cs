@@ -323,6 +323,43 @@ namespace DORRATEC.NetworkService
 
         #endregion
 
+        #region Room configs
+
+        // The saved room configs are read and written with the engine's JSON rules, as the scene
+        // models are plain serializable classes.
+
+        /// <summary>
+        /// The spec's saved room, or null when it was never saved or the call failed.
+        /// </summary>
+        public async Task<SpecSceneModel> GetSpecVSBConfigAsync(string specId)
+        {
+            string responseJsonText = await webService.GET(string.Format(ApiConfig.API_SPEC_VSB_CONFIG, specId));
+            return responseJsonText == null ? null : JsonUtility.FromJson<SpecVSBConfigGetResponse>(responseJsonText).payload.spec.vsbConfig?.config;
+        }
+
+        /// <summary>
+        /// The project's saved room templates, or null when they were never saved or the call
+        /// failed.
+        /// </summary>
+        public async Task<ProjectSceneModel> GetProjectVSBConfigAsync(string projectId)
+        {
+            string responseJsonText = await webService.GET(string.Format(ApiConfig.API_PROJECT_VSB_CONFIG, projectId));
+            ProjectSceneModel[] config = responseJsonText == null ? null : JsonUtility.FromJson<ProjectVSBConfigGetResponse>(responseJsonText).payload.project.vsbConfig?.config;
+            return config?.Length > 0 ? config[0] : null;
+        }
+
+        public async Task<bool> SaveSpecVSBConfigAsync(string specId, SpecSceneModel config)
+        {
+            return await webService.POST(string.Format(ApiConfig.API_SPEC_VSB_CONFIG, specId), JsonUtility.ToJson(new SpecVSBConfig(config))) != null;
+        }
+
+        public async Task<bool> SaveProjectVSBConfigAsync(string projectId, ProjectSceneModel config)
+        {
+            return await webService.POST(string.Format(ApiConfig.API_PROJECT_VSB_CONFIG, projectId), JsonUtility.ToJson(new ProjectVSBConfig(config))) != null;
+        }
+
+        #endregion
+
         #region Drawings
 
         /// <summary>
@@ -337,6 +374,29 @@ namespace DORRATEC.NetworkService
         public Task<string> DeleteDrawingAsync(string specId, string drawingId)
         {
             return drawingService.DeleteDrawingAsync(token, specId, drawingId);
+        }
+
+        /// <summary>
+        /// A new empty drawing of the spec, or null when the backend refuses it.
+        /// </summary>
+        public async Task<SpecResult.SpecDrawing> CreateDrawingAsync(string specId)
+        {
+            try
+            {
+                return await drawingService.CreateDrawingAsync(token, specId);
+            }
+            catch (System.ArgumentNullException)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Saves the drawing's name, products and flags; null when it fails.
+        /// </summary>
+        public Task<string> PatchDrawingAsync(string specId, SpecResult.SpecDrawing drawing)
+        {
+            return drawingService.PatchDrawingAsync(token, specId, drawing.id, drawing.drawingPatchResult());
         }
 
         #endregion
@@ -371,10 +431,25 @@ namespace DORRATEC.NetworkService
             return productService.GetCategoryFilters(token, categoryId);
         }
 
+        public Task<CategoryResult[]> GetCategoriesAsync()
+        {
+            return productService.GetCategoriesAsync(token);
+        }
+
+        /// <summary>
+        /// The products of the series that have the chosen attribute values, and the values still
+        /// open for each option.
+        /// </summary>
+        public Task<MatchProductResult> MatchProductAsync(string seriesId, SeriesAttributeData[] chosenAttributes, CancellationToken ct = default)
+        {
+            return productService.MatchProductAsync(seriesId, token, RequestQueries.FormatMatchProductAttributes(chosenAttributes), ct);
+        }
+
         /// <summary>
         /// Downloads the series' asset bundle. The engine loads the model out of the bundle (and
-        /// caches it by version); this build has no bundle loader, so the model is an empty object
-        /// named after the series. Null when the download fails.
+        /// caches it by version); this build has no bundle loader, so the model is a 1 m box named
+        /// after the series, tagged and carrying its ProductObject and collider as the bundles'
+        /// models do. Null when the download fails.
         /// </summary>
         public async Task<GameObject> DownloadProductAssetAsync(string productId, string seriesId, string assetBundle, string assetBundleVersion)
         {
@@ -389,7 +464,11 @@ namespace DORRATEC.NetworkService
                     return null;
                 }
             }
-            return new GameObject(seriesId);
+            GameObject model = new GameObject(seriesId, typeof(MeshFilter), typeof(MeshRenderer));
+            model.tag = "Product";
+            model.GetComponent<MeshFilter>().sharedMesh = new Mesh { bounds = new Bounds(new Vector3(0f, 0.5f, 0f), Vector3.one) };
+            model.AddComponent<ProductObject>().GeneratePrimitiveCollider();
+            return model;
         }
 
         #endregion

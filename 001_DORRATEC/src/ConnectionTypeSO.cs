@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// A kind of connection point between products.
+/// </summary>
+public class ConnectionTypeSO : ScriptableObject
+{
+}
