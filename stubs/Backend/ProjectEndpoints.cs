@@ -151,7 +151,7 @@ namespace Backend
                     long owner = J.Long(Http.User(ctx)["id"]);
                     var mine = store.Specs.OfType<JsonObject>().Where(s => J.Long(s["ownerId"]) == owner && !J.Bool(s["isMaster"]));
                     var (page, count) = FilterEngine.Search(mine, body);
-                    return Http.Ok(new JsonObject { ["spec"] = new JsonObject { ["specs"] = J.Array(page.Select(SpecView)), ["count"] = count } });
+                    return Http.Ok(new JsonObject { ["spec"] = new JsonObject { ["specs"] = J.Array(page.Select(s => SpecView(store, s))), ["count"] = count } });
                 }
             });
 
@@ -175,13 +175,13 @@ namespace Backend
                             ["createdDate"] = J.Now(), ["modifiedDate"] = J.Now(), ["modifiedBy"] = Store.Creator(user),
                         };
                         store.Specs.Add(spec);
-                        return Specs(SpecView(spec));
+                        return Specs(SpecView(store, spec));
                     }
                 });
 
             // GET /spec/{id} reads any spec of the user's, masters specs too.
-            authed.MapGet("/spec/{id:long}", (HttpContext ctx, long id) => { lock (store.Gate) return Specs(SpecView(OwnSpec(store, ctx, id, null))); });
-            authed.MapGet("/masters/spec/{id:long}", (HttpContext ctx, long id) => { lock (store.Gate) return Specs(SpecView(OwnSpec(store, ctx, id, true))); });
+            authed.MapGet("/spec/{id:long}", (HttpContext ctx, long id) => { lock (store.Gate) return Specs(SpecView(store, OwnSpec(store, ctx, id, null))); });
+            authed.MapGet("/masters/spec/{id:long}", (HttpContext ctx, long id) => { lock (store.Gate) return Specs(SpecView(store, OwnSpec(store, ctx, id, true))); });
             foreach (bool master in new[] { false, true })
             {
                 string root = master ? "/masters/spec" : "/spec";
@@ -194,7 +194,7 @@ namespace Backend
                     {
                         var spec = OwnSpec(store, ctx, id, master);
                         Merge(store, spec, body, specFields, Http.User(ctx));
-                        return Specs(SpecView(spec));
+                        return Specs(SpecView(store, spec));
                     }
                 });
                 authed.MapDelete(root + "/{id:long}", (HttpContext ctx, long id) =>
@@ -203,7 +203,7 @@ namespace Backend
                     {
                         var spec = OwnSpec(store, ctx, id, master);
                         RemoveSpec(store, spec);
-                        return Specs(SpecView(spec));
+                        return Specs(SpecView(store, spec));
                     }
                 });
             }
@@ -216,7 +216,7 @@ namespace Backend
                     OwnProject(store, ctx, projectId, false);
                     spec["projectId"] = projectId;
                     spec["modifiedDate"] = J.Now();
-                    return Specs(SpecView(spec));
+                    return Specs(SpecView(store, spec));
                 }
             });
 
@@ -383,10 +383,13 @@ namespace Backend
             return view;
         }
 
-        static JsonObject SpecView(JsonObject s)
+        static JsonObject SpecView(Store store, JsonObject s)
         {
             var view = (JsonObject)s.DeepClone();
             view.Remove("ownerId");
+            // A spec of a project is at that project's location.
+            if (view["address"] == null && Store.Find(store.Projects, J.Long(s["projectId"])) is JsonObject project)
+                view["address"] = project["location"]?.DeepClone();
             return view;
         }
 

@@ -55,6 +55,8 @@ namespace DORRATEC
                 StateManager.Instance.EnterStateTrigger(VSBState.SpecSelection);
                 return;
             }
+            // Searches and prices are for the spec's location.
+            NetworkService.RequestQueries.Location = currentSpec.address;
             sceneModel = await NetworkService.RemoteDataService.Instance.GetSpecVSBConfigAsync(specId) ?? new SpecSceneModel(specId);
             await ProjectConfigManager.Instance.LoadProjectConfig(currentSpec.projectId);
             RoomManager.Instance.LoadRoomDefinitions(sceneModel, ProjectConfigManager.Instance.projectConfig);
