@@ -168,10 +168,9 @@ namespace UnityEngine
         internal override void DestroyNow()
         {
             if (destroyed) return;
+            // OnDisable runs from the top of the hierarchy down, then the children go.
+            if (activeInHierarchy) Deactivate();
             foreach (var child in transformComponent.Children().ToList()) child.gameObject.DestroyNow();
-            if (activeInHierarchy)
-                foreach (var c in components.ToList())
-                    if (c is Behaviour b) b.OnBecameInactive();
             foreach (var c in components.ToList())
                 if (c is MonoBehaviour m) m.OnDestroyed();
             transformComponent.SetParentQuietly(null);
