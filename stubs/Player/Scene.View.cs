@@ -1,4 +1,5 @@
-// Stand-in for the host's part: the view button of the room (VR or first person) in the scene.
+// Stand-in for the host's part: the view button of the room (VR or first person) and the
+// renderer's outline and reflection parts in the scene.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -9,6 +10,9 @@ namespace Player
         static void AreaView()
         {
             Screens.Add(("UIVRButtonImageController", Show.Always, null, null));
+            // The renderer's parts: they run on the stand-in's holders and draw nothing.
+            Screens.Add(("GlowComposite", Show.Always, null, null));
+            Screens.Add(("ReflectionsRendering", Show.Always, null, null));
             Wire<UIVRButtonImageController>((s, b) =>
             {
                 b.gameObject.AddComponent<Image>();
