@@ -36,19 +36,13 @@ namespace UnityEngine
         /// <summary>The engine opens the address in the browser; here it is printed.</summary>
         public static void OpenURL(string url) => Console.WriteLine("[OpenURL] " + url);
 
-        public static event Action quitting;
-
-        public static void Quit() => quitting?.Invoke();
     }
 
     public static class Time
     {
-        private static readonly Stopwatch clock = Stopwatch.StartNew();
-
         public static float deltaTime { get; private set; }
         public static float time { get; private set; }
         public static int frameCount { get; private set; }
-        public static float realtimeSinceStartup => (float)clock.Elapsed.TotalSeconds;
 
         internal static void Advance(float dt)
         {

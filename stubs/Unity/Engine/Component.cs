@@ -36,8 +36,6 @@ namespace UnityEngine
         public bool CompareTag(string tag) => owner.CompareTag(tag);
         public T GetComponent<T>() => owner.GetComponent<T>();
         public Component GetComponent(Type type) => owner.GetComponent(type);
-        public Component GetComponent(string type) => owner.GetComponent(type);
-        public bool TryGetComponent<T>(out T component) => owner.TryGetComponent(out component);
         public T[] GetComponents<T>() => owner.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => owner.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => owner.GetComponentsInChildren<T>(includeInactive);
@@ -107,10 +105,6 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         internal readonly List<Coroutine> coroutines = new List<Coroutine>();
-        private readonly List<(string method, Coroutine routine)> invokes = new List<(string, Coroutine)>();
-
-        public bool useGUILayout { get; set; }
-
         internal void OnDestroyed()
         {
             StopAllCoroutines();
@@ -129,9 +123,6 @@ namespace UnityEngine
             return EngineLoop.StartRoutine(routine, this);
         }
 
-        public Coroutine StartCoroutine(string methodName)
-            => StartCoroutine((IEnumerator)EngineLoop.FindMethod(GetType(), methodName).Invoke(this, null));
-
         public void StopCoroutine(Coroutine routine)
         {
             if (routine != null) routine.Stop();
@@ -146,33 +137,6 @@ namespace UnityEngine
         public void StopAllCoroutines()
         {
             foreach (var c in coroutines.ToArray()) c.Stop();
-        }
-
-        public void Invoke(string methodName, float time)
-        {
-            var method = EngineLoop.FindMethod(GetType(), methodName);
-            invokes.Add((methodName, EngineLoop.StartRoutine(InvokeAfter(method, time), this)));
-        }
-
-        private IEnumerator InvokeAfter(MethodInfo method, float time)
-        {
-            yield return new WaitForSeconds(time);
-            invokes.RemoveAll(i => i.method == method.Name);
-            method?.Invoke(this, null);
-        }
-
-        public bool IsInvoking(string methodName) => invokes.Exists(i => i.method == methodName && !i.routine.Finished);
-
-        public void CancelInvoke()
-        {
-            foreach (var i in invokes) i.routine.Stop();
-            invokes.Clear();
-        }
-
-        public void CancelInvoke(string methodName)
-        {
-            foreach (var i in invokes.FindAll(i => i.method == methodName)) i.routine.Stop();
-            invokes.RemoveAll(i => i.method == methodName);
         }
 
         public static void print(object message) => Debug.Log(message);

@@ -30,8 +30,6 @@ namespace UnityEngine
             set { if (this is Component c && c.gameObject != null) c.gameObject.name = value; else objectName = value; }
         }
 
-        public HideFlags hideFlags { get; set; }
-
         public int GetInstanceID() => instanceId;
 
         public override string ToString() => name + " (" + GetType().Name + ")";
@@ -67,8 +65,6 @@ namespace UnityEngine
             if (obj) obj.DestroyNow();
         }
 
-        public static void DontDestroyOnLoad(Object target) { }
-
         internal virtual void DestroyNow()
         {
             destroyed = true;
@@ -80,9 +76,6 @@ namespace UnityEngine
 
         public static T[] FindObjectsOfType<T>(bool includeInactive = false) where T : Object
             => (T[])FindObjectsOfType(typeof(T), includeInactive);
-
-        public static Object FindObjectOfType(Type type, bool includeInactive = false)
-            => FindObjectsOfType(type, includeInactive).Cast<Object>().FirstOrDefault();
 
         public static Object[] FindObjectsOfType(Type type, bool includeInactive = false)
         {

@@ -38,8 +38,6 @@ namespace UnityEngine
             set => SetParent(value);
         }
 
-        public Transform root => parentTransform == null ? this : parentTransform.root;
-
         public int childCount => Children().Count();
 
         public Transform GetChild(int index) => Children().ElementAt(index);
@@ -83,13 +81,6 @@ namespace UnityEngine
         public void SetAsFirstSibling() => SetSiblingIndex(0);
 
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-
-        public bool IsChildOf(Transform other)
-        {
-            for (var t = this; t != null; t = t.parentTransform)
-                if (t == other) return true;
-            return false;
-        }
 
         /// <summary>Finds a child by name, or by a path of names separated by '/', inactive ones included.</summary>
         public Transform Find(string path)
@@ -162,20 +153,5 @@ namespace UnityEngine
 
         public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
 
-        public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
-
-        public void LookAt(Vector3 worldPosition)
-        {
-            var direction = worldPosition - position;
-            if (direction != Vector3.zero) rotation = Quaternion.LookRotation(direction);
-        }
-
-        public void LookAt(Transform target) => LookAt(target.position);
-
-        public void Rotate(Vector3 eulers) => m_LocalRotation = m_LocalRotation * Quaternion.Euler(eulers);
-
-        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
-
-        public void Translate(Vector3 translation) => position += rotation * translation;
     }
 }
