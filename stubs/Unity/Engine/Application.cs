@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine.Application, Time, Debug and the platform enums (Unity engine), written
 // for this project's callers.
 using System;
-using System.Diagnostics;
 using System.IO;
 
 namespace UnityEngine
