@@ -8,7 +8,6 @@ using System;
 using System.Collections;
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
-using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine;
 
@@ -27,7 +26,7 @@ public static class EngineAwaitExtensions
     /// <summary>Runs the action now when on the frame loop's thread, else queues it for the next frame.</summary>
     internal static void OnMainLoop(Action action)
     {
-        if (SynchronizationContext.Current?.GetType().DeclaringType == typeof(EngineLoop)) action();
+        if (EngineLoop.IsMainThread) action();
         else EngineLoop.Post(action);
     }
 }
