@@ -74,18 +74,18 @@ namespace Player
                     case "key":
                         var key = (KeyCode)Enum.Parse(typeof(KeyCode), words[1], true);
                         Input.PressKey(key);
-                        Frame();
+                        EngineLoop.Frame();
                         Input.ReleaseKey(key);
                         break;
                     case "wait":
                         float end = Time.time + Number(words[1]);
-                        while (Time.time < end) Frame();
+                        while (Time.time < end) EngineLoop.Frame();
                         break;
                     case "show": Print(Object(words[1]), 0, output); break;
                     case "state": output.WriteLine(StateManager.Instance.animator.currentStateName); break;
                     default: output.WriteLine("Unknown command. The commands:\n" + Help); return true;
                 }
-                Settle();
+                EngineLoop.Settle();
             }
             catch (Exception e) when (e is ArgumentException || e is FormatException || e is InvalidOperationException || e is MissingMethodException)
             {
@@ -97,25 +97,6 @@ namespace Player
                 Debug.LogException(e is TargetInvocationException ? e.InnerException : e);
             }
             return true;
-        }
-
-        /// <summary>Runs one frame; an exception the program throws is logged, as the engine does.</summary>
-        public static void Frame()
-        {
-            try { EngineLoop.Frame(); }
-            catch (Exception e) { Debug.LogException(e); }
-        }
-
-        /// <summary>Runs frames until no posted work or HTTP call is pending (at most 30 s).</summary>
-        public static void Settle()
-        {
-            var started = DateTime.UtcNow;
-            for (int quiet = 0; quiet < 5 && (DateTime.UtcNow - started).TotalSeconds < 30;)
-            {
-                Frame();
-                if (EngineLoop.Pending == 0) quiet++;
-                else { quiet = 0; System.Threading.Thread.Sleep(1); }
-            }
         }
 
         GameObject Object(string path) => Find(path) ?? throw new ArgumentException("No object " + path);
@@ -178,7 +159,7 @@ namespace Player
             object result = found.m.Invoke(found.c, values);
             if (result is Task task)
             {
-                while (!task.IsCompleted) { Frame(); System.Threading.Thread.Sleep(1); }
+                while (!task.IsCompleted) { EngineLoop.Frame(); System.Threading.Thread.Sleep(1); }
                 result = task.GetType().IsGenericType ? task.GetType().GetProperty("Result").GetValue(task) : null;
             }
             if (found.m.ReturnType != typeof(void) && found.m.ReturnType != typeof(Task)) output.WriteLine("= " + (result ?? "null"));

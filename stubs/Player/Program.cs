@@ -46,7 +46,7 @@ namespace Player
             UnityEngine.Debug.Logged += (text, type) =>
                 Console.WriteLine((type == UnityEngine.LogType.Log ? "" : "[" + type + "] ") + Regex.Replace(text, "</?color[^>]*>", ""));
             var scene = new Scene();
-            Scene.Settle();
+            UnityEngine.EngineLoop.Settle();
             Console.WriteLine("State: " + StateManager.Instance.animator.currentStateName + ". Type a command (an unknown one lists them).");
             reader.Start();
             // The frames run in real time while no command waits.
@@ -54,7 +54,7 @@ namespace Player
             {
                 if (!lines.TryTake(out string line, 16))
                 {
-                    Scene.Frame();
+                    UnityEngine.EngineLoop.Frame();
                     continue;
                 }
                 if (file != null || Console.IsInputRedirected) Console.WriteLine("> " + line);

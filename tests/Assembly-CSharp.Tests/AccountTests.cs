@@ -303,7 +303,7 @@ namespace AssemblyCSharp.Tests
             EngineLoop.Reset();
             FreshStatics();
             var restarted = new Scene();
-            Scene.Settle();
+            EngineLoop.Settle();
             Assert.Equal("[ ] [x] [ ] [x] [ ] [ ] [x]", string.Join(" ", new[] { "remoteShowToggle", "remoteHideToggle", "metricToggle", "imperialToggle", "englishToggle", "tutorialShowToggle", "windowedToggle" }
                 .Select(t => restarted.Find(Settings + t).GetComponent<Toggle>().isOn ? "[x]" : "[ ]")));
             Assert.Equal((false, false, "French", 2), (UISettingsManager.isRemoteOn, UISettingsManager.isMetric, LocalizationManager.CurrentLanguage, restarted.Find(Settings + "resolutionDropdown").GetComponent<TMP_Dropdown>().value));
@@ -339,7 +339,7 @@ namespace AssemblyCSharp.Tests
             UISettingsManager.isTutorialStartupOn = true;
             EngineLoop.Reset();
             var restarted = new Scene();
-            Scene.Settle();
+            EngineLoop.Settle();
             OpenSpec(restarted);
             Assert.Equal("Pick products from the catalogue.", restarted.Find("TutorialManager/CatalogueAnchor/card/cardText").GetComponent<TMP_Text>().text);
         }

@@ -21,9 +21,6 @@ namespace UnityEngine
         /// <summary>Runs each frame after Update, with the frame's delta time: DOTween and Animator hook here.</summary>
         public static event Action<float> Ticking;
 
-        /// <summary>Runs at the very end of each frame (the input stand-in clears its Down/Up flags here).</summary>
-        public static event Action FrameEnded;
-
         /// <summary>The main thread's context: installed on the thread that runs the frames.</summary>
         public static SynchronizationContext MainContext
         {
@@ -57,7 +54,6 @@ namespace UnityEngine
             routines.Clear();
             toDestroy.Clear();
             Ticking = null;
-            FrameEnded = null;
             Time.Reset();
             Input.Reset();
             XR.InputDevices.Reset();
@@ -135,14 +131,21 @@ namespace UnityEngine
             foreach (var b in behaviours.ToList())
                 if (b.started && b.isActiveAndEnabled) SendMessage(b, "Update");
             StepRoutines(false);
-            Ticking?.Invoke(deltaTime);
+            if (Ticking != null)
+            {
+                // Each tween or animator on its own: an exception from one is logged, as the engine does.
+                foreach (Action<float> tick in Ticking.GetInvocationList())
+                {
+                    try { tick(deltaTime); }
+                    catch (Exception e) { Debug.LogException(e); }
+                }
+            }
             foreach (var b in behaviours.ToList())
                 if (b.started && b.isActiveAndEnabled) SendMessage(b, "LateUpdate");
             StepRoutines(true);
             context.RunPending();
             foreach (var o in toDestroy.ToList()) o.DestroyNow();
             toDestroy.Clear();
-            FrameEnded?.Invoke();
         }
 
         private static void StepRoutines(bool endOfFrame)

@@ -18,7 +18,7 @@ namespace AssemblyCSharp.Tests
         }
 
         /// <summary>The first frames: the program's start (config, palette, first state).</summary>
-        protected void Start() => Scene.Settle();
+        protected void Start() => EngineLoop.Settle();
 
         /// <summary>Runs player commands, one a line; returns what they printed.</summary>
         protected string Do(string commands) => Scene.Do(commands);
