@@ -83,7 +83,7 @@ namespace AssemblyCSharp.Tests
             UISpecDrawingController standard = Card("31"), accessible = Card("32"), phenolic = Card("40"), empty = Card("41");
             Assert.Equal("Standard Stall", standard.drawingTitle.text);
             Assert.Equal("1 - 3 of 3 Products", standard.productQuantity.text);
-            Assert.Equal("x 0", standard.drawingInstanceQuantity.text);
+            Assert.Equal("x 1", standard.drawingInstanceQuantity.text);
             Assert.Equal(new[] { "S100-SAT-58", "AP10-SAT", "D300-SAT" }, standard.panelContainerProduct.GetComponentsInChildren<UISpecProductController>().Select(r => r.productNumber.text));
             Assert.Equal("Toilet Partitions", standard.panelContainerProduct.GetComponentInChildren<UISpecProductController>().productCategory.text);
             Assert.NotSame(standard.MissingImagePlaceholder, standard.categoryImage.sprite);
@@ -221,8 +221,6 @@ namespace AssemblyCSharp.Tests
             Assert.Equal(new[] { "Pilasters" }, DrawingEditorManager.Instance.productEditorsUI.GetComponentsInChildren<UIProductEditorAddController>().Select(a => a.categoryName.text));
 
             Do("call StateManager.EnterStateTrigger RoomEdit3D\nwait 0.1");
-            foreach (string id in new[] { "31", "31", "32" })
-                SpecSceneManager.Instance.AddDrawingToSpecScene(SpecBuilder.Instance.BuildDrawing(id));
             Do($"mouse 10 10 {Cards}31\nclick {Cards}31/deleteDrawingButton");
             Assert.Equal("Delete Drawing \"Standard Stall\"", UIManager.Instance.warningPopUp.CenterTitle.text);
             Do("click UIWarningWindow/CancelButton\nwait 0.1");
@@ -231,6 +229,7 @@ namespace AssemblyCSharp.Tests
             Do($"click {Cards}31/deleteDrawingButton\nclick UIWarningWindow/ContinueButton\nwait 0.1");
             Assert.Equal(new[] { "32" }, ((JsonArray)Spec21["drawings"]).Select(d => (string)d["id"]));
             Assert.Equal(new[] { "32" }, SpecSceneManager.Instance.drawingsInScene.Select(d => d.drawing.id));
+            lock (Store.Gate) Assert.Equal("32", (string)Store.SpecConfigs["21"]["config"]["drawingsInstances"].AsArray().Single()["drawingId"]);
             Assert.Equal(new[] { "Accessible Stall" }, InRoom().Select(d => d.name));
             Assert.Equal(new[] { "32" }, Names<UISpecDrawingController>(UIManager.Instance.uiMySpecManager.drawingsContainer));
             Assert.Equal(new[] { "32" }, SpecBuilder.Instance.currentSpec.drawings.Select(d => d.id));
@@ -241,6 +240,7 @@ namespace AssemblyCSharp.Tests
         {
             Spec21["drawings"][0]["products"][0]["file"]["unity"]["mountingOffsets"]["mountHeight"] = "36";
             AddDrawing("40", "Phenolic Stall", 5005);
+            lock (Store.Gate) Store.SpecConfigs["21"]["config"]["drawingsInstances"] = new JsonArray();
             Open();
             Wall();
 
@@ -275,7 +275,7 @@ namespace AssemblyCSharp.Tests
         }
 
         [Fact]
-        public void OfflineProductIsPlacedLikeADrawingOutsideTheSpecsDrawings()
+        public void OfflineProductIsPlacedLikeADrawingAndSavedWithTheRoom()
         {
             Open();
             Wall();
@@ -285,8 +285,13 @@ namespace AssemblyCSharp.Tests
             Near(new Vector3(2f, 1.2192f, 2.925f), dryer.position);
             Do("press left\nwait 0\nrelease left");
             Assert.Equal(PlacementMode.None, DrawingPlacer.Instance.placementMode);
-            Assert.Empty(SpecSceneManager.Instance.drawingsInScene);
             Near(new Vector3(2f, 1.2192f, 2.925f), dryer.position);
+            // It is saved with the room by its prefab's name, and stands there when the spec is opened again.
+            JsonNode saved;
+            lock (Store.Gate) saved = Store.SpecConfigs["21"]["config"]["drawingsInstances"][2].DeepClone();
+            Assert.Equal((true, "HandDryer"), ((bool)saved["isOfflineDrawing"], (string)saved["offlineProductName"]));
+            Do("call StateManager.EnterStateTrigger InitializeRoomEdit3D\nwait 0.6");
+            Near(new Vector3(2f, 1.2192f, 2.925f), InRoom().Single(d => d.name == "HandDryer").transform.position);
 
             // While a drawing is being placed the tiles do nothing.
             Do($"call {Cards}31.OnClicked\nclick OfflineProducts/WasteBin");
@@ -410,8 +415,7 @@ namespace AssemblyCSharp.Tests
         public void InstanceCountIsTheNumberOfPlacedCopiesOfTheCardsDrawing()
         {
             Open();
-            foreach (string id in new[] { "31", "32", "31" })
-                SpecSceneManager.Instance.AddDrawingToSpecScene(SpecBuilder.Instance.BuildDrawing(id));
+            SpecSceneManager.Instance.AddDrawingToSpecScene(SpecBuilder.Instance.BuildDrawing("31"));
             Assert.Equal("x 2", Card("31").drawingInstanceQuantity.text);
             Assert.Equal("x 1", Card("32").drawingInstanceQuantity.text);
             SpecSceneManager.Instance.RemoveAllDrawingsWithIDFromSpecScene("31");

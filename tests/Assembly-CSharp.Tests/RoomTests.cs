@@ -154,6 +154,7 @@ namespace AssemblyCSharp.Tests
             // The same handle drags the wall again, now by its new corners.
             Do(Mouse(1f, 1.9f, handle) + "\npress left\n" + Mouse(1f, 0.9f) + "\nrelease left");
             Assert.Equal("0,1 4,1 4,3 0,3", Plan);
+            Assert.Equal(1f, (float)SpecRoom("21")["currentRoomDefinition"]["wallProperties"][1]["wallPoints"]["z"], 3);
 
             Do(Mouse(4f, 3f, $"\"{Editor}Point 2\"") + "\npress left\n" + Mouse(7f, 3f) + "\nrelease left");
             Assert.Equal("0,1 4,1 5,3 0,3", Plan);
@@ -174,6 +175,7 @@ namespace AssemblyCSharp.Tests
             Do("press left\nrelease left");
             var wall = MeshCreator.instance.wallProperties[0];
             Assert.Equal("Door", wall.wallDecorTypes.Single());
+            Assert.Equal("Door", (string)SpecRoom("21")["currentRoomDefinition"]["wallProperties"][0]["wallDecorTypes"][0]);
             Near(new Vector3(3f, 0f, 0f), wall.wallDecorLocalPos.Single());
             Assert.Equal("Selected decor", door.GetComponentInChildren<Renderer>().sharedMaterial.name);
 
@@ -192,6 +194,7 @@ namespace AssemblyCSharp.Tests
             Assert.Equal(door, UIRoomEditor.instance.deleteWallDecorOption.wallDecor);
             Do("click " + Editor + "deleteWallDecorOption/Delete\nwait 0");
             Assert.Empty(wall.wallDecorTypes);
+            Assert.Empty(SpecRoom("21")["currentRoomDefinition"]["wallProperties"][0]["wallDecorTypes"].AsArray());
             Assert.Null(GameObject.Find("Door(Clone)"));
         }
 
@@ -225,6 +228,7 @@ namespace AssemblyCSharp.Tests
             Assert.False(Scene.Find(Divisions).activeSelf);
             Assert.Equal(new[] { 0.275f, 0.55f, 0.825f, 1.1f, 1.375f, 1.65f, 1.925f, 2.2f, 2.475f }, MeshCreator.instance.wallProperties[0].division.Select(d => (float)Math.Round(d, 3)));
             Assert.Equal(9, MeshCreator.instance.wallProperties[0].divisionMatIds.Count);
+            Assert.Equal(9, SpecRoom("21")["currentRoomDefinition"]["wallProperties"][0]["division"].AsArray().Count);
 
             Click(2f, 0f);
             Do($"click {Editor}wallOptions/Divisions\ncall {Divisions}/SlidersContainer/AddSliderIcon.set_value 0.95\nclick {Divisions}/Close");
@@ -311,12 +315,40 @@ namespace AssemblyCSharp.Tests
             Do("mouse 960 700\npress left\nrelease left\nwait 0.1");
             Assert.Equal("Wall 2", finishes.currentSurface.name);
             Assert.False(finishes.paintColourPaletteManager.paintHighlight.activeSelf);
-            Do("click UITabsMaterialManager/Panels/Paint/paintsContainer/PAINT_IMG_Tile_2\nwait 0.1");
+            Do("click UITabsMaterialManager/Paint\nclick UITabsMaterialManager/Panels/Paint/paintsContainer/PAINT_IMG_Tile_2\nwait 0.1");
             Assert.Equal(("Sage", "#9CAF88FF", null), (finishes.productTile.text, Player.Scene.Hex(finishes.currentSurface.assignedColor), finishes.currentSurface.assignedMaterial));
             Assert.True(finishes.paintColourPaletteManager.paintHighlight.activeSelf);
             Assert.False(finishes.materialHighlight.activeSelf);
             Do("click UITabsMaterialManager/Tiles");
             Assert.Equal(("Paint", true, false), (finishes.productTile.text, Scene.Find("UITabsMaterialManager/Panels/Tiles").activeSelf, Scene.Find("UITabsMaterialManager/Panels/Paint").activeSelf));
+        }
+
+        [Fact]
+        public void TheRoomIsSavedAsItIsLeftAndASpecOpenedAgainShowsItsDrawingsCornersAndFinishes()
+        {
+            Open("21");
+            const string card = "UIMySpecManager/drawingsContainer/";
+            Assert.Equal(("x 1", "x 1"), (Texts(card + "31/drawingInstanceQuantity"), Texts(card + "32/drawingInstanceQuantity")));
+            Near(new Vector3(2f, 0f, 0.1f), SpecSceneManager.Instance.drawingsInScene[1].transform.position);
+
+            // A drawing dropped on the far wall; the click that drops it opens no finishes.
+            Do($"call {card}32.OnClicked\nmouse 700 600\nwait 0\npress left\nrelease left\nwait 0.1");
+            Assert.False(Scene.Find("UITabsMaterialManager").activeSelf);
+            Vector3 dropped = SpecSceneManager.Instance.drawingsInScene[2].transform.position;
+            // A corner in 2D, then Sage on the far wall (now the fourth).
+            Do("call UIViews.ToggleViews\nwait 0.1");
+            Click(1.5f, 0.05f);
+            Do("click " + Editor + "wallOptions/AddPoint\ncall UIViews.ToggleViews\nwait 0.1\nmouse 1200 700\npress left\nrelease left\nwait 0.1");
+            Do("click UITabsMaterialManager/Paint\nclick UITabsMaterialManager/Panels/Paint/paintsContainer/PAINT_IMG_Tile_2\nwait 0.1");
+            Assert.Equal(-1, (int)SpecRoom("21")["currentRoomDefinition"]["wallProperties"][3]["divisionMatIds"][0]);
+
+            Open("28");
+            Assert.Empty(SpecSceneManager.Instance.drawingsInScene);
+            Open("21");
+            Assert.Equal("0,0 1.5,0 4,0 4,3 0,3", Plan);
+            Assert.Equal("#9CAF88FF", Player.Scene.Hex(Wall(3).transform.parent.GetComponent<Renderer>().material.color));
+            Assert.Equal(("x 1", "x 2"), (Texts(card + "31/drawingInstanceQuantity"), Texts(card + "32/drawingInstanceQuantity")));
+            Near(dropped, SpecSceneManager.Instance.drawingsInScene[2].transform.position);
         }
 
         [Fact]

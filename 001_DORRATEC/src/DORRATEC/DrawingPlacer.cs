@@ -24,7 +24,7 @@ namespace DORRATEC
         public WorldPlacementRulesEngine rulesEngine;
 
         private DrawingObject heldDrawing;
-        private bool heldIsSpecDrawing;
+        private int releasedFrame = -1;
 
         private void Awake()
         {
@@ -33,15 +33,22 @@ namespace DORRATEC
 
         /// <summary>
         /// The drawing follows the cursor until it is placed; its colliders are off meanwhile, so
-        /// the ray passes through it. A placed spec drawing counts among the spec's drawings in
-        /// the room; an offline product does not.
+        /// the ray passes through it. A placed drawing, a spec drawing or an offline product
+        /// (isSpecDrawing false), joins the drawings in the room, which are saved with the room.
         /// </summary>
         public void PickAndMoveNewDrawing(GameObject drawing, bool isSpecDrawing = true)
         {
             heldDrawing = drawing.GetComponent<DrawingObject>();
-            heldIsSpecDrawing = isSpecDrawing;
             SetCollidersEnabled(false);
             placementMode = DORRATEC.PlacementMode.Single;
+        }
+
+        /// <summary>
+        /// A drawing is held, or was placed or dropped in this frame: the click was for it.
+        /// </summary>
+        public bool IsHoldingDrawing()
+        {
+            return placementMode != DORRATEC.PlacementMode.None || releasedFrame == Time.frameCount;
         }
 
         private void Update()
@@ -54,6 +61,7 @@ namespace DORRATEC
             {
                 Destroy(heldDrawing.gameObject);
                 placementMode = DORRATEC.PlacementMode.None;
+                releasedFrame = Time.frameCount;
                 return;
             }
 
@@ -75,10 +83,9 @@ namespace DORRATEC
             {
                 SetCollidersEnabled(true);
                 placementMode = DORRATEC.PlacementMode.None;
-                if (heldIsSpecDrawing)
-                {
-                    SpecSceneManager.Instance.AddDrawingToSpecScene(heldDrawing);
-                }
+                releasedFrame = Time.frameCount;
+                SpecSceneManager.Instance.AddDrawingToSpecScene(heldDrawing);
+                RoomManager.Instance.SaveRoomConfig(false);
             }
         }
 

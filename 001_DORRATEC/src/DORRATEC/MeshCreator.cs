@@ -50,9 +50,8 @@ namespace DORRATEC
             ceilingHeight = room.ceilingHeight;
             wallThickness = room.wallThickness;
             CreateRoom(true, true);
-            floor.assignedMaterial = room.floorMat;
-            ceiling.assignedMaterial = room.ceilingMat;
-            ceiling.assignedColor = room.ceilingColor;
+            ShowFinish(floor, room.floorMat, floor.assignedColor);
+            ShowFinish(ceiling, room.ceilingMat, room.ceilingColor);
         }
 
         /// <summary>
@@ -72,6 +71,11 @@ namespace DORRATEC
                 for (int i = 0; i < wallProperties.Count; i++)
                 {
                     GameObject wall = Surface("Wall " + i, "Wall", RoomSurface.surface.wall);
+                    // The wall shows the finish saved in its divisions: the first one's tile, else its colour.
+                    if (wallProperties[i].divisionMatIds.Count > 0)
+                    {
+                        ShowFinish(wall.GetComponent<RoomSurface>(), UIManager.Instance.uiTabsMaterialManager.GetMaterialTile(wallProperties[i].divisionMatIds[0]), wallProperties[i].divisionColor[0]);
+                    }
                     wall.AddComponent<MeshFilter>().sharedMesh = new Mesh();
                     GameObject backWall = new GameObject("BackWall");
                     backWall.tag = "BackWall";
@@ -155,13 +159,14 @@ namespace DORRATEC
         }
 
         /// <summary>
-        /// Records the decor on the wall it is a child of, where it sits now.
+        /// Records the decor on the wall it is a child of, where it sits now, and saves the room.
         /// </summary>
         public void AddWallDecor(GameObject wallDecor)
         {
             WallProperties wall = wallProperties[walls.IndexOf(wallDecor.transform.parent.gameObject)];
             wall.wallDecorTypes.Add(DecorType(wallDecor));
             wall.wallDecorLocalPos.Add(wallDecor.transform.localPosition);
+            RoomManager.Instance.SaveRoomConfig(false);
         }
 
         /// <summary>
@@ -190,8 +195,8 @@ namespace DORRATEC
         }
 
         /// <summary>
-        /// Stores the divisions, given as shares of the ceiling height. The colour and material of
-        /// each division are kept by position; a new one is white with no material (-1).
+        /// Stores the divisions, given as shares of the ceiling height, and saves the room. The colour
+        /// and material of each division are kept by position; a new one is white with no material (-1).
         /// </summary>
         public void SetWallDivision(List<float> divisions, Transform wall)
         {
@@ -199,6 +204,29 @@ namespace DORRATEC
             properties.division = divisions.Select(d => d * ceilingHeight).ToList();
             Fit(properties.divisionColor, divisions.Count, Color.white);
             Fit(properties.divisionMatIds, divisions.Count, -1);
+            RoomManager.Instance.SaveRoomConfig(false);
+        }
+
+        /// <summary>
+        /// Writes the finish chosen for the wall into each of its divisions: a tile's id, or -1
+        /// with the paint's colour.
+        /// </summary>
+        public void SetWallFinish(RoomSurface wall, int materialId, Color colour)
+        {
+            WallProperties properties = wallProperties[walls.FindIndex(w => w.transform.parent == wall.transform)];
+            for (int i = 0; i < properties.divisionMatIds.Count; i++)
+            {
+                properties.divisionMatIds[i] = materialId;
+                properties.divisionColor[i] = colour;
+            }
+        }
+
+        // The surface shows its tile's colour, or without a tile its own colour.
+        private static void ShowFinish(RoomSurface surface, MaterialTileObject tile, Color colour)
+        {
+            surface.assignedMaterial = tile;
+            surface.assignedColor = colour;
+            surface.GetComponent<Renderer>().material.color = tile != null ? tile.color : colour;
         }
 
         private static void Fit<T>(List<T> list, int count, T added)

@@ -44,12 +44,14 @@ namespace DORRATEC
         }
 
         /// <summary>
-        /// In the 3D room a click on a wall, the floor or the ceiling opens the finishes for it.
+        /// In the 3D room a click on a wall, the floor or the ceiling opens the finishes for it,
+        /// unless the click is for a drawing being placed.
         /// </summary>
         private void Update()
         {
             RaycastHit hit;
             if (StateManager.Instance.isCurrentState(VSBState.RoomEdit3D) && Input.GetMouseButtonDown(0) && !EventSystem.current.IsPointerOverGameObject(-1)
+                && !DrawingPlacer.Instance.IsHoldingDrawing()
                 && Physics.Raycast(mainCamera.ScreenPointToRay(Input.mousePosition), out hit) && hit.transform.GetComponent<RoomSurface>() != null)
             {
                 UITabsMaterialManager materials = UIManager.Instance.uiTabsMaterialManager;
@@ -128,8 +130,8 @@ namespace DORRATEC
         }
 
         /// <summary>
-        /// Writes the spec's templates and its room into the spec's room config, and the project's
-        /// templates into the project's when asked, and saves them.
+        /// Writes the spec's templates, its room and the drawings placed in it into the spec's room
+        /// config, and the project's templates into the project's when asked, and saves them.
         /// </summary>
         public async Task SaveRoomConfig(bool project)
         {
@@ -137,6 +139,19 @@ namespace DORRATEC
             spec.roomTemplate.roomDefinition = specRoomDefinitions.Select(r => new RoomDefinitionJson(r)).ToArray();
             spec.roomTemplate.currentRoomId = currentRoomDefinition.roomId;
             spec.currentRoomDefinition = new RoomDefinitionJson(currentRoomDefinition);
+            List<DrawingObject> placed = SpecSceneManager.Instance.drawingsInScene;
+            // An offline product (no drawing id) is saved by its prefab's name, the drawing's object's.
+            spec.drawingsInstances = placed.Select((d, i) => new SpecSceneModel.DrawingInstanceModel
+            {
+                drawingId = d.drawing.id,
+                drawingInstanceId = d.drawing.id + "-" + placed.Take(i + 1).Count(p => p.drawing.id == d.drawing.id),
+                drawingPosition = d.transform.position,
+                drawingRotation = d.transform.eulerAngles,
+                mainProductOffsetHeight = d.mainProduct?.GetCurrentOffsetHeight(),
+                mainProductOffsetHeightName = d.mainProduct?.GetCurrentOffsetHeight()?.heightName ?? OffsetHeight.HeightName.None,
+                isOfflineDrawing = d.drawing.id == "",
+                offlineProductName = d.drawing.id == "" ? d.name : ""
+            }).ToArray();
             await RemoteDataService.Instance.SaveSpecVSBConfigAsync(SpecBuilder.Instance.currentSpec.id.ToString(), spec);
             if (project)
             {
@@ -171,6 +186,11 @@ namespace DORRATEC
                 currentRoomDefinition.ceilingMat = tile;
                 currentRoomDefinition.ceilingMatId = tile.materialId;
             }
+            else
+            {
+                MeshCreator.instance.SetWallFinish(surface, tile.materialId, surface.assignedColor);
+            }
+            SaveRoomConfig(false);
         }
 
         private void ApplyPaint(Color colour)
@@ -185,6 +205,11 @@ namespace DORRATEC
                 currentRoomDefinition.ceilingMatId = -1;
                 currentRoomDefinition.ceilingColor = colour;
             }
+            else if (surface.assignedSurface == RoomSurface.surface.wall)
+            {
+                MeshCreator.instance.SetWallFinish(surface, -1, colour);
+            }
+            SaveRoomConfig(false);
         }
     }
 }

@@ -38,7 +38,8 @@ namespace DORRATEC
 
         /// <summary>
         /// Opens the spec chosen (VsbApplication.specId): loads it, its saved room config and its
-        /// project's, builds the room and moves on to the 3D room. A spec that cannot be loaded
+        /// project's, builds the room, places the drawings saved in it and moves on to the 3D room.
+        /// The drawings of the spec opened before leave the room. A spec that cannot be loaded
         /// sends the user back to the spec selection; with none chosen there is nothing to load.
         /// </summary>
         public async void LoadSpec()
@@ -48,6 +49,8 @@ namespace DORRATEC
             {
                 return;
             }
+            SpecSceneManager.Instance.drawingsInScene.ForEach(d => Destroy(d.gameObject));
+            SpecSceneManager.Instance.drawingsInScene.Clear();
             currentSpec = await NetworkService.RemoteDataService.Instance.GetSpecAsync(specId);
             if (currentSpec == null)
             {
@@ -60,6 +63,12 @@ namespace DORRATEC
             sceneModel = await NetworkService.RemoteDataService.Instance.GetSpecVSBConfigAsync(specId) ?? new SpecSceneModel(specId);
             await ProjectConfigManager.Instance.LoadProjectConfig(currentSpec.projectId);
             RoomManager.Instance.LoadRoomDefinitions(sceneModel, ProjectConfigManager.Instance.projectConfig);
+            await LoadProductModelsAsync();
+            foreach (SpecSceneModel.DrawingInstanceModel drawingInstance in sceneModel.drawingsInstances ?? new SpecSceneModel.DrawingInstanceModel[0])
+            {
+                SpecSceneManager.Instance.AddDrawingToSpecScene(drawingInstance.isOfflineDrawing ? BuildOfflineDrawing(drawingInstance.offlineProductName, drawingInstance)
+                    : Place(BuildDrawing(drawingInstance.drawingId), drawingInstance));
+            }
             StateManager.Instance.EnterStateTrigger(VSBState.RoomEdit3D);
         }
 
@@ -149,11 +158,15 @@ namespace DORRATEC
             drawingObject.mainProduct = Instantiate(offlineProductPrefabs.Find(p => p.name == prefabName), drawingObject.transform).GetComponent<ProductObject>();
             drawingObject.mainProduct.hostDrawingObject = drawingObject;
             SetMountHeights(drawingObject.mainProduct);
-            if (drawingInstance != null)
-            {
-                drawingObject.transform.position = drawingInstance.drawingPosition;
-                drawingObject.transform.eulerAngles = drawingInstance.drawingRotation;
-            }
+            return drawingInstance != null ? Place(drawingObject, drawingInstance) : drawingObject;
+        }
+
+        // Where the saved instance stood, its main product at the saved height.
+        private static DrawingObject Place(DrawingObject drawingObject, SpecSceneModel.DrawingInstanceModel drawingInstance)
+        {
+            drawingObject.transform.position = drawingInstance.drawingPosition;
+            drawingObject.transform.eulerAngles = drawingInstance.drawingRotation;
+            drawingObject.mainProduct?.SetCurrentOffsetHeight(drawingInstance.mainProductOffsetHeightName);
             return drawingObject;
         }
 

@@ -32,7 +32,7 @@ namespace DORRATEC
         }
 
         /// <summary>
-        /// Every placed instance of the drawing leaves the room.
+        /// Every placed instance of the drawing leaves the room, which is saved.
         /// </summary>
         public void RemoveAllDrawingsWithIDFromSpecScene(string drawingId)
         {
@@ -42,6 +42,7 @@ namespace DORRATEC
             }
             drawingsInScene.RemoveAll(d => d.drawing.id == drawingId);
             OnDrawingInstancesUpdated?.Invoke();
+            RoomManager.Instance.SaveRoomConfig(false);
         }
     }
 }

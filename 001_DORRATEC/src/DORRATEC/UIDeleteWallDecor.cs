@@ -40,6 +40,7 @@ namespace DORRATEC
             // The mesh data is updated before the object is destroyed, while the reference is
             // still valid.
             Destroy(wallDecor);
+            RoomManager.Instance.SaveRoomConfig(false);
 
             UIRoomEditor.instance.HideDeleteWallDecorOption();
         }

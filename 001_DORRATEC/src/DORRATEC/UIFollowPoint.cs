@@ -81,6 +81,7 @@ namespace DORRATEC
         public virtual void OnEndDrag(PointerEventData eventData)
         {
             Unselected();
+            RoomManager.Instance.SaveRoomConfig(false);
         }
     }
 }

@@ -92,6 +92,7 @@ namespace DORRATEC
             // Cleared so the next press does not append to old offsets. OnDrag indexes this list
             // by the same positions as linkedWallPoints.
             followPointOffset.Clear();
+            RoomManager.Instance.SaveRoomConfig(false);
         }
 
         public override void OnDrag(PointerEventData eventData)

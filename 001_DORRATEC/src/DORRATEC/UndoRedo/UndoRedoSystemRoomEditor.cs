@@ -4,7 +4,7 @@ using UnityEngine;
 namespace DORRATEC.UndoRedo
 {
     /// <summary>
-    /// Runs the 2D room editor's changes to the corner points of the room.
+    /// Runs the 2D room editor's changes to the corner points of the room, and saves the room.
     /// </summary>
     public class UndoRedoSystemRoomEditor : MonoBehaviour
     {
@@ -64,6 +64,7 @@ namespace DORRATEC.UndoRedo
             UIRoomEditor.instance.RemoveMarkers();
             UIRoomEditor.instance.CreateMarkers();
             UIRoomEditor.instance.ResetUI();
+            RoomManager.Instance.SaveRoomConfig(false);
         }
     }
 }
