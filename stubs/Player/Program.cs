@@ -45,6 +45,7 @@ namespace Player
             UnityEngine.Debug.ToConsole = false;
             UnityEngine.Debug.Logged += (text, type) =>
                 Console.WriteLine((type == UnityEngine.LogType.Log ? "" : "[" + type + "] ") + Regex.Replace(text, "</?color[^>]*>", ""));
+            PutExplorerOnPath();
             var scene = new Scene();
             UnityEngine.EngineLoop.Settle();
             Console.WriteLine("State: " + StateManager.Instance.animator.currentStateName + ". Type a command (an unknown one lists them).");
@@ -64,5 +65,9 @@ namespace Player
             if (backend != null) Task.Run(() => backend.StopAsync()).Wait();
             return 0;
         }
+
+        /// <summary>Puts the folder of the explorer.exe stand-in first on this process's PATH, where Process.Start looks.</summary>
+        public static void PutExplorerOnPath() => Environment.SetEnvironmentVariable("PATH",
+            Path.Combine(AppContext.BaseDirectory, "Explorer") + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
     }
 }

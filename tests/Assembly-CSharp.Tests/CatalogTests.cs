@@ -258,9 +258,15 @@ namespace AssemblyCSharp.Tests
         {
             Open();
             Search(1, "S100");
+            string exceptions = "";
+            Action<string, LogType> log = (text, type) => exceptions += type == LogType.Exception ? text : "";
+            Debug.Logged += log;
             Do($"click {Card0}\nclick {Detail}/downloadRevitFileButton\nclick {Detail}/downloadSpecSheetButton\nwait 0.1");
+            Debug.Logged -= log;
             Assert.NotEmpty(File.ReadAllBytes(Path.Combine(DataFolder, "Revit", "S100-SAT-58.rfa")));
             Assert.NotEmpty(File.ReadAllBytes(Path.Combine(DataFolder, "Spec Sheets", "S100-SAT-58.pdf")));
+            // Then explorer.exe shows each file.
+            Assert.Equal("", exceptions);
 
             // A file the API does not have leaves nothing behind.
             Store.Files.Remove(Store.Files.First(f => (string)f["id"] == "rvt-s1003"));

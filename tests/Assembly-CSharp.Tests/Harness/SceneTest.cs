@@ -12,6 +12,9 @@ namespace AssemblyCSharp.Tests
     {
         protected readonly Scene Scene;
 
+        // A test downloads, and the program then shows the file with explorer.exe: the player's stand-in.
+        static SceneTest() => Program.PutExplorerOnPath();
+
         protected SceneTest()
         {
             Scene = new Scene();
