@@ -82,6 +82,8 @@ namespace Player
                 var unity = new ProductResult.ProductResultFileUnity { mountingOffsets = new ProductResult.FileUnityMountingOffsets { mountHeight = mountHeight } };
                 var product = prefab.AddComponent<ProductObject>();
                 product.product = new ProductResult { name = display, description = display, productNumber = name, brand = "Offline", file = new ProductResult.ProductResultFile { unity = unity } };
+                // As a loaded prefab holds it: the nested [Serializable] objects are there, their strings empty.
+                Fill(product.product, prefab, 1);
                 product.GeneratePrimitiveCollider();
                 prefab.transform.SetParent(holder.transform, false);
                 Get<SpecBuilder>().offlineProductPrefabs.Add(prefab);

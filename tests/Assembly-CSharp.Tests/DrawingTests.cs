@@ -292,7 +292,8 @@ namespace AssemblyCSharp.Tests
             Do($"call {Cards}31.OnClicked\nclick OfflineProducts/WasteBin");
             Assert.DoesNotContain(InRoom(), d => d.drawing.name == "Waste Bin");
             Do("click OfflineProducts/HandDryer/InfoButton");
-            Assert.Equal("Hand Dryer", UIManager.Instance.productDetailCard.productTitle.text);
+            UIProductDetailManager card = UIManager.Instance.productDetailCard;
+            Assert.Equal(new[] { "Hand Dryer", "HandDryer", "Offline", "Price :  CAD" }, new[] { card.productTitle.text, card.productNumber.text, card.manufacturerName.text, card.priceForProduct.text });
         }
 
         [Fact]
