@@ -55,7 +55,9 @@ namespace Player
                 p.inpfSearchBarContents.onEndEdit.AddPersistentListener(p, nameof(UIProductSearch.SearchBarInputChanged));
                 p.tmpSearchTypeDropdown.AddOptions(new List<string> { "Product", "Series", "Category" });
                 p.tmpSearchTypeDropdown.onValueChanged.AddPersistentListener(p, nameof(UIProductSearch.SearchTypeChanged));
+                // Beside the bar: the category browser, and the refresh of the category searched.
                 s.CatalogButton(p.gameObject, "CategoriesButton", p, nameof(UIProductSearch.DisplayCategoryBrowser));
+                s.CatalogButton(p.gameObject, "RefreshButton", p, nameof(UIProductSearch.RefreshCategorySearch));
             });
             Wire<UISearchResultsController>((s, r) =>
             {

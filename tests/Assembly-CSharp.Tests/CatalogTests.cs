@@ -407,5 +407,15 @@ namespace AssemblyCSharp.Tests
             Assert.Equal(new[] { "vsbData:Show Vsb Data", "brand:Dorratec" }, results.SortFiltersIntoOrGroups().Select(g => g.value + ":" + string.Join(",", g.values.Select(v => v.value))));
             Assert.Equal("Showing 4/6 Products Available", Catalog.ProductSearch.tmpSearchCount.text);
         }
+
+        [Fact]
+        public void RefreshButtonSearchesTheCategoryAgain()
+        {
+            Open();
+            Do("click \"UIProductCatalogManager/CategoryBrowseManager/categoryContainer/Toilet Partitions\"");
+            Store.Series.OfType<JsonObject>().First(s => (long)s["id"] == 1001)["description"] = "Stainless Partition S110";
+            Do("click UIProductCatalogManager/ProductSearch/RefreshButton");
+            Assert.Equal(new[] { "Stainless Partition S110" }, Cards());
+        }
     }
 }
