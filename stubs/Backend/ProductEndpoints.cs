@@ -25,8 +25,8 @@ namespace Backend
             authed.MapGet("/product/categories", () =>
                 Product(new JsonObject { ["productCategories"] = store.Categories["productCategories"].DeepClone() }));
 
-            // The filter groups of a category. Their options come from the series of the category:
-            // the brands, "windows" for those with visuals, and each attribute's values.
+            // The filter groups of a category, its attributes. Their options are the attribute's
+            // values in the series of the category.
             authed.MapGet("/product/categories/{id:long}/filters", (long id) =>
             {
                 if (!((JsonArray)store.Categories["productCategories"]).SelectMany(g => (JsonArray)g["productTypes"]).Any(t => J.Long(t["id"]) == id))
@@ -38,12 +38,7 @@ namespace Backend
                     foreach (JsonObject def in store.Categories["filters"][id.ToString()] as JsonArray ?? new JsonArray())
                     {
                         string key = J.Str(def["value"]);
-                        IEnumerable<(string value, string label)> options = key switch
-                        {
-                            "brand" => series.Select(s => (J.Str(s["brand"]), J.Str(s["brand"]))),
-                            "vsbData" => series.SelectMany(s => FilterEngine.Values(s, "vsbMediaType")).Select(v => (J.Str(v), "Show only options with visuals")),
-                            _ => series.SelectMany(s => (s["attributes"]?[key]?["values"] as JsonArray ?? new JsonArray()).Select(v => (J.Str(v["value"]), J.Str(v["description"])))),
-                        };
+                        var options = series.SelectMany(s => (s["attributes"]?[key]?["values"] as JsonArray ?? new JsonArray()).Select(v => (value: J.Str(v["value"]), label: J.Str(v["description"]))));
                         var values = new JsonArray(options.Where(o => o.value != null).DistinctBy(o => o.value)
                             .Select(o => (JsonNode)new JsonObject { ["value"] = o.value, ["label"] = o.label }).ToArray());
                         groups.Add(new JsonObject { ["value"] = key, ["label"] = J.Str(def["label"]), ["values"] = values });

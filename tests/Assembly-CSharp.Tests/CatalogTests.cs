@@ -108,14 +108,14 @@ namespace AssemblyCSharp.Tests
             Assert.Equal("Product Category \uF054 Toilet Partitions", Catalog.ProductSearch.primarySearchFilter.filter.text);
             Assert.Equal("1 Products Available", Catalog.ProductSearch.tmpSearchCount.text);
             var groups = Catalog.SearchFilterOptions.GetComponentsInChildren<UIFilterOption>().Select(o => o.FilterTypeDisplay.text).ToArray();
-            Assert.Equal(new[] { "Has Visuals", "Manufacturer", "Has Visuals", "Brand", "Material", "Finish" }, groups);
+            Assert.Equal(new[] { "Has Visuals", "Manufacturer", "Material", "Finish" }, groups);
             Assert.Equal(new[] { "Finish", "Satin", "Brushed", "Grey", "White" }, Labels(Filter("Finish", "Satin").GetComponentInParent<UIFilterOption>()));
 
             // Typed, a name can match several categories: the first one is searched, with its
             // filters.
             Search(2, "partition");
             Assert.Equal("Toilet Partitions", Catalog.ProductSearch.LastSearchedCategory);
-            Assert.Equal(6, Catalog.SearchFilterOptions.GetComponentsInChildren<UIFilterOption>().Length);
+            Assert.Equal(4, Catalog.SearchFilterOptions.GetComponentsInChildren<UIFilterOption>().Length);
             Search(2, "grab");
             Assert.Equal(new[] { "Grab Bar GB36" }, Cards());
 
