@@ -108,14 +108,14 @@ namespace AssemblyCSharp.Tests
             Assert.Equal("Product Category \uF054 Toilet Partitions", Catalog.ProductSearch.primarySearchFilter.filter.text);
             Assert.Equal("1 Products Available", Catalog.ProductSearch.tmpSearchCount.text);
             var groups = Catalog.SearchFilterOptions.GetComponentsInChildren<UIFilterOption>().Select(o => o.FilterTypeDisplay.text).ToArray();
-            Assert.Equal(new[] { "Has Visuals", "Manufacturer", "Has Visuals", "Brand", "Material", "Finish" }, groups);
+            Assert.Equal(new[] { "Has Visuals", "Manufacturer", "Material", "Finish" }, groups);
             Assert.Equal(new[] { "Finish", "Satin", "Brushed", "Grey", "White" }, Labels(Filter("Finish", "Satin").GetComponentInParent<UIFilterOption>()));
 
             // Typed, a name can match several categories: the first one is searched, with its
             // filters.
             Search(2, "partition");
             Assert.Equal("Toilet Partitions", Catalog.ProductSearch.LastSearchedCategory);
-            Assert.Equal(6, Catalog.SearchFilterOptions.GetComponentsInChildren<UIFilterOption>().Length);
+            Assert.Equal(4, Catalog.SearchFilterOptions.GetComponentsInChildren<UIFilterOption>().Length);
             Search(2, "grab");
             Assert.Equal(new[] { "Grab Bar GB36" }, Cards());
 
@@ -258,9 +258,15 @@ namespace AssemblyCSharp.Tests
         {
             Open();
             Search(1, "S100");
+            string exceptions = "";
+            Action<string, LogType> log = (text, type) => exceptions += type == LogType.Exception ? text : "";
+            Debug.Logged += log;
             Do($"click {Card0}\nclick {Detail}/downloadRevitFileButton\nclick {Detail}/downloadSpecSheetButton\nwait 0.1");
+            Debug.Logged -= log;
             Assert.NotEmpty(File.ReadAllBytes(Path.Combine(DataFolder, "Revit", "S100-SAT-58.rfa")));
             Assert.NotEmpty(File.ReadAllBytes(Path.Combine(DataFolder, "Spec Sheets", "S100-SAT-58.pdf")));
+            // Then explorer.exe shows each file.
+            Assert.Equal("", exceptions);
 
             // A file the API does not have leaves nothing behind.
             Store.Files.Remove(Store.Files.First(f => (string)f["id"] == "rvt-s1003"));
@@ -400,6 +406,16 @@ namespace AssemblyCSharp.Tests
             Do("wait 0");
             Assert.Equal(new[] { "vsbData:Show Vsb Data", "brand:Dorratec" }, results.SortFiltersIntoOrGroups().Select(g => g.value + ":" + string.Join(",", g.values.Select(v => v.value))));
             Assert.Equal("Showing 4/6 Products Available", Catalog.ProductSearch.tmpSearchCount.text);
+        }
+
+        [Fact]
+        public void RefreshButtonSearchesTheCategoryAgain()
+        {
+            Open();
+            Do("click \"UIProductCatalogManager/CategoryBrowseManager/categoryContainer/Toilet Partitions\"");
+            Store.Series.OfType<JsonObject>().First(s => (long)s["id"] == 1001)["description"] = "Stainless Partition S110";
+            Do("click UIProductCatalogManager/ProductSearch/RefreshButton");
+            Assert.Equal(new[] { "Stainless Partition S110" }, Cards());
         }
     }
 }
