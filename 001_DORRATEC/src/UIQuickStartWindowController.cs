@@ -41,10 +41,11 @@ public class UIQuickStartWindowController : MonoBehaviour
     }
 
     public void ShowForgotPassword() {
-        // Forgot password shares the login height, so it does nothing when the window is already
-        // that tall.
         if (rectTransform.sizeDelta.y != loginHeight) {
             StartCoroutine(I_ShowForgotPassword());
+        }
+        else {
+            uiLoginManager.OnForgotPasswordButton();
         }
     }
 

@@ -63,7 +63,7 @@ namespace Backend
                     return Http.Ok(new JsonObject { ["auth"] = new JsonObject { ["isUnique"] = store.UserByEmail(email) == null } });
             });
 
-            // Records a reset key for the account; the mail that would carry it is the log line.
+            // Records a reset key for the account; the mail that would carry its link is the log line.
             app.MapPost("/auth/password/forgot", async (HttpContext ctx) =>
             {
                 string email = J.Str((await Http.Body(ctx))?["email"]);
@@ -71,7 +71,7 @@ namespace Backend
                 {
                     var user = store.UserByEmail(email) ?? throw new ApiError(404, "No account has that email");
                     user["resetKey"] = Convert.ToHexString(RandomNumberGenerator.GetBytes(16)).ToLowerInvariant();
-                    Console.WriteLine($"Password reset key for {J.Str(user["email"])}: {J.Str(user["resetKey"])}");
+                    Console.WriteLine($"Password reset link for {J.Str(user["email"])}: dorratec-vsb://reset-password?key={J.Str(user["resetKey"])}");
                     return Http.Ok(new JsonObject { ["auth"] = new JsonObject { ["sent"] = true } });
                 }
             });

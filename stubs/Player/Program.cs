@@ -23,6 +23,7 @@ namespace Player
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--port") port = args[++i];
+                else if (args[i] == "--url") UnityEngine.Application.absoluteURL = args[++i];
                 else file = args[i];
             }
             WebApplication backend = null;

@@ -65,6 +65,7 @@ namespace AssemblyCSharp.Tests
             (UISettingsManager.isRemoteOn, UISettingsManager.isMetric, UISettingsManager.isTutorialStartupOn, UISettingsManager.isFullscreen, VsbApplication.IsGuest) = (true, true, true, true, false);
             LocalizationManager.CurrentLanguage = "English";
             Screen.SetResolution(1920, 1080, true);
+            Application.absoluteURL = "";
         }
 
         public override void Dispose()
@@ -222,13 +223,13 @@ namespace AssemblyCSharp.Tests
         }
 
         [Fact]
-        public void ResetPasswordWithTheKeyChangesItOnceAndOnlyForAStrongPassword()
+        public void AResetLinkOpensTheResetPanelWhoseKeyChangesThePasswordOnceAndOnlyForAStrongOne()
         {
+            Store.UserByEmail("alex@example.com")["resetKey"] = "alexkey";
+            Application.absoluteURL = "dorratec-vsb://reset-password?key=alexkey";
             StartAtLogin();
-            Assert.True(Run(() => RemoteDataService.Instance.TryForgotPassword("alex@example.com")));
-            string key = Store.UserByEmail("alex@example.com")["resetKey"].ToString(), panel = "UIResetPassword/resetPasswordPanel/";
-            Scene.Find("UIResetPassword").SetActive(true);
-            Do($"call UIResetPassword.StartResetPassword {key}");
+            string panel = "UIResetPassword/resetPasswordPanel/";
+            Assert.True(Scene.Find("UIResetPassword/resetPasswordPanel").activeInHierarchy);
             Assert.False(Manager.buttonsPanel.activeSelf);
 
             foreach (var (password, confirm, error) in new[] { ("weakpass", "weakpass", "newPasswordErrorText"), ("Better1234", "Better123", "confirmPasswordErrorText") })
@@ -247,6 +248,17 @@ namespace AssemblyCSharp.Tests
             Do("call UIResetPassword.OnLogInButton\nwait 0.5");
             Assert.False(Scene.Find("UIResetPassword").activeSelf);
             Assert.True(Manager.buttonsPanel.activeSelf);
+        }
+
+        [Fact]
+        public void TryAgainAfterAFailedResetOpensForgotPassword()
+        {
+            Application.absoluteURL = "dorratec-vsb://reset-password?key=wrong";
+            StartAtLogin();
+            string panel = "UIResetPassword/resetPasswordPanel/";
+            Do($"type {panel}newPasswordField Better1234\ntype {panel}confirmPasswordField Better1234\ncall UIResetPassword.OnSaveButton\ncall UIResetPassword.OnTryAgainButton");
+            Assert.True(Manager.forgotPasswordPanel.activeSelf);
+            Assert.False(Scene.Find("UIResetPassword").activeSelf);
         }
 
         [Fact]

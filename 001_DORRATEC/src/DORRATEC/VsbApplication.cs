@@ -1,3 +1,5 @@
+using System.Collections;
+using System.Linq;
 using DORRATEC.NetworkService;
 using Newtonsoft.Json;
 using UnityEngine;
@@ -8,7 +10,8 @@ namespace DORRATEC
 {
     /// <summary>
     /// The application the host starts: it loads the white-label config and its palette, then
-    /// leaves Init for Login. It also holds the session: guest or member, and the spec to open.
+    /// leaves Init for Login, where a reset link that started it opens the reset screen. It also
+    /// holds the session: guest or member, and the spec to open.
     /// </summary>
     public class VsbApplication : MonoBehaviour
     {
@@ -22,6 +25,7 @@ namespace DORRATEC
         public string whiteLabelUrl;
         public string specId;
         public string autoLoadProjectId;
+        public UIResetPassword uiResetPassword;
 
         private void Awake()
         {
@@ -40,6 +44,22 @@ namespace DORRATEC
 
             WhiteLabelConfig.PopulateColorPalette(config, defaultPalette);
             StateManager.Instance.EnterStateTrigger(VSBState.Login);
+
+            // Started from a reset link: its query holds the key, ...?key=<key>.
+            string resetKey = Application.absoluteURL.Split('?', '&').FirstOrDefault(part => part.StartsWith("key="))?.Substring(4);
+            if (!string.IsNullOrEmpty(resetKey)) StartCoroutine(OpenResetPassword(resetKey));
+        }
+
+        /// <summary>
+        /// Opens the reset screen once the Login state is entered, so that the login layout it
+        /// hides is not shown again over it.
+        /// </summary>
+        IEnumerator OpenResetPassword(string key)
+        {
+            yield return new WaitUntil(() => StateManager.Instance.isCurrentState(VSBState.Login));
+            uiResetPassword.gameObject.SetActive(true);
+            uiResetPassword.resetPasswordPanel.SetActive(true);
+            uiResetPassword.StartResetPassword(key);
         }
 
         public void ToggleGuestLogin(bool isGuest)

@@ -32,6 +32,9 @@ namespace UnityEngine
 
         public static bool isPlaying => true;
 
+        /// <summary>The link that started the player (a deep link on desktop), set by the host; empty without one.</summary>
+        public static string absoluteURL { get; set; } = "";
+
         /// <summary>The engine opens the address in the browser; here it is printed.</summary>
         public static void OpenURL(string url) => Console.WriteLine("[OpenURL] " + url);
 
