@@ -121,9 +121,8 @@ public class UINewProjectValidator : MonoBehaviour
             newProjectAddressField.text = editedProject.address;
             newProjectAreaField.text = editedProject.area.ToString();
             // Keeps only the first 10 characters, a yyyy-MM-dd date, so "2024-05-01 12:00:00"
-            // becomes "2024-05-01". The bid date string must be at least 10 long or Substring
-            // throws.
-            newProjectBidDateField.text = editedProject.bidDate.Substring(0, 10);
+            // becomes "2024-05-01"; an empty bid date stays empty.
+            newProjectBidDateField.text = editedProject.bidDate.Substring(0, Math.Min(10, editedProject.bidDate.Length));
             newProjectNameField.text = editedProject.name;
         }
         else

@@ -69,6 +69,10 @@ namespace Player
                 s.Menu(m.editProjectOptionsPanel, (projectForm, "SetActive", "edit"), (m, nameof(m.OnDeleteButton), "delete"));
                 s.Menu(m.editMastersOptionsPannel, (mastersForm, "SetActive", "edit"), (m, nameof(m.OnDeleteButton), "delete"),
                     (m, nameof(m.OnDuplicateMastersButton), "duplicate"), (m, nameof(m.CopyMastersToNewProject), "copyToNewProject"));
+                // Copy into an existing project: the menu's field passes the typed project id.
+                var copyToProject = s.Child(m.editMastersOptionsPannel.transform.Find("dialog").gameObject, "copyToProjectField").AddComponent<TMP_InputField>();
+                copyToProject.onEndEdit.AddPersistentListener(m.editMastersOptionsPannel, "SetActive", false);
+                copyToProject.onEndEdit.AddPersistentListener(m, nameof(m.CopyMastersToProject));
                 foreach (GameObject panel in new[] { m.editSpecNamePanel, m.deleteSpecConfirmPanel })
                     panel.SetActive(false);
             });

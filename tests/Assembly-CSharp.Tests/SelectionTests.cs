@@ -345,6 +345,7 @@ namespace AssemblyCSharp.Tests
         [Fact]
         public void MastersAreDuplicatedAndCopiedToNewAndExistingProjects()
         {
+            Find(Store.Projects, 15)["bidDate"] = "";
             Enter();
             void Options()
             {
@@ -365,13 +366,23 @@ namespace AssemblyCSharp.Tests
             Assert.Equal("Standard Washroom Masters", Shown<UIProjectSelectionTab>(M.projectTabListTransform).Single(t => t.toggle.isOn).tabName.text);
             Assert.Equal(new[] { "Typical Stall" }, Specs);
 
+            const string copyTo = "type UISpecSelectionManager/editMastersOptionsPannel/dialog/copyToProjectField ";
             Options();
-            Do("call UISpecSelectionManager.CopyMastersToProject 999");
+            Do(copyTo + "999");
             Assert.True(M.mastersToggle.isOn);
             Assert.Single(Shown<UIProjectSelectionTab>(M.projectTabListTransform));
-            Do("call UISpecSelectionManager.CopyMastersToProject 12");
+            Options();
+            Do(copyTo + "12");
             Assert.Equal("Riverside School", Shown<UIProjectSelectionTab>(M.projectTabListTransform).Single(t => t.toggle.isOn).tabName.text);
             Assert.Equal(new[] { "Typical Stall", "Gym Change Room" }, Specs);
+
+            // The project copied from the master, without a bid date, opens in the edit form.
+            Do("click UISpecSelectionManager/projectsToggle");
+            Click(Shown<UIProjectSelection>(M.projectListTransform).Single(p => p.projectName.text == "Standard Washroom Masters").editOptionsButton);
+            Do("click UISpecSelectionManager/editProjectOptionsPanel/dialog/edit\nwait 0.6");
+            var form = Get<UINewProjectValidator>("UISpecSelectionManager/NewProjectPanel/UINewProjectValidator");
+            Assert.Equal("Standard Washroom Masters|", form.newProjectNameField.text + "|" + form.newProjectBidDateField.text);
+            Assert.False(form.loadingPanel.activeSelf);
         }
 
         [Fact]
