@@ -22,9 +22,9 @@ namespace Player
             "type Object/path text              type into an input field (its value-changed and end-edit listeners fire)\n" +
             "click Object/path                  click a button, toggle or other clickable object\n" +
             "mouse x y [Object/path]            move the mouse, over that object (pointer enter/exit) or over none\n" +
-            "press left|right, release left|right, key NAME   mouse buttons and keys (KeyCode names); a left press on the\n" +
-            "                                   hovered object is its pointer down, mouse moves then drag it, the release ends\n" +
-            "                                   the drag or, without one, clicks it\n" +
+            "press left|right, release left|right   mouse buttons; a left press on the hovered object is its pointer\n" +
+            "                                   down, mouse moves then drag it, the release ends the drag or, without one,\n" +
+            "                                   clicks it\n" +
             "wait seconds                       run the frames for that game time, then until async work settles\n" +
             "show Object[/path]                 print the object and what is under it\n" +
             "state                              print the current VSBState\n" +
@@ -71,12 +71,6 @@ namespace Player
                         break;
                     case "press": Input.PressMouse(words[1] == "right" ? 1 : 0); Press(words[1] != "right", true); break;
                     case "release": Input.ReleaseMouse(words[1] == "right" ? 1 : 0); Press(words[1] != "right", false); break;
-                    case "key":
-                        var key = (KeyCode)Enum.Parse(typeof(KeyCode), words[1], true);
-                        Input.PressKey(key);
-                        EngineLoop.Frame();
-                        Input.ReleaseKey(key);
-                        break;
                     case "wait":
                         float end = Time.time + Number(words[1]);
                         while (Time.time < end) EngineLoop.Frame();

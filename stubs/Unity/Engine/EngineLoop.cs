@@ -157,14 +157,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Runs frames until the given time has passed in the game.</summary>
-        public static void RunFor(float seconds, float deltaTime = 1f / 60f)
-        {
-            float end = Time.time + seconds;
-            do Frame(deltaTime);
-            while (Time.time < end);
-        }
-
         /// <summary>Runs frames until nothing is pending (posted work, HTTP calls), at least a few frames, at most the given time.</summary>
         public static void Settle(float maxSeconds = 30f)
         {

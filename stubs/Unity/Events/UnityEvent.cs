@@ -49,11 +49,6 @@ namespace UnityEngine.Events
             persistentListeners.Add(new PersistentListener(target, methodName, argument));
         }
 
-        public int GetPersistentEventCount()
-        {
-            return persistentListeners.Count;
-        }
-
         protected void InvokePersistent(object[] eventArgs, Type[] eventTypes)
         {
             foreach (PersistentListener listener in persistentListeners.ToList())

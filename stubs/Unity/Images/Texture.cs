@@ -55,18 +55,6 @@ namespace UnityEngine
             set => throw new NotSupportedException("Texture2D size cannot be set directly.");
         }
 
-        /// <summary>The pixels, bottom row first (a copy).</summary>
-        public Color32[] GetPixels32() => (Color32[])pixels.Clone();
-
-        public void SetPixels32(Color32[] colors)
-        {
-            if (colors == null || colors.Length != pixels.Length)
-            {
-                throw new ArgumentException("Array size must be at least width*height");
-            }
-            Array.Copy(colors, pixels, pixels.Length);
-        }
-
         /// <summary>The engine uploads the pixels to the GPU here; there is none.</summary>
         public void Apply()
         {

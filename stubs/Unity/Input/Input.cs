@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Input (Unity engine), written for this project's callers: the mouse
-// position and buttons (and keys), answered from the state that the host (the player) sets.
+// position and buttons, answered from the state that the host (the player) sets.
 // A press or release made between frames (or during one) shows as Down / Up during the next frame
 // only, as the engine reports input; held state lasts until released.
 using System.Collections.Generic;
@@ -11,24 +11,13 @@ namespace UnityEngine
         private static readonly HashSet<int> buttonsHeld = new HashSet<int>();
         private static readonly Dictionary<int, int> buttonDownFrame = new Dictionary<int, int>();
         private static readonly Dictionary<int, int> buttonUpFrame = new Dictionary<int, int>();
-        private static readonly HashSet<KeyCode> keysHeld = new HashSet<KeyCode>();
-        private static readonly Dictionary<KeyCode, int> keyDownFrame = new Dictionary<KeyCode, int>();
-        private static readonly Dictionary<KeyCode, int> keyUpFrame = new Dictionary<KeyCode, int>();
 
         /// <summary>The pointer in screen pixels, origin at the bottom left; z is 0.</summary>
         public static Vector3 mousePosition { get; private set; }
 
-        public static bool GetMouseButton(int button) => buttonsHeld.Contains(button);
-
         public static bool GetMouseButtonDown(int button) => InThisFrame(buttonDownFrame, button);
 
         public static bool GetMouseButtonUp(int button) => InThisFrame(buttonUpFrame, button);
-
-        public static bool GetKey(KeyCode key) => keysHeld.Contains(key);
-
-        public static bool GetKeyDown(KeyCode key) => InThisFrame(keyDownFrame, key);
-
-        public static bool GetKeyUp(KeyCode key) => InThisFrame(keyUpFrame, key);
 
         // ---- Host API: the player (or a test) sets the input state between frames. ----
 
@@ -54,31 +43,12 @@ namespace UnityEngine
             }
         }
 
-        public static void PressKey(KeyCode key)
-        {
-            if (keysHeld.Add(key))
-            {
-                keyDownFrame[key] = Time.frameCount + 1;
-            }
-        }
-
-        public static void ReleaseKey(KeyCode key)
-        {
-            if (keysHeld.Remove(key))
-            {
-                keyUpFrame[key] = Time.frameCount + 1;
-            }
-        }
-
-        /// <summary>Forgets every held button and key and every pending Down / Up (for a new scene).</summary>
+        /// <summary>Forgets every held button and every pending Down / Up (for a new scene).</summary>
         public static void Reset()
         {
             buttonsHeld.Clear();
             buttonDownFrame.Clear();
             buttonUpFrame.Clear();
-            keysHeld.Clear();
-            keyDownFrame.Clear();
-            keyUpFrame.Clear();
             mousePosition = Vector3.zero;
         }
 

@@ -7,7 +7,6 @@ namespace UnityEngine
     public class Material : Object
     {
         private readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
-        private readonly Dictionary<string, float> floats = new Dictionary<string, float>();
         private readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
         private readonly Dictionary<string, Vector2> textureScales = new Dictionary<string, Vector2>();
 
@@ -27,7 +26,6 @@ namespace UnityEngine
             shader = source.shader;
             name = source.name;
             colors = new Dictionary<string, Color>(source.colors);
-            floats = new Dictionary<string, float>(source.floats);
             textures = new Dictionary<string, Texture>(source.textures);
             textureScales = new Dictionary<string, Vector2>(source.textureScales);
         }
@@ -50,17 +48,10 @@ namespace UnityEngine
 
         public Color GetColor(string name) => colors.TryGetValue(name, out Color value) ? value : default;
 
-        public void SetFloat(string name, float value) => floats[name] = value;
-
-        public float GetFloat(string name) => floats.TryGetValue(name, out float value) ? value : 0f;
-
         public void SetTexture(string name, Texture value) => textures[name] = value;
 
         public Texture GetTexture(string name) => textures.TryGetValue(name, out Texture value) ? value : null;
 
         public void SetTextureScale(string name, Vector2 value) => textureScales[name] = value;
-
-        /// <summary>The tiling of the named texture, (1, 1) until set.</summary>
-        public Vector2 GetTextureScale(string name) => textureScales.TryGetValue(name, out Vector2 value) ? value : Vector2.one;
     }
 }

@@ -46,25 +46,5 @@ namespace UnityEngine
             }
             bounds = b;
         }
-
-        /// <summary>Each vertex gets the normalized sum of the normals of the triangles that use it.</summary>
-        public void RecalculateNormals()
-        {
-            Vector3[] result = new Vector3[m_Vertices.Length];
-            int[] tris = triangles;
-            for (int i = 0; i + 2 < tris.Length; i += 3)
-            {
-                Vector3 a = m_Vertices[tris[i]];
-                Vector3 n = Vector3.Cross(m_Vertices[tris[i + 1]] - a, m_Vertices[tris[i + 2]] - a);
-                result[tris[i]] += n;
-                result[tris[i + 1]] += n;
-                result[tris[i + 2]] += n;
-            }
-            for (int i = 0; i < result.Length; i++)
-            {
-                result[i] = result[i].normalized;
-            }
-            normals = result;
-        }
     }
 }

@@ -8,8 +8,6 @@ namespace UnityEngine
 
         public static string[] names => new[] { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" };
 
-        public static int GetQualityLevel() => level;
-
         public static void SetQualityLevel(int index, bool applyExpensiveChanges = true)
         {
             if (index >= 0 && index < names.Length)
