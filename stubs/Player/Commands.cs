@@ -56,18 +56,20 @@ namespace Player
                     case "call": Call(words[1], words.Skip(2).ToList(), output); break;
                     case "type":
                         var field = Object(words[1]).GetComponent<TMP_InputField>() ?? throw new ArgumentException(words[1] + " is no input field");
-                        field.text = line.Substring(line.IndexOf(words[1]) + words[1].Length).Trim().Trim('"');
-                        field.onEndEdit.Invoke(field.text);
+                        string text = line.Substring(line.IndexOf(words[1]) + words[1].Length).Trim().Trim('"');
+                        Logged(() => field.text = text);
+                        Logged(() => field.onEndEdit.Invoke(field.text));
                         break;
                     case "click":
                         var target = Object(words[1]);
                         var data = new PointerEventData(EventSystem.current) { position = Input.mousePosition };
-                        foreach (IPointerClickHandler handler in target.GetComponents<IPointerClickHandler>()) handler.OnPointerClick(data);
+                        foreach (IPointerClickHandler handler in target.GetComponents<IPointerClickHandler>()) Logged(() => handler.OnPointerClick(data));
                         break;
                     case "mouse":
+                        var over = words.Count > 3 ? Object(words[3]) : null;
                         Input.SetMousePosition(new Vector3(Number(words[1]), Number(words[2]), 0f));
                         Drag();
-                        Hover(words.Count > 3 ? Object(words[3]) : null);
+                        Hover(over);
                         break;
                     case "press": Input.PressMouse(words[1] == "right" ? 1 : 0); Press(words[1] != "right", true); break;
                     case "release": Input.ReleaseMouse(words[1] == "right" ? 1 : 0); Press(words[1] != "right", false); break;
@@ -81,16 +83,20 @@ namespace Player
                 }
                 EngineLoop.Settle();
             }
-            catch (Exception e) when (e is ArgumentException || e is FormatException || e is InvalidOperationException || e is MissingMethodException)
-            {
-                output.WriteLine("! " + e.Message);
-            }
             catch (Exception e)
             {
-                // An exception from the program's handler is logged, as the engine does.
-                Debug.LogException(e is TargetInvocationException ? e.InnerException : e);
+                // The command's own fault (an unknown object, a bad argument); the program's
+                // exceptions are logged where its code runs.
+                output.WriteLine("! " + e.Message);
             }
             return true;
+        }
+
+        /// <summary>Runs the program's code behind an input: its exception is logged, as the engine logs one from a callback.</summary>
+        static void Logged(Action code)
+        {
+            try { code(); }
+            catch (Exception e) { Debug.LogException(e is TargetInvocationException ? e.InnerException : e); }
         }
 
         GameObject Object(string path) => Find(path) ?? throw new ArgumentException("No object " + path);
@@ -109,13 +115,13 @@ namespace Player
             {
                 pressed = hovered;
                 dragging = false;
-                if (pressed) foreach (IPointerDownHandler h in pressed.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
+                if (pressed) foreach (IPointerDownHandler h in pressed.GetComponents<IPointerDownHandler>()) Logged(() => h.OnPointerDown(data));
                 return;
             }
             if (!pressed) return;
-            foreach (IPointerUpHandler h in pressed.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
-            if (dragging) foreach (IEndDragHandler h in pressed.GetComponents<IEndDragHandler>()) h.OnEndDrag(data);
-            else if (pressed == hovered) foreach (IPointerClickHandler h in pressed.GetComponents<IPointerClickHandler>()) h.OnPointerClick(data);
+            foreach (IPointerUpHandler h in pressed.GetComponents<IPointerUpHandler>()) Logged(() => h.OnPointerUp(data));
+            if (dragging) foreach (IEndDragHandler h in pressed.GetComponents<IEndDragHandler>()) Logged(() => h.OnEndDrag(data));
+            else if (pressed == hovered) foreach (IPointerClickHandler h in pressed.GetComponents<IPointerClickHandler>()) Logged(() => h.OnPointerClick(data));
             pressed = null;
         }
 
@@ -124,18 +130,18 @@ namespace Player
         {
             if (!pressed) return;
             var data = new PointerEventData(EventSystem.current) { position = Input.mousePosition };
-            if (!dragging) foreach (IBeginDragHandler h in pressed.GetComponents<IBeginDragHandler>()) h.OnBeginDrag(data);
+            if (!dragging) foreach (IBeginDragHandler h in pressed.GetComponents<IBeginDragHandler>()) Logged(() => h.OnBeginDrag(data));
             dragging = true;
-            foreach (IDragHandler h in pressed.GetComponents<IDragHandler>()) h.OnDrag(data);
+            foreach (IDragHandler h in pressed.GetComponents<IDragHandler>()) Logged(() => h.OnDrag(data));
         }
 
         void Hover(GameObject over)
         {
             if (over == hovered) return;
             var data = new PointerEventData(EventSystem.current) { position = Input.mousePosition };
-            if (hovered) foreach (IPointerExitHandler h in hovered.GetComponents<IPointerExitHandler>()) h.OnPointerExit(data);
+            if (hovered) foreach (IPointerExitHandler h in hovered.GetComponents<IPointerExitHandler>()) Logged(() => h.OnPointerExit(data));
             hovered = over;
-            if (over) foreach (IPointerEnterHandler h in over.GetComponents<IPointerEnterHandler>()) h.OnPointerEnter(data);
+            if (over) foreach (IPointerEnterHandler h in over.GetComponents<IPointerEnterHandler>()) Logged(() => h.OnPointerEnter(data));
             if (EventSystem.current) EventSystem.current.pointerOverGameObject = over != null;
         }
 
@@ -150,13 +156,18 @@ namespace Player
             if (found.m == null) throw new MissingMethodException("No public " + name + " taking " + args.Count + " argument(s) on " + what.Substring(0, dot));
             ParameterInfo[] ps = found.m.GetParameters();
             object[] values = ps.Select((p, i) => i < args.Count ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
-            object result = found.m.Invoke(found.c, values);
-            if (result is Task task)
+            // The handler stands for the scene's wiring: its exception is the program's.
+            Logged(() =>
             {
-                while (!task.IsCompleted) { EngineLoop.Frame(); System.Threading.Thread.Sleep(1); }
-                result = task.GetType().IsGenericType ? task.GetType().GetProperty("Result").GetValue(task) : null;
-            }
-            if (found.m.ReturnType != typeof(void) && found.m.ReturnType != typeof(Task)) output.WriteLine("= " + (result ?? "null"));
+                object result = found.m.Invoke(found.c, values);
+                if (result is Task task)
+                {
+                    while (!task.IsCompleted) { EngineLoop.Frame(); System.Threading.Thread.Sleep(1); }
+                    task.GetAwaiter().GetResult();
+                    result = task.GetType().IsGenericType ? task.GetType().GetProperty("Result").GetValue(task) : null;
+                }
+                if (found.m.ReturnType != typeof(void) && found.m.ReturnType != typeof(Task)) output.WriteLine("= " + (result ?? "null"));
+            });
         }
 
         object Convert(string text, Type type)
