@@ -16,12 +16,12 @@ namespace Player
             Wire<UISpecSelectionManager>((s, m) =>
             {
                 m.maxItemsPerPage = 10;
-                // The list toggles share the options group with the tabs; the one switched on
-                // shows its list.
+                // The list toggles share the options group with the tabs; a change of one clears
+                // the search, which shows the list of the toggle (or tab) that is on.
                 foreach (Toggle toggle in new[] { m.specsToggle, m.projectsToggle, m.mastersToggle })
                 {
                     toggle.group = m.optionsToggleGroup;
-                    toggle.onValueChanged.AddListener(on => { if (on) m.ClearSearch(); });
+                    toggle.onValueChanged.AddPersistentListener(m, nameof(m.ClearSearch));
                 }
                 m.specsToggle.SetIsOnWithoutNotify(true);
                 m.mastersTab.toggle.group = m.optionsToggleGroup;

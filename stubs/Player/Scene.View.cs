@@ -13,6 +13,12 @@ namespace Player
             // The renderer's parts: they run on the stand-in's holders and draw nothing.
             Screens.Add(("GlowComposite", Show.Always, null, null));
             Screens.Add(("ReflectionsRendering", Show.Always, null, null));
+            // The probe follows the room's camera.
+            Wire<ReflectionsRendering>((s, r) =>
+            {
+                UnityEngine.Object.DestroyImmediate(r.reflectionPoint);
+                r.reflectionPoint = s.Get<DORRATEC.RoomManager>().mainCamera.gameObject;
+            });
             Wire<UIVRButtonImageController>((s, b) =>
             {
                 b.gameObject.AddComponent<Image>();
