@@ -568,7 +568,8 @@ public class UIProductSearch : MonoBehaviour
     public void ForceEndSearch()
     {
         // The token source is cancelled, then disposed and replaced, so later searches get a live
-        // token instead of one already cancelled.
+        // token instead of one already cancelled. The running search is cancelled too, so its
+        // answer is dropped.
         cts.Cancel();
         search.CancelSearch();
         UIManager.Instance.uiProductCatalogManager.ProductSearch.DisplayCategoryBrowser();

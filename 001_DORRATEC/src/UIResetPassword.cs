@@ -58,8 +58,8 @@ public class UIResetPassword : MonoBehaviour
     }
 
     public void SetConfirmPassword(string confirmPass) {
-        // Compares against the field text, not newPassword, so a match is accepted even after the
-        // rules check failed.
+        // Compares against the field text, not newPassword; on save the rules check runs after this
+        // one, so a weak password that matches is still refused.
         if (confirmPass.Equals(newPasswordField.text)) {
             // The value sent is set here; OnSaveButton's rules check then clears a weak one.
             newPassword = confirmPass;
