@@ -135,10 +135,10 @@ public class UIRightProductResultDisplay : MonoBehaviour
             return;
         }
 
-        // A flag panel is shown only when its country id is missing from the unavailability
-        // country list.
-        canadaFlagPanel.SetActive(seriesResult.unavailability.container.country.ToList().FindIndex(x => x.id == 6251999) == -1);
-        unitedStatesFlagPanel.SetActive(seriesResult.unavailability.container.country.ToList().FindIndex(x => x.id == 6252001) == -1);
+        // A flag panel is shown only when its country id appears in the unavailability country
+        // list.
+        canadaFlagPanel.SetActive(seriesResult.unavailability.container.country.ToList().FindIndex(x => x.id == 6251999) > -1);
+        unitedStatesFlagPanel.SetActive(seriesResult.unavailability.container.country.ToList().FindIndex(x => x.id == 6252001) > -1);
     }
 
     public void SetProductToReplace(UIProductEditorController productToReplace = null)

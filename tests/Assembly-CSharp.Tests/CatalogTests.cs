@@ -211,7 +211,7 @@ namespace AssemblyCSharp.Tests
             Assert.Equal("Price : 1550.00 CAD", Text(Detail + "/priceForProduct"));
             Assert.Equal(new[] { "Material", "Stainless Steel" }, Labels(Scene.Find(Detail + "/HLGroup/containerColumn1").transform));
             Assert.Equal(new[] { "Warranty", "10 years" }, Labels(Scene.Find(Detail + "/HLGroup/containerColumn2").transform));
-            Assert.True(Catalog.productSearchResultDisplay.canadaFlagPanel.activeSelf && Catalog.productSearchResultDisplay.unitedStatesFlagPanel.activeSelf);
+            Assert.False(Catalog.productSearchResultDisplay.canadaFlagPanel.activeSelf || Catalog.productSearchResultDisplay.unitedStatesFlagPanel.activeSelf);
 
             // Brushed comes in 72 only: the match greys 58 out and shows that product.
             Do($"click {Options}finish:Brushed/toggle");
@@ -234,12 +234,12 @@ namespace AssemblyCSharp.Tests
             Do($"click {Panel}/CloseButton");
             Assert.Equal(0f, Catalog.productSearchResultDisplay.canvasGroup.alpha);
 
-            // Not sold in the United States: only the Canadian flag shows.
+            // Listed as unavailable in the United States: only that flag shows.
             RequestQueries.Location = Canada;
             Search(1, "towel");
             Do($"click {Card0}");
-            Assert.True(Catalog.productSearchResultDisplay.canadaFlagPanel.activeSelf);
-            Assert.False(Catalog.productSearchResultDisplay.unitedStatesFlagPanel.activeSelf);
+            Assert.False(Catalog.productSearchResultDisplay.canadaFlagPanel.activeSelf);
+            Assert.True(Catalog.productSearchResultDisplay.unitedStatesFlagPanel.activeSelf);
             Assert.False(Catalog.productSearchResultDisplay.optionsPrompt.gameObject.activeSelf);
         }
 
