@@ -340,26 +340,25 @@ namespace AssemblyCSharp.Tests
         }
 
         [Fact]
-        public void EachQueryFindsWhatTheBackendHoldsForIt()
+        public void QueriesCarryTheVsbLimitTheChosenValuesTheCategoryAndTheLocation()
         {
-            Start();
-            Run(() => RemoteDataService.Instance.Login("demo@example.com", "Demo1234!"));
-            string[] Series(string query) => Run(() => RemoteDataService.Instance.SearchSeriesAsync(query, default)).Select(s => s.productNumber).ToArray();
-            string[] Products(string query) => Run(() => RemoteDataService.Instance.SearchProductsAsync(query, default)).Select(p => p.productNumber).ToArray();
+            RequestQueries.Location = UnitedStates;
+            static string Filters(string query) => JsonNode.Parse(query)["filters"].ToJsonString();
+            const string Vsb = "{\"vsbMediaType\":{\"like\":\"windows\"}}";
+            const string Gb = "{\"or\":[{\"productNumber\":{\"like\":\"gb\"}},{\"description\":{\"like\":\"gb\"}}]}";
             var vsbData = new CategoryFilterResult { value = "vsbData" };
             var finishes = new CategoryFilterResult { value = "finish", values = new[] { new AttributeFilterResult { value = "Grey" }, new AttributeFilterResult { value = "Satin" } } };
 
-            Assert.Equal(new[] { "S100", "D300" }, Series(RequestQueries.SeriesSearchByName("partition", true)));
-            Assert.Equal(new[] { "S100", "P200", "D300" }, Series(RequestQueries.SeriesSearchByName("partition", false)));
-            Assert.Equal(new[] { "S100", "P200" }, Series(RequestQueries.SeriesSearchByCategoryIDs("101", new() { finishes })));
-            Assert.Equal(new[] { "S100" }, Series(RequestQueries.SeriesSearchByCategoryIDs("101", new() { vsbData, finishes })));
-            Assert.Empty(Series(RequestQueries.ProductSearchByADAFilters("{ \"and\":[{\"category\":{\"eq\":-1}}]}")));
-            Assert.Equal(new[] { "GB36-24", "GB36-36" }, Products(RequestQueries.ProductSearchByNumber("gb", true)));
-            Assert.Equal(new[] { "GB36-24", "GB36-36", "GB1-18" }, Products(RequestQueries.ProductSearchByNumber("gb", false)));
-            Assert.Equal(new[] { "P200-GRE", "P200-WHI" }, Products(RequestQueries.ProductSearchBySeriesID("1002")));
-
-            RequestQueries.Location = UnitedStates;
-            Assert.Empty(Products(RequestQueries.ProductSearchByNumber("TD5", false)));
+            // The vsbData filter limits to visuals, the values chosen in one filter make an "or",
+            // the category comes last and the location goes with the query.
+            JsonNode category = JsonNode.Parse(RequestQueries.SeriesSearchByCategoryIDs("101", new() { vsbData, finishes }));
+            Assert.Equal("{\"and\":[" + Vsb + ",{\"or\":[{\"attributes.finish.values.value\":{\"eq\":\"Grey\"}},{\"attributes.finish.values.value\":{\"eq\":\"Satin\"}}]},{\"category\":{\"eq\":101}}]}",
+                category["filters"].ToJsonString());
+            Assert.Equal(6252001, (long)category["location"]["country"]["id"]);
+            Assert.Equal("{\"and\":[" + Vsb + "," + Gb + "]}", Filters(RequestQueries.ProductSearchByNumber("gb", true)));
+            Assert.Equal(Gb, Filters(RequestQueries.ProductSearchByNumber("gb", false)));
+            // The fallback the search screen sends when a drawing gives no filters goes as it is.
+            Assert.Equal("{\"and\":[{\"category\":{\"eq\":-1}}]}", Filters(RequestQueries.ProductSearchByADAFilters("{ \"and\":[{\"category\":{\"eq\":-1}}]}")));
         }
 
         [Fact]

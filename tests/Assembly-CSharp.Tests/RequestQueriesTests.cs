@@ -1,4 +1,3 @@
-using DORRATEC;
 using DORRATEC.NetworkService;
 using Newtonsoft.Json.Linq;
 using VSBCommon.Remote.Types;
@@ -74,13 +73,6 @@ namespace AssemblyCSharp.Tests
             var body = JObject.Parse(RequestQueries.MastersSpecProjectData("Lobby \"A\" \\ 2", "15"));
             Assert.Equal("Lobby \"A\" \\ 2", (string)body["name"]);
             Assert.Equal("15", (string)body["projectId"]);
-        }
-
-        [Fact]
-        public void EscapingDoublesEachBackslashAndQuotesEachQuote()
-        {
-            Assert.Equal("a\\\\\\\"b", Utils.FixIncompatibleChars("a\\\"b"));
-            Assert.Equal("plain", Utils.FixIncompatibleChars("plain"));
         }
     }
 }

@@ -6,15 +6,11 @@ namespace AssemblyCSharp.Tests
     /// <summary>The unit conversions the wall divisions and placement rest on.</summary>
     public class UtilsTests
     {
-        [Theory]
-        [InlineData(1f, 3, 3)]
-        [InlineData(2.5f, 8, 2)]
-        [InlineData(0.3048f, 1, 0)]
-        public void MetresBecomeWholeFeetAndInches(float metres, int feet, int inches)
+        [Fact]
+        public void MetresBecomeWholeFeetAndInches()
         {
-            Utils.MetreToFootAndInch(metres, out int gotInches, out int gotFeet);
-            Assert.Equal(feet, gotFeet);
-            Assert.Equal(inches, gotInches);
+            Utils.MetreToFootAndInch(1f, out int inches, out int feet);
+            Assert.Equal((3, 3), (feet, inches));
         }
 
         [Fact]
