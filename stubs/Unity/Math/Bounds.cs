@@ -39,16 +39,12 @@ namespace UnityEngine
 
         public Vector3 max => m_Center + m_Extents;
 
-        public void SetMinMax(Vector3 min, Vector3 max)
-        {
-            m_Extents = (max - min) * 0.5f;
-            m_Center = min + m_Extents;
-        }
-
         /// <summary>Grows the box to hold the point; a default box starts as the point at the origin.</summary>
         public void Encapsulate(Vector3 point)
         {
-            SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
+            Vector3 lo = Vector3.Min(min, point);
+            m_Extents = (Vector3.Max(max, point) - lo) * 0.5f;
+            m_Center = lo + m_Extents;
         }
 
         public void Encapsulate(Bounds bounds)

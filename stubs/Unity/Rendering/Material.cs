@@ -7,7 +7,6 @@ namespace UnityEngine
     public class Material : Object
     {
         private readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
-        private readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
         private readonly Dictionary<string, Vector2> textureScales = new Dictionary<string, Vector2>();
 
         protected Material()
@@ -26,7 +25,6 @@ namespace UnityEngine
             shader = source.shader;
             name = source.name;
             colors = new Dictionary<string, Color>(source.colors);
-            textures = new Dictionary<string, Texture>(source.textures);
             textureScales = new Dictionary<string, Vector2>(source.textureScales);
         }
 
@@ -38,19 +36,9 @@ namespace UnityEngine
             set { SetColor("_Color", value); }
         }
 
-        public Texture mainTexture
-        {
-            get { return GetTexture("_MainTex"); }
-            set { SetTexture("_MainTex", value); }
-        }
-
         public void SetColor(string name, Color value) => colors[name] = value;
 
         public Color GetColor(string name) => colors.TryGetValue(name, out Color value) ? value : default;
-
-        public void SetTexture(string name, Texture value) => textures[name] = value;
-
-        public Texture GetTexture(string name) => textures.TryGetValue(name, out Texture value) ? value : null;
 
         public void SetTextureScale(string name, Vector2 value) => textureScales[name] = value;
     }
