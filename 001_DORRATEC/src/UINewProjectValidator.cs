@@ -107,8 +107,8 @@ public class UINewProjectValidator : MonoBehaviour
     async private void OnEnable()
     {
         // In edit mode the loading panel stays up through the country, state and city chain. It is
-        // hidden only when GetAllCities finishes, so a failed lookup along the way leaves it
-        // showing.
+        // hidden when GetAllCities finishes, or at GetAllStates when the stored province matches
+        // no loaded state.
         if (!string.IsNullOrEmpty(specSelectionManager.projectToEdit))
         {
             loadingPanel.SetActive(true);
@@ -336,6 +336,9 @@ public class UINewProjectValidator : MonoBehaviour
             // Edit mode: matches the stored province. This runs again whenever the country changes
             // while editing.
             OnEndEditState(editedProject.location.province.value);
+            // The chain stops here when the stored province matches no loaded state, so the
+            // loading panel is hidden at this stage.
+            if (selectedState == null) loadingPanel.SetActive(false);
         }
     }
 
@@ -549,11 +552,14 @@ public class UINewProjectValidator : MonoBehaviour
 
         if (!string.IsNullOrEmpty(specSelectionManager.projectToEdit))
         {
-            // Assumes the edited project has at least one building class and that it matches a
-            // button. If none matches, FindIndex gives -1 and the indexer throws.
+            // Assumes the edited project has at least one building class. A class that matches no
+            // button leaves every button unpressed.
             var index = buildingClassList.FindIndex(x => x.id == editedProject.building.buildingClasses[0].id);
-            buildingClassList[index].OnButtonPressed(true);
-            Debug.Log(buildingClassList[index].text.text + " set to true");
+            if (index >= 0)
+            {
+                buildingClassList[index].OnButtonPressed(true);
+                Debug.Log(buildingClassList[index].text.text + " set to true");
+            }
         }
     }
 

@@ -345,7 +345,11 @@ namespace AssemblyCSharp.Tests
         [Fact]
         public void MastersAreDuplicatedAndCopiedToNewAndExistingProjects()
         {
-            Find(Store.Projects, 15)["bidDate"] = "";
+            // The master holds no bid date or province, and a building class that matches no button.
+            var master = Find(Store.Projects, 15);
+            master["bidDate"] = "";
+            master["location"]["province"] = null;
+            master["building"]["buildingClasses"][0]["id"] = 0;
             Enter();
             void Options()
             {
@@ -383,6 +387,20 @@ namespace AssemblyCSharp.Tests
             var form = Get<UINewProjectValidator>("UISpecSelectionManager/NewProjectPanel/UINewProjectValidator");
             Assert.Equal("Standard Washroom Masters|", form.newProjectNameField.text + "|" + form.newProjectBidDateField.text);
             Assert.False(form.loadingPanel.activeSelf);
+            Assert.Equal("Canada|", form.countriesField.text + "|" + form.statesField.text);
+
+            // Step two opens with no class pressed, and the state and city picked then are saved.
+            string exceptions = "";
+            Action<string, LogType> log = (text, type) => exceptions += type == LogType.Exception ? text : "";
+            Debug.Logged += log;
+            const string f = "UISpecSelectionManager/NewProjectPanel/UINewProjectValidator";
+            Do($"type {f}/newProjectBidDateField 2027-01-15\ntype {f}/statesField ontario\ntype {f}/citiesField Ottawa\nclick {f}/continueStepOne\nwait 0.5");
+            Debug.Logged -= log;
+            Assert.Equal("", exceptions);
+            Do($"click {f}/buildingClass0\nwait 0.5");
+            Click(Shown<UIBuildingTypeButton>(form.buildingTypeListTransform)[0]);
+            Do($"click {f}/continueStepTwo\nclick {f}/finish\nwait 0.6");
+            Assert.Equal("Ottawa Ontario Canada", string.Join(" ", new[] { "city", "province", "country" }.Select(p => J.Str(project["location"][p]["value"]))));
         }
 
         [Fact]
