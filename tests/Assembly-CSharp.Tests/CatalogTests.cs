@@ -258,11 +258,7 @@ namespace AssemblyCSharp.Tests
         {
             Open();
             Search(1, "S100");
-            string exceptions = "";
-            Action<string, LogType> log = (text, type) => exceptions += type == LogType.Exception ? text : "";
-            Debug.Logged += log;
-            Do($"click {Card0}\nclick {Detail}/downloadRevitFileButton\nclick {Detail}/downloadSpecSheetButton\nwait 0.1");
-            Debug.Logged -= log;
+            string exceptions = Exceptions($"click {Card0}\nclick {Detail}/downloadRevitFileButton\nclick {Detail}/downloadSpecSheetButton\nwait 0.1");
             Assert.NotEmpty(File.ReadAllBytes(Path.Combine(DataFolder, "Revit", "S100-SAT-58.rfa")));
             Assert.NotEmpty(File.ReadAllBytes(Path.Combine(DataFolder, "Spec Sheets", "S100-SAT-58.pdf")));
             // Then explorer.exe shows each file.

@@ -384,19 +384,14 @@ namespace AssemblyCSharp.Tests
             Do("click UISpecSelectionManager/projectsToggle");
             Click(Shown<UIProjectSelection>(M.projectListTransform).Single(p => p.projectName.text == "Standard Washroom Masters").editOptionsButton);
             Do("click UISpecSelectionManager/editProjectOptionsPanel/dialog/edit\nwait 0.6");
-            var form = Get<UINewProjectValidator>("UISpecSelectionManager/NewProjectPanel/UINewProjectValidator");
+            const string f = "UISpecSelectionManager/NewProjectPanel/UINewProjectValidator";
+            var form = Get<UINewProjectValidator>(f);
             Assert.Equal("Standard Washroom Masters|", form.newProjectNameField.text + "|" + form.newProjectBidDateField.text);
             Assert.False(form.loadingPanel.activeSelf);
             Assert.Equal("Canada|", form.countriesField.text + "|" + form.statesField.text);
 
             // Step two opens with no class pressed, and the state and city picked then are saved.
-            string exceptions = "";
-            Action<string, LogType> log = (text, type) => exceptions += type == LogType.Exception ? text : "";
-            Debug.Logged += log;
-            const string f = "UISpecSelectionManager/NewProjectPanel/UINewProjectValidator";
-            Do($"type {f}/newProjectBidDateField 2027-01-15\ntype {f}/statesField ontario\ntype {f}/citiesField Ottawa\nclick {f}/continueStepOne\nwait 0.5");
-            Debug.Logged -= log;
-            Assert.Equal("", exceptions);
+            Assert.Equal("", Exceptions($"type {f}/newProjectBidDateField 2027-01-15\ntype {f}/statesField ontario\ntype {f}/citiesField Ottawa\nclick {f}/continueStepOne\nwait 0.5"));
             Do($"click {f}/buildingClass0\nwait 0.5");
             Click(Shown<UIBuildingTypeButton>(form.buildingTypeListTransform)[0]);
             Do($"click {f}/continueStepTwo\nclick {f}/finish\nwait 0.6");

@@ -1,3 +1,4 @@
+using System;
 using Player;
 using UnityEngine;
 
@@ -25,6 +26,17 @@ namespace AssemblyCSharp.Tests
 
         /// <summary>Runs player commands, one a line; returns what they printed.</summary>
         protected string Do(string commands) => Scene.Do(commands);
+
+        /// <summary>Runs player commands; returns the exceptions the program logged meanwhile.</summary>
+        protected string Exceptions(string commands)
+        {
+            string exceptions = "";
+            Action<string, LogType> log = (text, type) => exceptions += type == LogType.Exception ? text : "";
+            Debug.Logged += log;
+            Do(commands);
+            Debug.Logged -= log;
+            return exceptions;
+        }
 
         protected T Get<T>(string path) where T : Component => Scene.Find(path).GetComponent<T>();
 
