@@ -357,6 +357,17 @@ namespace AssemblyCSharp.Tests
             Assert.Equal("{\"and\":[" + Vsb + ",{\"or\":[{\"attributes.finish.values.value\":{\"eq\":\"Grey\"}},{\"attributes.finish.values.value\":{\"eq\":\"Satin\"}}]},{\"category\":{\"eq\":101}}]}",
                 category["filters"].ToJsonString());
             Assert.Equal(6252001, (long)category["location"]["country"]["id"]);
+            // A number goes as it is written: a long code keeps its digits, a decimal its point
+            // under a comma-decimal culture.
+            var code = new CategoryFilterResult { value = "code", values = new[] { new AttributeFilterResult { value = "123456789012" } } };
+            var width = new CategoryFilterResult { value = "width", values = new[] { new AttributeFilterResult { value = "12.5" } } };
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            string coded = RequestQueries.SeriesSearchByCategoryIDs("101", new() { code });
+            string wide = RequestQueries.CombineValidateFiltersWithCategoryFilters(new SearchFilters { and = new[] { Newtonsoft.Json.Linq.JObject.Parse("{\"category\":{\"eq\":102}}") } }, new() { width });
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+            Assert.Equal("{\"and\":[{\"attributes.code.values.value\":{\"eq\":123456789012}},{\"category\":{\"eq\":101}}]}", Filters(coded));
+            Assert.Equal("{\"and\":[{\"category\":{\"eq\":102}},{\"attributes.width.values.value\":{\"eq\":12.5}}]}", Filters(wide));
             Assert.Equal("{\"and\":[" + Vsb + "," + Gb + "]}", Filters(RequestQueries.ProductSearchByNumber("gb", true)));
             Assert.Equal(Gb, Filters(RequestQueries.ProductSearchByNumber("gb", false)));
             // The fallback the search screen sends when a drawing gives no filters goes as it is.

@@ -21,12 +21,19 @@ namespace AssemblyCSharp.Tests
         {
             var palette = (JsonObject)Store.WhiteLabel["configs"][0]["theme"]["palette"];
             palette["primary"]["main"] = "#123456";
+            palette["secondary"]["main"] = "rgba(242, 140, 40, 0.6)";
             palette.Remove("status");
 
+            // rgb channels go 0-255, alpha 0-1, read alike under a comma-decimal culture.
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
             Start();
+            string secondary = Palette("secondary", "main");
+            System.Globalization.CultureInfo.CurrentCulture = culture;
 
             Assert.Equal("Login", State);
             Assert.Equal("#123456FF", Palette("primary", "main"));
+            Assert.Equal("#F28C2899", secondary);
             Assert.Equal("#D93025FF", Palette("status", "error"));
             Assert.Equal("#123456FF", Scene.Hex(Get<Image>("UITabsManager/RoomTemplates/tabImage").color));
             Assert.False(Scene.Find("LoadingScreenController").activeSelf);

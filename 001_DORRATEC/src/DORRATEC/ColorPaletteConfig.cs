@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 using VSBCommon.Remote.Types;
@@ -80,24 +81,26 @@ namespace DORRATEC
         {
             if (s.Contains("#"))
             {
-                ColorUtility.TryParseHtmlString(s, out Color newCol);
+                // A malformed hex throws, so GetColor falls back to the default theme.
+                if (!ColorUtility.TryParseHtmlString(s, out Color newCol))
+                    throw new FormatException("Not a colour: " + s);
                 return newCol;
             } 
             else if (s.Contains("rgb"))
             {
                 int index = s.IndexOf('(')+1;
-                // Takes the text between '(' and the last character, so "rgba(1,0,0,0.5)" yields
-                // four values; the parts go straight to float.Parse with no conversion from 0-255.
+                // Takes the text between '(' and the last character, so "rgba(255,0,0,0.5)" yields
+                // four values; red, green and blue go from 0-255 to 0-1, alpha is already 0-1.
                 string[] values = s.Substring(index, s.Length-(index+1)).Split(',');
 
                 Color parseRGB = new Color();
                 if (values.Length == 4)
                 {
-                    parseRGB = new Color(float.Parse(values[0]), float.Parse(values[1]), float.Parse(values[2]), float.Parse(values[3]));
+                    parseRGB = new Color(float.Parse(values[0], CultureInfo.InvariantCulture) / 255f, float.Parse(values[1], CultureInfo.InvariantCulture) / 255f, float.Parse(values[2], CultureInfo.InvariantCulture) / 255f, float.Parse(values[3], CultureInfo.InvariantCulture));
                 }
                 else if (values.Length == 3)
                 {
-                    parseRGB = new Color(float.Parse(values[0]), float.Parse(values[1]), float.Parse(values[2]));
+                    parseRGB = new Color(float.Parse(values[0], CultureInfo.InvariantCulture) / 255f, float.Parse(values[1], CultureInfo.InvariantCulture) / 255f, float.Parse(values[2], CultureInfo.InvariantCulture) / 255f);
                 }
 
                 return parseRGB;

@@ -5,6 +5,7 @@ using System.Linq;
 using UnityEngine.Networking;
 using UnityEngine;
 using System;
+using System.Globalization;
 using VSBCommon.Remote.Types;
 using System.Reflection;
 
@@ -135,12 +136,13 @@ namespace DORRATEC
         //
         private static Color stringToColor(string s)
         {
-            // Hex strings are parsed by Unity, and a failed parse yields zeros. rgb values are
-            // passed straight to Color, which expects 0 to 1, so "rgb(255,0,0)" gives components
-            // above 1.
+            // Hex strings are parsed by Unity, and a failed parse throws, so GetColor falls back to
+            // the default theme. rgb values go from 0-255 to the 0 to 1 that Color expects; an
+            // rgba alpha is already 0 to 1.
             if (s.Contains("#"))
             {
-                ColorUtility.TryParseHtmlString(s, out Color color);
+                if (!ColorUtility.TryParseHtmlString(s, out Color color))
+                    throw new FormatException("Not a colour: " + s);
 
                 return color;
             }
@@ -156,14 +158,14 @@ namespace DORRATEC
 
                 if (rawValues.Length == 4)
                 {
-                    // float.Parse uses the current culture, so decimal points can fail to parse
-                    // under comma-decimal locales.
-                    color = new Color(float.Parse(rawValues[0]), float.Parse(rawValues[1]), float.Parse(rawValues[2]), float.Parse(rawValues[3]));
+                    // Parsed in the invariant culture, so a decimal point reads the same under
+                    // comma-decimal locales.
+                    color = new Color(float.Parse(rawValues[0], CultureInfo.InvariantCulture) / 255f, float.Parse(rawValues[1], CultureInfo.InvariantCulture) / 255f, float.Parse(rawValues[2], CultureInfo.InvariantCulture) / 255f, float.Parse(rawValues[3], CultureInfo.InvariantCulture));
 
                 }
                 else if (rawValues.Length == 3)
                 {
-                    color = new Color(float.Parse(rawValues[0]), float.Parse(rawValues[1]), float.Parse(rawValues[2]));
+                    color = new Color(float.Parse(rawValues[0], CultureInfo.InvariantCulture) / 255f, float.Parse(rawValues[1], CultureInfo.InvariantCulture) / 255f, float.Parse(rawValues[2], CultureInfo.InvariantCulture) / 255f);
                 }
 
                 return color;

@@ -38,7 +38,7 @@ namespace DORRATEC.NetworkService
         /// <param name="url"></param>
         public async void DownloadRevitFileAsync(string token, string fileName, string url)
         {
-            UnityWebRequest w = UnityWebRequest.Get(url);
+            using UnityWebRequest w = UnityWebRequest.Get(url);
             w.SetRequestHeader(RequestQueries.HEADER_TOKEN, token);
             w.SetRequestHeader(RequestQueries.HEADER_APP_ID, ApiConfig.APP_ID);
             await w.SendWebRequest();
@@ -68,7 +68,7 @@ namespace DORRATEC.NetworkService
 
         public async void DownloadSpecSheetAsync(string token, string fileName, string url)
         {
-            UnityWebRequest w = UnityWebRequest.Get(url);
+            using UnityWebRequest w = UnityWebRequest.Get(url);
             w.SetRequestHeader(RequestQueries.HEADER_TOKEN, token);
             w.SetRequestHeader(RequestQueries.HEADER_APP_ID, ApiConfig.APP_ID);
             await w.SendWebRequest();

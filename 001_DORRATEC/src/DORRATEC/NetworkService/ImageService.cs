@@ -54,10 +54,13 @@ namespace DORRATEC.NetworkService
             Texture2D texture = null;
 #if UNITY_ANDROID
             string path = AssetPathCommon.GetProductImageCachePath();
-            string pngPath_new = Path.Combine(path, fileId + "_" + 350 + ".png");
-            byte[] imgByte = System.IO.File.ReadAllBytes(pngPath_new);
-            texture = new Texture2D(0,0);
-            texture.LoadImage(imgByte);
+            string pngPath_new = Path.Combine(path, fileId + "_" + RequestQueries.IMAGE_ICON_SIZE + ".png");
+            if (File.Exists(pngPath_new))
+            {
+                byte[] imgByte = System.IO.File.ReadAllBytes(pngPath_new);
+                texture = new Texture2D(0,0);
+                texture.LoadImage(imgByte);
+            }
 #else
             if (!NetworkUtils.IsNetworkError(uwr))
                 texture = DownloadHandlerTexture.GetContent(uwr);
@@ -290,8 +293,8 @@ namespace DORRATEC.NetworkService
                     if (!categoryImageIdsToDownload.Contains(productType.png))
                     {
                         categoryImageIdsToDownload.Add(productType.png);
-                        downloadTasks.Add(GetCategoryImageAsync(authToken, productType.id.ToString(), productType.png));
                     }
+                    downloadTasks.Add(GetCategoryImageAsync(authToken, productType.id.ToString(), productType.png));
                 }
                 else
                 {
@@ -387,10 +390,13 @@ namespace DORRATEC.NetworkService
             Texture2D texture = null;
 #if UNITY_ANDROID
             string path = AssetPathCommon.GetCategoryImagesCachePath();
-            string pngPath_new = Path.Combine(path, fileId + "_" + 300 + ".png");
-            byte[] imgByte = System.IO.File.ReadAllBytes(pngPath_new);
-            texture = new Texture2D(0,0);
-            texture.LoadImage(imgByte);
+            string pngPath_new = Path.Combine(path, fileId + "_" + RequestQueries.IMAGE_ICON_SIZE + ".png");
+            if (File.Exists(pngPath_new))
+            {
+                byte[] imgByte = System.IO.File.ReadAllBytes(pngPath_new);
+                texture = new Texture2D(0,0);
+                texture.LoadImage(imgByte);
+            }
 #else
             if (!NetworkUtils.IsNetworkError(uwr))
                 texture = DownloadHandlerTexture.GetContent(uwr);

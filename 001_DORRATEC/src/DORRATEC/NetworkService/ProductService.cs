@@ -184,8 +184,8 @@ namespace DORRATEC.NetworkService
             SetRequestHeader(RequestQueries.HEADER_TOKEN, token);
 
             var responseJsonText = await GET(string.Format(ApiConfig.API_PRODUCT_SPEC_PRODUCT_FILTERS,categoryID));
-            // There is no empty-response check here, so a null or empty reply fails during
-            // deserialization or member access instead of returning null.
+            if (string.IsNullOrEmpty(responseJsonText))
+                return null;
             var response = JsonConvert.DeserializeObject<ProductGetResponse>(responseJsonText, RequestQueries.jsonSerializerSettings);
             return response.payload.product.attributes;
         }

@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using VSBCommon.Remote;
 using VSBCommon.Remote.Types;
 using UnityEngine;
@@ -355,13 +356,13 @@ namespace DORRATEC.NetworkService
                     // an "or" group, so a series matches if it has any one of them.
                     if (filters[i].values.Length == 1)
                     {
-                        float output;
+                        decimal output;
                         string val = "";
-                        // Values that parse as float go out unquoted as JSON numbers, and the rest
-                        // go out as quoted strings. The number is re-formatted, so "12.0" is sent
-                        // as 12 and "abc" as "abc".
-                        if (float.TryParse(filters[i].values[0].value, out output)) {
-                            val = output.ToString();
+                        // A value written as a plain number goes out as it is, unquoted, as a JSON
+                        // number; the rest go out as quoted strings, so "12.5" is sent as 12.5 and
+                        // "007" or "abc" as "007" or "abc".
+                        if (decimal.TryParse(filters[i].values[0].value, NumberStyles.Float, CultureInfo.InvariantCulture, out output) && output.ToString(CultureInfo.InvariantCulture) == filters[i].values[0].value) {
+                            val = filters[i].values[0].value;
                         }
                         else {
                             val = "\"" + filters[i].values[0].value + "\"";
@@ -376,10 +377,10 @@ namespace DORRATEC.NetworkService
 
                         for (int j = 0; j < filters[i].values.Length; j++)
                         {
-                            float output;
+                            decimal output;
                             string val = "";
-                            if (float.TryParse(filters[i].values[j].value, out output)) {
-                                val = output.ToString();
+                            if (decimal.TryParse(filters[i].values[j].value, NumberStyles.Float, CultureInfo.InvariantCulture, out output) && output.ToString(CultureInfo.InvariantCulture) == filters[i].values[j].value) {
+                                val = filters[i].values[j].value;
                             }
                             else {
                                 val = "\"" + filters[i].values[j].value + "\"";
@@ -590,10 +591,10 @@ namespace DORRATEC.NetworkService
                 {
                     if (categoryFilters[i].values.Length == 1)
                     {
-                        float output;
+                        decimal output;
                         string val = "";
-                        if (float.TryParse(categoryFilters[i].values[0].value, out output)) {
-                            val = output.ToString();
+                        if (decimal.TryParse(categoryFilters[i].values[0].value, NumberStyles.Float, CultureInfo.InvariantCulture, out output) && output.ToString(CultureInfo.InvariantCulture) == categoryFilters[i].values[0].value) {
+                            val = categoryFilters[i].values[0].value;
                         }
                         else {
                             val = "\"" + categoryFilters[i].values[0].value + "\"";
@@ -608,10 +609,10 @@ namespace DORRATEC.NetworkService
 
                         for (int j = 0; j < categoryFilters[i].values.Length; j++)
                         {
-                            float output;
+                            decimal output;
                             string val = "";
-                            if (float.TryParse(categoryFilters[i].values[j].value, out output)) {
-                                val = output.ToString();
+                            if (decimal.TryParse(categoryFilters[i].values[j].value, NumberStyles.Float, CultureInfo.InvariantCulture, out output) && output.ToString(CultureInfo.InvariantCulture) == categoryFilters[i].values[j].value) {
+                                val = categoryFilters[i].values[j].value;
                             }
                             else {
                                 val = "\"" + categoryFilters[i].values[j].value + "\"";
@@ -1115,7 +1116,7 @@ namespace DORRATEC.NetworkService
         }
         //---- UPDATORS ----
         public static string UpdateProductVsbMedia(ENVIRONMENT env, string id, string productId, string vsbMediaId) {
-            return "UPDATE " + GetDatabase(env) + ".product_vsb_media SET productId = '" + EscapeSql(productId) + "', vsbMediaId = '" + EscapeSql(vsbMediaId) + "' WHERE " + GetDatabase(env) + ".`vsb_media`.`id` = '" + EscapeSql(id) + "' ;";
+            return "UPDATE " + GetDatabase(env) + ".product_vsb_media SET productId = '" + EscapeSql(productId) + "', vsbMediaId = '" + EscapeSql(vsbMediaId) + "' WHERE `id` = '" + EscapeSql(id) + "' ;";
         }
 
         //STEP 3.5.1 ONLY

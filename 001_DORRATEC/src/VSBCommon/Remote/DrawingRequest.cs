@@ -135,7 +135,7 @@ namespace VSBCommon.Remote {
       DrawingValidateResponse result = JsonConvert.DeserializeObject<DrawingValidateResponse>(responseString,jsonSerializerSettings);
 
       // A null result or missing list means the body did not parse into the expected shape.
-      if(result == null || result.payload.spec.missing == null)
+      if(result == null || result.payload?.spec?.missing == null)
       {
         Debug.Log("<color=#a10000> Something went wrong with deserialization </color>");
         return null;

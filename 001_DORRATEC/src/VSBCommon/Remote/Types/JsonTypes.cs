@@ -359,10 +359,8 @@ namespace VSBCommon.Remote.Types
         public ProductResult.FileUnityMountingOffsets[] GetMountingOffsets()
         {
             List<ProductResult.FileUnityMountingOffsets> adlist = new List<ProductResult.FileUnityMountingOffsets>();
-            // file itself is not null-checked, so a series without a file block throws
-            // NullReferenceException here. Missing or empty offsets give an empty array, never
-            // null.
-            if (file.unity == null || file.unity.mountingOffsets == null || file.unity.mountingOffsets.Count == 0)
+            // A missing file block, or missing or empty offsets, give an empty array, never null.
+            if (file == null || file.unity == null || file.unity.mountingOffsets == null || file.unity.mountingOffsets.Count == 0)
             {
                 Debug.Log($"No mounting offsets to deserialize in series {id}:{name}");
                 return adlist.ToArray();
