@@ -153,7 +153,7 @@ public class UIRightProductResultDisplay : MonoBehaviour
     {
 
         // With no products, the series-level details are shown with a placeholder product number,
-        // but execution does not return here and continues into the lookup below.
+        // and there is no product to look up below.
         if (viableProductsInSeries == null || viableProductsInSeries.Length == 0)
         {
             string manufacturerCutSheetPath= "";
@@ -166,10 +166,11 @@ public class UIRightProductResultDisplay : MonoBehaviour
 
 
             productDetailManager.DisplayProductDetail(series.description, missingImage, "--", series.brand, series.price, consistentSeriesAttributeData, null, manufacturerCutSheetPath, true);
+            return;
         }
 
-        // Starts as an empty result, so with zero viable products the details below come from this
-        // blank instance.
+        // Starts as an empty result; with at least one viable product left, the lookup below
+        // always replaces it.
         ProductResult showProduct = new ProductResult();
 
         // Several products mean the selected toggles decide which one is shown; with no toggles
@@ -278,9 +279,8 @@ public class UIRightProductResultDisplay : MonoBehaviour
             else
             {
                 ProductResult[] products = await productSeriesOptions.GetProductsBasedOnOptionsSelected(selectedToggles);
-                // Unlike the display path, an empty match here is not guarded, so products[0]
-                // requires at least one match.
-                productToAdd = products[0];
+                // As in the display path, with no match the first viable product is used.
+                productToAdd = products.Length != 0 ? products[0] : viableProductsInSeries[0];
             }
         }
         else
@@ -371,12 +371,13 @@ public class UIRightProductResultDisplay : MonoBehaviour
     {
         this.productToAdd = null; 
         ProductResult[] productToAdd;
-        // The selected toggles are used even when none are on, and the first result is taken
-        // without an empty check.
+        // The selected toggles are used even when none are on; with no match the first viable
+        // product is used, as in the display path.
         if (viableProductsInSeries.Length > 1)
         {
             UIAttributeToggle[] selectedToggles = productSeriesOptions.GetAttributetogglesThatAreOn(true);
             productToAdd = await productSeriesOptions.GetProductsBasedOnOptionsSelected(selectedToggles);
+            if (productToAdd.Length == 0) { productToAdd = viableProductsInSeries; }
         }
         else
         {

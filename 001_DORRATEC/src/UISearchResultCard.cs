@@ -51,6 +51,7 @@ public class UISearchResultCard : MonoBehaviour
         // Cancels image or series loads started for the previous content, then makes a new token
         // for later requests.
         cts.Cancel();
+        cts = new CancellationTokenSource();
         //splitting by product here kind of defeats the purpose now since there will be an additional product search per product by series...
         series = null;
         seriesID = seriesKey;
@@ -60,15 +61,12 @@ public class UISearchResultCard : MonoBehaviour
         txtName.text = this.products[0].description;
         tooltipController.tooltipText = this.products[0].description;
         SetProductImage();
-
-        // The image load above starts with the cancelled token, since the new source is only
-        // created here.
-        cts = new CancellationTokenSource();
     }
 
     public void PopulateCard(SeriesResult series)
     {
         cts.Cancel();
+        cts = new CancellationTokenSource();
         products = null;
         seriesID = series.id.ToString();
         this.series = series;
@@ -76,7 +74,6 @@ public class UISearchResultCard : MonoBehaviour
         tooltipController.tooltipText = series.description;
         SetSeriesImage();
         
-        cts = new CancellationTokenSource();
     }
 
     public void SetImageToPlaceholder()

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using DORRATEC;
 using TMPro;
@@ -493,32 +494,33 @@ public class UISearchResultsController : MonoBehaviour
 
         page = 0;
 
-        // Both display lists are added together; one of them may hold leftovers from the other
-        // search type.
-        UIManager.Instance.uiProductCatalogManager.ProductSearch.SetProductsAvailable(string.Format("Showing {0}/{1}", ProductsToDisplay.Count + SeriesToDisplay.Count, searchCount));
+        // Only the display list just sorted is counted; the other may hold leftovers from the
+        // other search type.
+        UIManager.Instance.uiProductCatalogManager.ProductSearch.SetProductsAvailable(string.Format("Showing {0}/{1}", seriesSearch != null ? SeriesToDisplay.Count : ProductsToDisplay.Count, searchCount));
         PopulateContainers(page);
         UIManager.Instance.uiProductCatalogManager.SearchFilterOptions.ValidateFilters(activeFilters);
         ValidateFilters(activeFilters);
     }
 
     /// <summary>
-    /// Consecutive filters with the same type value are merged into one group; for example brand:A,
-    /// brand:B, vsbData:X gives brand[A,B] and vsbData[X]. The merge only works when equal types
-    /// are next to each other.
+    /// Filters with the same type value, ignoring case, are merged into one group, in the order
+    /// each type first comes; for example brand:A, vsbData:X, brand:B gives brand[A,B] and
+    /// vsbData[X].
     /// </summary>
     public List<CategoryFilterResult> SortFiltersIntoOrGroups(List<UISearchFilter.FilterData> filtersToSort = null)
     {
         List<CategoryFilterResult> result = new List<CategoryFilterResult>();
         List<UISearchFilter.FilterData> filters = (filtersToSort == null) ? activeFilters : filtersToSort;
+        filters = filters.GroupBy(x => x.filterTypeValue, System.StringComparer.OrdinalIgnoreCase).SelectMany(x => x).ToList();
 
         string prevFilter = string.Empty;
         List<AttributeFilterResult> brands = new List<AttributeFilterResult>();
 
         for (int i = 0; i < filters.Count; i++)
         {
-            // The match is a case-insensitive substring test, so a type that is contained in the
-            // previous type joins its group.
-            if (prevFilter.CaseInsensitiveContains(filters[i].filterTypeValue)) //Filter is not new
+            // Equal types, ignoring case, are next to each other now, so a filter of the previous
+            // type joins its group.
+            if (string.Equals(prevFilter, filters[i].filterTypeValue, System.StringComparison.OrdinalIgnoreCase)) //Filter is not new
             {
                 AttributeFilterResult brand = new AttributeFilterResult
                 {

@@ -241,6 +241,15 @@ namespace AssemblyCSharp.Tests
             Assert.False(Catalog.productSearchResultDisplay.canadaFlagPanel.activeSelf);
             Assert.True(Catalog.productSearchResultDisplay.unitedStatesFlagPanel.activeSelf);
             Assert.False(Catalog.productSearchResultDisplay.optionsPrompt.gameObject.activeSelf);
+
+            // A series none of whose products is sold here shows its own details.
+            foreach (var product in Store.Products.OfType<JsonObject>().Where(p => (long)p["series"] == 1008))
+                product["unavailability"] = JsonNode.Parse("{\"default\":{\"country\":[{\"id\":6251999}]}}");
+            Search(1, "L40");
+            Do($"click {Card0}");
+            Assert.Equal("Wall Lavatory L40", Text(Detail + "/productTitle"));
+            Assert.Equal("--", Text(Detail + "/productNumber"));
+            Assert.Equal("Price : 400.00 CAD", Text(Detail + "/priceForProduct"));
         }
 
         [Fact]
@@ -248,6 +257,14 @@ namespace AssemblyCSharp.Tests
         {
             RequestQueries.Location = Canada;
             Open();
+            // No product shown yet (its series could not be fetched): the copy holds no features.
+            Search(0, "S100");
+            Environment.SetEnvironmentVariable("API_BASE_URL", "http://127.0.0.1:9");
+            Do($"click {Card0}");
+            Environment.SetEnvironmentVariable("API_BASE_URL", BaseUrl);
+            Assert.Equal("", Exceptions($"click {Detail}/CopyButton"));
+            Assert.EndsWith("\n\nFeatures\n\n", GUIUtility.systemCopyBuffer);
+
             Search(1, "S100");
             Do($"click {Card0}\nclick {Detail}/CopyButton");
             Assert.Equal("Stainless Partition S100 Satin, 58\nS100-SAT-58\nDorratec\nPrice : 1550.00 CAD\n\nFeatures\n\nMaterial\nStainless Steel\n\n", GUIUtility.systemCopyBuffer);
@@ -388,7 +405,7 @@ namespace AssemblyCSharp.Tests
             UISearchFilter.FilterData F(string type, string value) => new UISearchFilter.FilterData { filterTypeValue = type, selectedFilterValue = value };
 
             var groups = results.SortFiltersIntoOrGroups(new() { F("brand", "A"), F("Brand", "B"), F("vsbData", "X"), F("brand", "C") });
-            Assert.Equal(new[] { "brand:A,B", "vsbData:X", "brand:C" }, groups.Select(g => g.value + ":" + string.Join(",", g.values.Select(v => v.value))));
+            Assert.Equal(new[] { "brand:A,B,C", "vsbData:X" }, groups.Select(g => g.value + ":" + string.Join(",", g.values.Select(v => v.value))));
 
             // Without a search there is nothing to refine.
             results.AddFilter(F("brand", "Dorratec"));

@@ -20,6 +20,7 @@ namespace AssemblyCSharp.Tests
         const string Cards = "UIMySpecManager/drawingsContainer/";
         const string Strip = "DrawingEditorManager/productEditorsUI/productEditorsContainer/";
         const string Panel = "UIProductCatalogManager/productSearchResultDisplay";
+        const string Hinge = "{\"key\":\"hinge\",\"name\":\"Hinge\",\"isOption\":true,\"values\":[{\"description\":\"Left\",\"value\":\"Left\"}]}";
 
         static UISpecDrawingController Card(string id) => UIManager.Instance.uiMySpecManager.uiSpecDrawingControllers.First(c => c.Drawing.DrawingID == id);
 
@@ -194,6 +195,13 @@ namespace AssemblyCSharp.Tests
             Do($"click {Panel}/productSeriesOptions/optionsContainer/finish:Black/toggle\ncall {Panel}.AddProductToDrawing\nwait 0.1");
             Assert.Equal(new long[] { 5002, 5013, 5008 }, Saved("32"));
             Assert.Equal(new[] { "5002", "5013", "5008" }, Names<UIProductEditorController>(editor.productEditorsUI));
+
+            // An option value that no product of the series carries matches none: the product
+            // shown, the series' first, is added.
+            Store.Series.OfType<JsonObject>().First(s => (long)s["id"] == 1004)["attributes"]["hinge"] = JsonNode.Parse(Hinge);
+            Search("D300");
+            Do($"click {Panel}/productSeriesOptions/optionsContainer/finish:Satin/toggle\ncall {Panel}.AddProductToDrawing\nwait 0.1");
+            Assert.Equal(new long[] { 5002, 5013, 5008, 5009 }, Saved("32"));
         }
 
         [Fact]
@@ -208,6 +216,16 @@ namespace AssemblyCSharp.Tests
             Assert.Equal(new long[] { 5009 }, created["products"].AsArray().Select(p => (long)p["id"]));
             Assert.Equal("1 - 1 of 1 Products", Card((string)created["id"]).productQuantity.text);
             Assert.NotNull(DrawingEditorManager.Instance.CurrentDrawing.mainProduct);
+
+            // An option value that no product of the series carries matches none: the drawing
+            // gets the series' first product.
+            Store.Series.OfType<JsonObject>().First(s => (long)s["id"] == 1004)["attributes"]["hinge"] = JsonNode.Parse(Hinge);
+            Do("call StateManager.EnterStateTrigger RoomEdit3D\nwait 0.1");
+            Search("D300");
+            Do($"call {Panel}.CreateNewDrawing\nwait 0.1");
+            var second = (JsonObject)((JsonArray)Spec21["drawings"]).Last();
+            Assert.NotSame(created, second);
+            Assert.Equal(new long[] { 5009 }, second["products"].AsArray().Select(p => (long)p["id"]));
         }
 
         [Fact]

@@ -35,7 +35,7 @@ namespace DORRATEC
 
         private int count = 1;
         private List<GameObject> productDataUIItems = new List<GameObject>();
-        private List<(string, string)> currentProductData;
+        private List<(string, string)> currentProductData = new List<(string, string)>();
 
         #region Download Materials
 
@@ -232,6 +232,7 @@ namespace DORRATEC
                 Destroy(item);
             }
             productDataUIItems.Clear();
+            currentProductData.Clear();
 
             // Only the Revit id is reset here; the spec sheet id is overwritten by the next
             // SetSpecSheetFileId call.
