@@ -210,9 +210,9 @@ public class UITabsMaterialManager : MonoBehaviour
         else
         {
             // Integer division groups tiles into rows of three, e.g. index 7 of 10 tiles: row 2 of
-            // last row 3, value 1 - 2/3 ≈ 0.33. With one tile the divisor is 0, and an index of -1
-            // gives row 0.
-            materialsContainerScrollbar.value = (1f - ((selectedMaterialTileIndex / 3) / ((materialTileObjects.Count - 1) / 3 * 1f)));
+            // last row 3, value 1 - 2/3 ≈ 0.33. With one row the divisor is kept at 1, so the value
+            // is 1, and an index of -1 gives row 0.
+            materialsContainerScrollbar.value = (1f - ((selectedMaterialTileIndex / 3) / (Math.Max(1, (materialTileObjects.Count - 1) / 3) * 1f)));
         }
     }
 

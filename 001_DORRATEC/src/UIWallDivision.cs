@@ -24,8 +24,8 @@ public class UIWallDivision : MonoBehaviour
     }
 
     /// <summary>
-    /// float.Parse throws on empty or non-numeric text, using the current culture's decimal
-    /// separator.
+    /// Empty or non-numeric text, read with the current culture's decimal separator, changes
+    /// nothing.
     /// </summary>
     public void InputValueChanged()
     {
@@ -35,12 +35,13 @@ public class UIWallDivision : MonoBehaviour
         {
             // The slider value is the height as a fraction of the ceiling. With a 2.4 m ceiling,
             // an entry of 1.2 gives 0.5.
-            divisionPercentage = float.Parse(metersInput.text) / MeshCreator.instance.ceilingHeight;
+            if (!float.TryParse(metersInput.text, out float meters)) return;
+            divisionPercentage = meters / MeshCreator.instance.ceilingHeight;
         }
         else
         {
-            float feet = float.Parse(feetInput.text);
-            float inches = float.Parse(inchesInput.text);
+            if (!float.TryParse(feetInput.text, out float feet)) return;
+            if (!float.TryParse(inchesInput.text, out float inches)) return;
             divisionPercentage = Utils.FootAndInchToMetre(feet,inches) / MeshCreator.instance.ceilingHeight;
         }
         // Set without notify so this does not retrigger SliderValuechanged; the editor is then

@@ -373,7 +373,7 @@ namespace AssemblyCSharp.Tests
         [Fact]
         public void MountHeightsAreTheProductsParsableOffsetsInOrderStartingAtStandard()
         {
-            var product = new GameObject("Product").AddComponent<ProductObject>();
+            var product = new GameObject("Product", typeof(AssetMetadata)).AddComponent<ProductObject>();
             var offsets = new ProductResult.FileUnityMountingOffsets { mountHeight = "36", handicapHeight = "30", childHeight = "low", mountTop = "" };
             product.product = new ProductResult { file = new ProductResult.ProductResultFile { unity = new ProductResult.ProductResultFileUnity { mountingOffsets = offsets } } };
             product.currentOffsetHeight = new OffsetHeight(12f, OffsetHeight.HeightName.Undefined, "");
@@ -385,6 +385,25 @@ namespace AssemblyCSharp.Tests
             Assert.False(product.SetCurrentOffsetHeight(OffsetHeight.HeightName.Child));
             Assert.True(product.SetCurrentOffsetHeight(OffsetHeight.HeightName.Handicap));
             Assert.Equal(30f, product.GetCurrentOffsetHeightValue());
+
+            // A smart configuration, the only one of its attribute, brings its own offsets: the
+            // height selected takes its new value, read with a dot on a machine with decimal commas.
+            product.assetMetadata.smartAssets = new AssetMetadata.SmartAssets();
+            product.assetMetadata.smartAssets.configurations.Add(new SeriesConfiguration { isOption = true, attributeKey = "mount", attributesName = "Low", FBX = { new GameObject("Low") },
+                selectedMaterial = "", hasMountingOffset = true, selectedOffset = new ProductResult.FileUnityMountingOffsets { mountHeight = "36", handicapHeight = "28.5" } });
+            product.SetSmartAssetConfiguration(new[] { new ProductAttributeData { attributeKey = "mount", value = "Low" } });
+            CultureInfo culture = CultureInfo.CurrentCulture, commas = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            (commas.NumberFormat.NumberDecimalSeparator, commas.NumberFormat.NumberGroupSeparator) = (",", ".");
+            CultureInfo.CurrentCulture = commas;
+            try { product.UpdateMountHeights(); }
+            finally { CultureInfo.CurrentCulture = culture; }
+            Assert.Equal(28.5f, product.GetCurrentOffsetHeightValue());
+
+            // Connected straight to a product, it sits at its lowest height above the floor, wherever the parent stands.
+            var parent = new GameObject("Parent").AddComponent<ProductObject>();
+            parent.transform.position = new Vector3(2f, 0.5f, 1f);
+            Assert.True(product.Connect(parent, null));
+            Assert.Equal(Utils.InchToMetre(28.5f), product.transform.position.y, 4);
 
             // Without a standard height the product stays unmounted.
             product.product.file.unity.mountingOffsets = new ProductResult.FileUnityMountingOffsets { handicapHeight = "30" };

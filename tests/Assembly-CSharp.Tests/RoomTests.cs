@@ -158,6 +158,12 @@ namespace AssemblyCSharp.Tests
 
             Do(Mouse(4f, 3f, $"\"{Editor}Point 2\"") + "\npress left\n" + Mouse(7f, 3f) + "\nrelease left");
             Assert.Equal("0,1 4,1 5,3 0,3", Plan);
+
+            // A press on the handle without a drag leaves nothing for the next drag to take.
+            Do(Mouse(1f, 0.9f, handle) + "\npress left\nrelease left");
+            Do(Mouse(4f, 1f, $"\"{Editor}Point 1\"") + "\npress left\n" + Mouse(4f, 2f) + "\nrelease left");
+            Do(Mouse(1f, 0.9f, handle) + "\npress left\n" + Mouse(1f, 0.4f) + "\nrelease left");
+            Assert.Equal("0,0.5 4,1.5 5,3 0,3", Plan);
         }
 
         [Fact]
@@ -233,6 +239,10 @@ namespace AssemblyCSharp.Tests
             Click(2f, 0f);
             Do($"click {Editor}wallOptions/Divisions\ncall {Divisions}/SlidersContainer/AddSliderIcon.set_value 0.95\nclick {Divisions}/Close");
             Assert.Equal(9, MeshCreator.instance.wallProperties[0].division.Count);
+            // Closed at ten, the editor opens for a wall of one division with its add slider.
+            Click(4f, 2f);
+            Do($"click {Editor}wallOptions/Divisions");
+            Assert.True(Scene.Find(Divisions + "/SlidersContainer/AddSliderIcon").activeSelf);
         }
 
         [Fact]
@@ -272,6 +282,13 @@ namespace AssemblyCSharp.Tests
             Assert.True(UIGuestLogin.Instance.popUp.activeSelf);
             Assert.False(Scene.Find("UIWarningWindow").activeSelf);
             Assert.Equal("Room 3", Texts(Templates + "specRoomTemplatesContainer"));
+
+            // The project's cards offer no delete when its config names no project.
+            lock (Store.Gate) Store.ProjectConfigs["11"]["config"][0]["projectId"] = "";
+            Open("21");
+            string washroom = Templates + "projectRoomTemplatesContainer/RoomTemplate_Washroom";
+            Do($"mouse 10 10 {washroom}");
+            Assert.False(Scene.Find(washroom + "/deleteButton").activeSelf);
         }
 
         [Fact]
@@ -321,6 +338,15 @@ namespace AssemblyCSharp.Tests
             Assert.False(finishes.materialHighlight.activeSelf);
             Do("click UITabsMaterialManager/Tiles");
             Assert.Equal(("Paint", true, false), (finishes.productTile.text, Scene.Find("UITabsMaterialManager/Panels/Tiles").activeSelf, Scene.Find("UITabsMaterialManager/Panels/Paint").activeSelf));
+        }
+
+        [Fact]
+        public void FinishesOfOneRowShowTheirListAtTheTop()
+        {
+            Scene.Get<UITabsMaterialManager>().materialTiles.RemoveRange(3, 2);
+            Open("21");
+            Do("mouse 960 30\npress left\nrelease left\nwait 0.1\ncall UITabsMaterialManager.ShowHighlightedTile\nwait 0.1");
+            Assert.Equal(1f, Scene.Get<UITabsMaterialManager>().materialsContainerScrollbar.value);
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using DORRATEC.NetworkService;
 using Newtonsoft.Json;
@@ -52,9 +53,9 @@ namespace DORRATEC
             gameObject.transform.eulerAngles = Vector3.zero;
 
             MeshRenderer[] meshRenderers = GetComponentsInChildren<MeshRenderer>();
-            // Bounds keeps whatever it held from an earlier call, so calling this again only grows
-            // the box. A product with no mesh renderers gets a zero-size box at its origin.
-            bounds.center = Vector3.zero; // backup just in case
+            // The box starts empty at the origin on each call, so it always includes the origin. A
+            // product with no mesh renderers gets a zero-size box at its origin.
+            bounds = new Bounds(Vector3.zero, Vector3.zero); // backup just in case
 
             foreach (MeshRenderer m in meshRenderers)
             {
@@ -81,7 +82,7 @@ namespace DORRATEC
         /// <summary>
         /// Rebuilds the list from the product's mounting offsets, sorts it by height and picks
         /// Standard only when no height is selected yet. If the product has no Standard entry, the
-        /// selection stays unchanged.
+        /// selection stays unchanged. A height already selected takes the rebuilt entry of its name.
         /// </summary>
         public void UpdateMountHeights()
         {
@@ -95,6 +96,10 @@ namespace DORRATEC
             if (currentOffsetHeight.heightName == OffsetHeight.HeightName.None)
             {
                 SetCurrentOffsetHeight(OffsetHeight.HeightName.Standard);
+            }
+            else
+            {
+                SetCurrentOffsetHeight(currentOffsetHeight.heightName);
             }
         }
 
@@ -138,9 +143,9 @@ namespace DORRATEC
         private void TryAddOffsetHeight(string heightValueStr, OffsetHeight.HeightName heightName)
         {
             float heightValue = 0f;
-            // TryParse uses the current culture, so the decimal separator it accepts depends on
-            // the machine's locale.
-            if (!string.IsNullOrEmpty(heightValueStr) && float.TryParse(heightValueStr, out heightValue))
+            // The heights come from the API with a dot as the decimal separator, whatever the
+            // machine's locale.
+            if (!string.IsNullOrEmpty(heightValueStr) && float.TryParse(heightValueStr, NumberStyles.Float, CultureInfo.InvariantCulture, out heightValue))
             {
                 AddOrUpdateOffsetHeight(heightValue, heightName, heightValueStr);
             }
@@ -219,10 +224,10 @@ namespace DORRATEC
                 if (availableOffsetHeights.Count > 0)
                 {
                     currentOffsetHeight = availableOffsetHeights[0];
-                    // Heights are stored in inches and converted to metres. The parent's world x
-                    // position is subtracted from the local y offset.
+                    // Heights are stored in inches and converted to metres. The parent's world
+                    // height is subtracted, so the product sits at its height above the floor.
                     transform.localPosition = new Vector3(0f,
-                        Utils.InchToMetre(availableOffsetHeights[0].heightValue) - parentProduct.transform.position.x,
+                        Utils.InchToMetre(availableOffsetHeights[0].heightValue) - parentProduct.transform.position.y,
                         0f);
                 }
                 else
@@ -400,9 +405,7 @@ namespace DORRATEC
                     ConfigureSmartAssetMaterials(selectedAttribute);
                 }
 
-                // This uses the group's first entry's flag, not the selected entry's flag as the
-                // second pass does.
-                if (attributeGroup[0].hasMountingOffset)
+                if (selectedAttribute.hasMountingOffset)
                 {
                     ConfigureSmartAssetMountingOffsets(selectedAttribute);
                 }

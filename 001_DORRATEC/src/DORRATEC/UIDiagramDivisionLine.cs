@@ -15,7 +15,7 @@ namespace DORRATEC
         //========================================================================================================//
         public float SetDivision(float heightPercent)
         {
-            transform.localPosition = new Vector3(transform.localPosition.z, heightPercent * diagramHeight, transform.localPosition.z);
+            transform.localPosition = new Vector3(transform.localPosition.x, heightPercent * diagramHeight, transform.localPosition.z);
             // heightPercent is a share of the ceiling height; 0.5 with a 2.4 m ceiling gives 1.2
             // m.
             float height = MeshCreator.instance.ceilingHeight * heightPercent;

@@ -80,13 +80,13 @@ namespace DORRATEC {
             foreach (UIRoomTabController tab in tabs) {
                 // Tabs are matched by TabInfo reference, not by tabId.
                 if (tab.tabInfo != tabinfo) {
-                    tab.tabInfo.tabIcon.color = tabInactive;
+                    tab.tabInfo.tabIcon.color = iconInactive;
                     tab.tabInfo.title.color = tabInactive;
                     tab.tabInfo.barImage.enabled = false;
                     tab.tabInfo.barImage.color = tabInactive;
                 } else {
 
-                    tab.tabInfo.tabIcon.color = tabActive;
+                    tab.tabInfo.tabIcon.color = iconActive;
                     tab.tabInfo.title.color = tabActive;
                     tab.tabInfo.barImage.enabled = true;
                     tab.tabInfo.barImage.color = tabActive;

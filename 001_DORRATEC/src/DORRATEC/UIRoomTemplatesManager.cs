@@ -52,10 +52,11 @@ namespace DORRATEC
                     var uiRoomTemplate = go.GetComponent<UIRoomTemplate>();
 
                     // With no project id configured, project cards cannot be deleted, so their
-                    // delete button is hidden.
+                    // delete button is hidden and dropped, so that hovering the card shows none.
                     if (string.IsNullOrEmpty(ProjectConfigManager.Instance.GetProjectId()))
                     {
                         uiRoomTemplate.deleteButton.SetActive(false);
+                        uiRoomTemplate.deleteButton = null;
                     }
 
                     uiRoomTemplate.roomTemplatesManager = this;

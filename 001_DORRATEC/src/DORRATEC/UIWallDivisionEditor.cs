@@ -167,6 +167,7 @@ namespace DORRATEC
             }
             wallDivisionSliders.Clear();
             wallDivisionLines.Clear();
+            AddSliderIcon.gameObject.SetActive(true);
         }
 
         /// <summary>

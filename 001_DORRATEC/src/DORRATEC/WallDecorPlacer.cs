@@ -28,7 +28,7 @@ namespace DORRATEC
 
         private void Update()
         {
-            if (StateManager.Instance.isCurrentState(VSBState.RoomEdit2D))
+            if (StateManager.Instance.isCurrentState(VSBState.RoomEdit2D) || holdingWallObj)
             {
                 if (draggingWallObj && Input.GetMouseButtonUp(0))
                 {

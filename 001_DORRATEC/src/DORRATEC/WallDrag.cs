@@ -56,6 +56,8 @@ namespace DORRATEC
         private void CalulateFollowPointOffsets()
         {
             Vector3 offset = Vector3.zero;
+            // A press without a drag gets no OnEndDrag, so old offsets are cleared here too.
+            followPointOffset.Clear();
             foreach (UIFollowPoint follow in linkedWallPoints)
             {
                 // Offsets are taken from worldLocation, so OnPointerDown has to set worldLocation
