@@ -14,6 +14,11 @@ public class GlowComposite : MonoBehaviour
         _compositeMat = new Material(Shader.Find("Hidden/GlowComposite"));
     }
 
+    void OnDestroy()
+    {
+        DestroyImmediate(_compositeMat);
+    }
+
     /// <summary>
     /// Runs after this camera renders, also in edit mode; pass 0 writes the final frame into dst.
     /// </summary>

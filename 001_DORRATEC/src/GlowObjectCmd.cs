@@ -22,8 +22,10 @@ public class GlowObjectCmd : MonoBehaviour
         if (outlineEnabled)
         {
             LayerMask rawLayer = this.gameObject.layer;
-            // Remember the current layer so that turning the outline off can put it back.
-            previousLayer = rawLayer;
+            // Remember the current layer so that turning the outline off can put it back; a second
+            // call while outlined keeps the layer from before the first.
+            if (rawLayer != LayerMask.NameToLayer("OverUI"))
+                previousLayer = rawLayer;
             // Only this object changes layer; child objects keep their own layers.
             this.transform.gameObject.layer = LayerMask.NameToLayer("OverUI");
         }

@@ -62,6 +62,12 @@ public class UIFade : MonoBehaviour
                     }
                 }
             }
+            else
+            {
+                // With no images there is nothing to fade, so the fade ends at once.
+                isCoroutineRunning = false;
+                StopCoroutine(co);
+            }
 
             yield return new WaitForEndOfFrame();
             t += Time.deltaTime / FadeDuration;

@@ -33,6 +33,7 @@ public class UIFollowTarget : MonoBehaviour
 
     public void UpdateTarget(Transform newTarget)
     {
+        target = newTarget;
         rt = GetComponent<RectTransform>();
         pos = mainCam.WorldToScreenPoint(newTarget.position);
         rt.position = pos;

@@ -557,23 +557,23 @@ public class UILoginManager : MonoBehaviour
     }
 
     /// <summary>
-    /// 0 login password, 1 new password, 2 confirm password. Each flips between Pin and Standard,
-    /// and ForceLabelUpdate redraws the text at once.
+    /// 0 login password, 1 new password, 2 confirm password. Each flips between Password and
+    /// Standard, and ForceLabelUpdate redraws the text at once.
     /// </summary>
     public void OnShowPasswordToggle(int field)
     {
         switch (field)
         {
             case 0:
-                passwordField.contentType = passwordField.contentType == TMP_InputField.ContentType.Pin ? TMP_InputField.ContentType.Standard : TMP_InputField.ContentType.Pin;
+                passwordField.contentType = passwordField.contentType == TMP_InputField.ContentType.Password ? TMP_InputField.ContentType.Standard : TMP_InputField.ContentType.Password;
                 passwordField.ForceLabelUpdate();
                 break;
             case 1:
-                newPasswordField.contentType = newPasswordField.contentType == TMP_InputField.ContentType.Pin ? TMP_InputField.ContentType.Standard : TMP_InputField.ContentType.Pin;
+                newPasswordField.contentType = newPasswordField.contentType == TMP_InputField.ContentType.Password ? TMP_InputField.ContentType.Standard : TMP_InputField.ContentType.Password;
                 newPasswordField.ForceLabelUpdate();
                 break;
             case 2:
-                confirmPasswordField.contentType = confirmPasswordField.contentType == TMP_InputField.ContentType.Pin ? TMP_InputField.ContentType.Standard : TMP_InputField.ContentType.Pin;
+                confirmPasswordField.contentType = confirmPasswordField.contentType == TMP_InputField.ContentType.Password ? TMP_InputField.ContentType.Standard : TMP_InputField.ContentType.Password;
                 confirmPasswordField.ForceLabelUpdate();
                 break;
         }
@@ -594,6 +594,10 @@ public class UILoginManager : MonoBehaviour
 
     public async void SetEmail(string email)
     {
+        // Another address counts as unchecked until the remote check below answers for it.
+        if (email != signUp.email)
+            signUp.email = "";
+
         if(string.IsNullOrEmpty(email))
         {
             emailField.gameObject.GetComponent<UILoginRequiredField>().ShowError();
@@ -638,6 +642,7 @@ public class UILoginManager : MonoBehaviour
         if (string.IsNullOrEmpty(newPass))
         {
             newPasswordField.gameObject.GetComponent<UILoginRequiredField>().ShowError();
+            signUp.password = "";
             return;
         }
 
@@ -663,6 +668,7 @@ public class UILoginManager : MonoBehaviour
         if (string.IsNullOrEmpty(confirmPass))
         {
             confirmPasswordField.gameObject.GetComponent<UILoginRequiredField>().ShowError();
+            signUp.confirmPassword = "";
             return;
         }
 
@@ -686,6 +692,7 @@ public class UILoginManager : MonoBehaviour
         if(string.IsNullOrEmpty(firstName))
         {
             firstNameField.gameObject.GetComponent<UILoginRequiredField>().ShowError();
+            signUp.firstName = "";
             return;
         }
 
@@ -699,6 +706,7 @@ public class UILoginManager : MonoBehaviour
         if (string.IsNullOrEmpty(lastName))
         {
             lastNameField.gameObject.GetComponent<UILoginRequiredField>().ShowError();
+            signUp.lastName = "";
             return;
         }
 
@@ -724,12 +732,12 @@ public class UILoginManager : MonoBehaviour
     {
         AnalyticsManager.instance.recordEvent("Sign Up - Step 2");
 
-        // These setters only write signUp when input is valid. Fields left over from an earlier
-        // valid attempt stay set and can satisfy the check below.
+        // These setters write signUp from the fields, and blank it for empty or invalid input, so
+        // nothing left over from an earlier attempt satisfies the check below.
         SetFirstName(firstNameField.text);
         SetLastName(lastNameField.text);
         // SetEmail is async and not awaited, so it runs only up to its remote check. signUp.email
-        // may still hold an earlier result when tested below.
+        // keeps a result only for the same address, so another one is refused until checked.
         SetEmail(emailField.text);
         SetNewPassword(newPasswordField.text);
         SetConfirmPassword(confirmPasswordField.text);

@@ -60,8 +60,9 @@ public class UIQuickStartWindowController : MonoBehaviour
 
     IEnumerator I_ShowSignUp() {
         // Step count is the height gap over animationStep, so 920 down to 720 is 200/30 ≈ 6.7
-        // steps of about 0.03 s each.
-        float stepDuration = animationDuration / ((rectTransform.sizeDelta.y - signupHeight) / animationStep);
+        // steps of about 0.03 s each; a window below the sign-up height grows to it instead.
+        float stepDuration = animationDuration / (Mathf.Abs(rectTransform.sizeDelta.y - signupHeight) / animationStep);
+        float step = rectTransform.sizeDelta.y > signupHeight ? animationStep : -animationStep;
 
         loginExpandButton.SetActive(false);
         loginPanel.SetActive(false);
@@ -70,7 +71,7 @@ public class UIQuickStartWindowController : MonoBehaviour
         // Float accumulation can overshoot or undershoot by one step, which is why the final
         // height is assigned after the loop.
         for (float i=0; i<animationDuration; i+=stepDuration) {
-            rectTransform.sizeDelta = new Vector2(rectTransform.sizeDelta.x, rectTransform.sizeDelta.y-animationStep);
+            rectTransform.sizeDelta = new Vector2(rectTransform.sizeDelta.x, rectTransform.sizeDelta.y-step);
             yield return new WaitForSeconds(stepDuration);
         }
 

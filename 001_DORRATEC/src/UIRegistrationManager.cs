@@ -266,10 +266,17 @@ public class UIRegistrationManager : MonoBehaviour
     }
 
     /// <summary>
-    /// A pick from the list is already a valid item, so no name matching is needed.
+    /// A pick from the list is already a valid item, so no name matching is needed; as with a typed
+    /// country, the state and city are reset.
     /// </summary>
     public void OnCountryDropdownSelect(ListItem listItem) {
         selectedCountry = listItem;
+
+        //reset dependencies
+        statesField.text = "";
+        citiesField.text = "";
+        selectedState = null;
+        selectedCity = null;
 
         countriesField.text = selectedCountry.value;
         countriesDropdownListToggle.isOn = false;
@@ -281,6 +288,8 @@ public class UIRegistrationManager : MonoBehaviour
 
     public void OnStateDropdownSelect(ListItem listItem) {
         selectedState = listItem;
+        citiesField.text = "";
+        selectedCity = null;
 
         statesField.text = selectedState.value;
         statesDropdownListToggle.isOn = false;
@@ -405,6 +414,9 @@ public class UIRegistrationManager : MonoBehaviour
         countriesField.text = "";
         statesField.text = "";
         citiesField.text = "";
+        // The stored values go with the texts, so a cleared form does not pass the checks.
+        companyName = companyAddress = companyPostcode = "";
+        selectedCountry = selectedState = selectedCity = null;
         // Back to the blank option, which counts as no type.
         companyTypesDropdown.value = 0;
     }

@@ -210,8 +210,12 @@ public class UISettingsManager : MonoBehaviour
         Screen.fullScreenMode = enable ? FullScreenMode.ExclusiveFullScreen : FullScreenMode.Windowed;
 
         // With no saved index, this returns 0, so resolutionList must not be empty. A saved index
-        // beyond the list throws here.
+        // beyond the list falls back to the recommended one, as in CheckPlayerPrefs.
         int index = PlayerPrefs.GetInt("RESOLUTION_INDEX");
+        if (index >= resolutionList.Count)
+        {
+            index = recommendedResolutionIndex;
+        }
 
         Screen.SetResolution(resolutionList[index].x, resolutionList[index].y, isFullscreen);
 

@@ -83,8 +83,8 @@ public class UITooltip : MonoBehaviour
     {
         pos = transform.position;
         // Moves off-screen rather than disabling, so the tooltip stays active and its old position
-        // is restored afterwards.
-        transform.position = new Vector3(1000f, 1000f, 0);
+        // is restored afterwards; the offset is past the screen's size, whatever the resolution.
+        transform.position = new Vector3(Screen.width + 1000f, Screen.height + 1000f, 0);
     }
 
     protected void OnScreenshot2DEditEnd()

@@ -121,6 +121,11 @@ public class UIUserSettingsManager : MonoBehaviour
             newPasswordErrorText.text = "Please input a minimum of 9 characters with at " +
                 "least 1 letter and number.";
         }
+        // A confirmation typed earlier is checked again against the new entry.
+        if (!string.IsNullOrEmpty(confirmPasswordField.text))
+        {
+            OnConfirmPasswordEdit(confirmPasswordField.text);
+        }
     }
 
     public void OnConfirmPasswordEdit(string confirmPass)
@@ -131,7 +136,7 @@ public class UIUserSettingsManager : MonoBehaviour
             return;
         }
         // This compares against the accepted new password, which is "" when the new entry failed
-        // the rules. Editing the new password later does not recheck the confirmation.
+        // the rules. Editing the new password later runs this check again.
         if (string.Equals(confirmPass, newPassword))
         {
             isConfirmPasswordMatch = true;

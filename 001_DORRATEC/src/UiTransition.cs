@@ -51,9 +51,9 @@ public class UiTransition : MonoBehaviour
 		// between two listed states changes nothing.
 		if (State.Contains(currentState) && !State.Contains(previousState))
 		{			
-			// The same enumerator is reused, so a running fade is stopped before t and endValue
-			// are reset.
-			if (isCoroutineRunning) StopCoroutine(co);
+			// The same enumerator is reused, so a running fade, or one still waiting out its
+			// delay, is stopped before t and endValue are reset; restarted, it goes on past the delay.
+			StopCoroutine(co);
 
 			endValue = 1;
 			t = 0;
@@ -64,7 +64,7 @@ public class UiTransition : MonoBehaviour
 
 		if (State.Contains(previousState) && !State.Contains(currentState))
 		{
-			if (isCoroutineRunning) StopCoroutine(co);
+			StopCoroutine(co);
 
 			endValue = 0;
 			t = 0;

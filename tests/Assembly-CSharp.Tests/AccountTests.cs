@@ -85,6 +85,8 @@ namespace AssemblyCSharp.Tests
             LogInThroughTheScreen("demo@example.com", "Demo1234");
             Assert.Equal("You entered an incorrect email, password or both.", Text(LoginPanel + "loginErrorText"));
             Assert.Equal("", Text(LoginPanel + "usernameErrorText"));
+            Do("call UILoginManager.OnShowPasswordToggle 0");
+            Assert.Equal(TMP_InputField.ContentType.Password, Manager.passwordField.contentType);
 
             Do($"click {LoginPanel}rememberMeToggle");
             LogInThroughTheScreen("demo@example.com", "Demo1234!");
@@ -139,8 +141,12 @@ namespace AssemblyCSharp.Tests
         {
             StartAtLogin();
             Do($"call UILoginManager/uiQuickStartWindowController.ShowSignUp\nwait 0.5\ntype {SignUp}firstNameField \"\"");
-            Assert.Equal(720f, ((RectTransform)Manager.uiQuickStartWindowController.transform).sizeDelta.y);
+            var window = (RectTransform)Manager.uiQuickStartWindowController.transform;
+            Assert.Equal(720f, window.sizeDelta.y);
             Assert.Equal("Required.", Text(SignUp + "firstNameFieldError"));
+            window.sizeDelta = new Vector2(window.sizeDelta.x, Manager.uiQuickStartWindowController.originalHeight);
+            Do("call UILoginManager/uiQuickStartWindowController.ShowSignUp\nwait 0.5");
+            Assert.Equal(720f, window.sizeDelta.y);
 
             SignUpPageOne("Demo@example.com", "abcdefgh", "abcdefgh");
             Assert.Equal("Email has already been taken.", Text(SignUp + "emailErrorText"));
@@ -151,6 +157,12 @@ namespace AssemblyCSharp.Tests
             Assert.Equal("Please input valid email address.", Text(SignUp + "emailErrorText"));
             SignUpPageOne("sam@example.com", "Secret1234", "Secret12345");
             Assert.Equal("The password and confirmation password do not match.", Text(SignUp + "confirmPasswordErrorText"));
+            // Continued with a taken address whose check has not answered yet: the earlier free one does not count.
+            Do($"type {SignUp}confirmPasswordField Secret1234");
+            Manager.emailField.SetTextWithoutNotify("demo@example.com");
+            Do("call UILoginManager.OnSignUpContinueButton");
+            Assert.False(Scene.Find("UILoginManager/registrationBackgroundPanel").activeSelf);
+            Assert.Equal("Email has already been taken.", Text(SignUp + "emailErrorText"));
 
             SignUpPageOne("sam@example.com", "Secret1234", "Secret1234");
             Assert.True(Scene.Find("UILoginManager/registrationBackgroundPanel").activeSelf);
@@ -171,6 +183,12 @@ namespace AssemblyCSharp.Tests
 
             Do($"type {Registration}/countriesField canada\ntype {Registration}/statesField q");
             Assert.Equal(new[] { "Quebec" }, Registrar.stateItemListTransform.GetComponentsInChildren<UIRegistrationListItem>().Select(i => i.listItemName.text));
+            // Another state picked from the list clears the city; another country clears both.
+            string row = $"{Registration}/stateItemListTransform/stateListItemPrefab(Clone)";
+            Do($"click {row}\ntype {Registration}/citiesField Montreal\ncall {Registration}.SearchStates ont\nclick {row}");
+            Assert.Equal("Ontario|", Registrar.statesField.text + "|" + Registrar.citiesField.text);
+            Do($"type {Registration}/citiesField Toronto\ncall {Registration}.SearchCountries uni\nclick {Registration}/countryItemListTransform/countryListItemPrefab(Clone)");
+            Assert.Equal("United States||", Registrar.countriesField.text + "|" + Registrar.statesField.text + "|" + Registrar.citiesField.text);
             Do($"type {Registration}/companyNameField Lee Studio\ncall {Registration}.ConfirmInformation\nwait 0.3");
             Assert.Equal("Required.", Text(Registration + "/companyAddressRequiredField/errorText"));
             Assert.Equal("Required.", Text(Registration + "/statesFieldError"));
@@ -275,6 +293,11 @@ namespace AssemblyCSharp.Tests
             Do($"type {panel}currentPasswordField Wrong1234\ntype {panel}newPasswordField Fresh5678\ntype {panel}confirmPasswordField Fresh5678\ncall UIUserSettingsManager.OnSaveNewPasswordButton");
             Assert.Equal("Password entered is incorrect", Text(panel + "currentPasswordErrorText"));
             Assert.True(profile.closeChangePasswordPanel.activeSelf);
+            // The new password changed after its confirmation no longer matches it.
+            Do($"type {panel}newPasswordField Other5678\ntype {panel}currentPasswordField Demo1234!\ncall UIUserSettingsManager.OnSaveNewPasswordButton");
+            Assert.Equal("The new password and confirmation password do not match.", Text(panel + "confirmPasswordErrorText"));
+            Assert.Equal("Demo1234!", Store.UserByEmail("demo@example.com")["password"].ToString());
+            Do($"type {panel}newPasswordField Fresh5678");
 
             Do($"type {panel}currentPasswordField Demo1234!\ncall UIUserSettingsManager.OnSaveNewPasswordButton");
             Assert.Equal("Fresh5678", Store.UserByEmail("demo@example.com")["password"].ToString());
@@ -319,6 +342,11 @@ namespace AssemblyCSharp.Tests
             Assert.Equal("[ ] [x] [ ] [x] [ ] [ ] [x]", string.Join(" ", new[] { "remoteShowToggle", "remoteHideToggle", "metricToggle", "imperialToggle", "englishToggle", "tutorialShowToggle", "windowedToggle" }
                 .Select(t => restarted.Find(Settings + t).GetComponent<Toggle>().isOn ? "[x]" : "[ ]")));
             Assert.Equal((false, false, "French", 2), (UISettingsManager.isRemoteOn, UISettingsManager.isMetric, LocalizationManager.CurrentLanguage, restarted.Find(Settings + "resolutionDropdown").GetComponent<TMP_Dropdown>().value));
+
+            // An index saved for a longer list of resolutions: full screen takes the recommended one.
+            PlayerPrefs.SetInt("RESOLUTION_INDEX", 5);
+            restarted.Do($"click SettingsButton\nclick {Settings}fullscreenToggle");
+            Assert.Equal((1920, FullScreenMode.ExclusiveFullScreen), (Screen.width, Screen.fullScreenMode));
         }
 
         [Fact]
