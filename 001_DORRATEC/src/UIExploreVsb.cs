@@ -68,7 +68,7 @@ public class UIExploreVsb : MonoBehaviour
             if (projectContainer == null || projectContainer.projects == null)
             {
                 NoInternetScreen.SetActive(true);
-                LoadingPanel.SetActive(true);
+                LoadingPanel.SetActive(false);
                 return;
             }
         }

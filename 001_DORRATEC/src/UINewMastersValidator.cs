@@ -10,6 +10,7 @@ using VSBCommon.Remote.Types;
 public class UINewMastersValidator : MonoBehaviour
 {
     private ProjectInfo newProject = new ProjectInfo();
+    private int bidDateLength;
     public UISpecSelectionManager specSelectionManager;
     public UINewProjectIndexController indexControllerStepOne;
     public UINewProjectIndexController indexControllerStepTwo;
@@ -156,8 +157,9 @@ public class UINewMastersValidator : MonoBehaviour
         if (text.Length == 4 || text.Length == 7)
         {
             // The dash is added only when the text does not already end in one, so a trailing dash
-            // is never doubled.
-            if (text.LastIndexOf("-") < text.Length - 1)
+            // is never doubled, and only when the text got longer, so deleting back past a dash
+            // does not add it again.
+            if (text.LastIndexOf("-") < text.Length - 1 && text.Length > bidDateLength)
             {
                 newProjectBidDateField.text = text + "-";
             }
@@ -172,19 +174,20 @@ public class UINewMastersValidator : MonoBehaviour
         {
             newProjectBidDateField.text = text.Remove(text.Length-1);
         }
+        bidDateLength = newProjectBidDateField.text.Length;
     }
 
     public void OnBidDatePressed()
     {
-        // Any non-empty text must be at least seven characters in the yyyy-mm form. Shorter text
-        // makes Substring throw, and a non-numeric month makes int.Parse throw.
-        if (!string.IsNullOrEmpty(newProjectBidDateField.text))
+        // The picker takes the year and month only from text of at least seven characters in the
+        // yyyy-mm form. Shorter text opens it as it is, and a non-numeric month selects no month.
+        if (newProjectBidDateField.text.Length >= 7)
         {
             string year = newProjectBidDateField.text.Substring(0, 4);
             datePickerManager.OnYearEdit(year);
 
-            int month = int.Parse(newProjectBidDateField.text.Substring(5, 2));
-            datePickerManager.SetSelectedMonth(month, true);
+            if (int.TryParse(newProjectBidDateField.text.Substring(5, 2), out int month))
+                datePickerManager.SetSelectedMonth(month, true);
         }
         
         datePickerManager.transform.parent.gameObject.SetActive(true);
@@ -473,12 +476,16 @@ public class UINewMastersValidator : MonoBehaviour
     }
 
     /// <summary>
-    /// Choosing from the dropdown skips name matching. Unlike OnEndEditCountry, it leaves the state
-    /// and city fields and selections as they were until the new state list arrives.
+    /// Choosing from the dropdown skips name matching. Like OnEndEditCountry, it resets the state
+    /// and city fields and selections.
     /// </summary>
     public void OnCountryDropdownSelect(ListItem listItem)
     {
         selectedCountry = listItem;
+        statesField.text = "";
+        citiesField.text = "";
+        selectedState = null;
+        selectedCity = null;
         countriesField.text = selectedCountry.value;
         countriesDropdownListToggle.isOn = false;
         statesField.interactable = true;
@@ -489,6 +496,8 @@ public class UINewMastersValidator : MonoBehaviour
     public void OnStateDropdownSelect(ListItem listItem)
     {
         selectedState = listItem;
+        citiesField.text = "";
+        selectedCity = null;
         statesField.text = selectedState.value;
         statesDropdownListToggle.isOn = false;
         citiesField.interactable = true;
@@ -540,6 +549,7 @@ public class UINewMastersValidator : MonoBehaviour
         newProject.buildingTypeId = 0;
         newProject.buildingTypeValue = null;
         ListItem[] buildingTypes = await UIManager.Instance.remoteDataService.GetBuildingTypeListAsync(buildingClassId);
+        if (selectedBuildingClass?.id + "" != buildingClassId) return;
         allBuildingTypes = new List<ListItem>(buildingTypes.ToList());
 
         foreach (ListItem bType in allBuildingTypes)

@@ -24,9 +24,9 @@ public class UINewProjectIndexController : MonoBehaviour
 
     public void ResetToCollapse(bool enable)
     {
-        collapsePanel.SetActive(false);
+        expandPanel.SetActive(false);
         rectTransform.sizeDelta = new Vector2(rectTransform.sizeDelta.x, collapseHeight);
-        expandPanel.SetActive(enable);
+        collapsePanel.SetActive(enable);
     }
 
     public void Expand(bool enable = true)

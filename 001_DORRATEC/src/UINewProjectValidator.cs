@@ -24,6 +24,7 @@ public class UINewProjectValidator : MonoBehaviour
     public TMP_InputField newProjectBidDateField;
     public TMP_InputField newProjectAreaField;
     private ProjectInfo newProject = new ProjectInfo();
+    private int bidDateLength;
 
     public GameObject basicDetailsPanel;
     public GameObject buildingDetailsPanel;
@@ -165,6 +166,8 @@ public class UINewProjectValidator : MonoBehaviour
         buildingTypeErrorText.text = "";
         ClearBuildingTypes();
         ClearAllCollaborators();
+        selectedBuildingClass = new ListItem();
+        selectedBuildingType = new ListItem();
     }
 
     #region Step One
@@ -182,10 +185,11 @@ public class UINewProjectValidator : MonoBehaviour
     {
         // Appends a dash after the year and month as the user types. For example "2024" becomes
         // "2024-" and "2024-05" becomes "2024-05-". The LastIndexOf test skips this when the text
-        // already ends in a dash, so deleting back past a dash does not add it again.
+        // already ends in a dash, and the length test when the text got shorter, so deleting back
+        // past a dash does not add it again.
         if (text.Length == 4 || text.Length == 7)
         {
-            if (text.LastIndexOf("-") < text.Length - 1)
+            if (text.LastIndexOf("-") < text.Length - 1 && text.Length > bidDateLength)
             {
                 newProjectBidDateField.text = text + "-";
             }
@@ -198,19 +202,20 @@ public class UINewProjectValidator : MonoBehaviour
         {
             newProjectBidDateField.text = text.Remove(text.Length - 1);
         }
+        bidDateLength = newProjectBidDateField.text.Length;
     }
 
     public void OnBidDatePressed()
     {
-        if (!string.IsNullOrEmpty(newProjectBidDateField.text))
+        if (newProjectBidDateField.text.Length >= 7)
         {
-            // Assumes the field holds at least "yyyy-MM". A shorter value makes Substring throw,
-            // and a non-numeric month makes int.Parse throw.
+            // Needs at least "yyyy-MM": a shorter value opens the picker as it is, and a
+            // non-numeric month selects no month.
             var currentYear = newProjectBidDateField.text.Substring(0, 4);
             datePickerManager.OnYearEdit(currentYear);
 
-            var currentMonth = int.Parse(newProjectBidDateField.text.Substring(5, 2));
-            datePickerManager.SetSelectedMonth(currentMonth, true);
+            if (int.TryParse(newProjectBidDateField.text.Substring(5, 2), out var currentMonth))
+                datePickerManager.SetSelectedMonth(currentMonth, true);
         }
         datePickerManager.transform.parent.gameObject.SetActive(true);
     }
@@ -240,7 +245,7 @@ public class UINewProjectValidator : MonoBehaviour
         // selectedCity is null whenever the typed city did not match a loaded city. Its field can
         // still hold text, so the null check is needed as well as the empty check.
         if (string.IsNullOrEmpty(newProjectNameField.text) ||
-            string.IsNullOrEmpty(newProjectBidDateField.text) ||
+            newProjectBidDateField.text.Length != 10 ||
             string.IsNullOrEmpty(newProjectAreaField.text) ||
             string.IsNullOrEmpty(countriesField.text) ||
             string.IsNullOrEmpty(statesField.text) ||
@@ -252,7 +257,7 @@ public class UINewProjectValidator : MonoBehaviour
                 newProjectNameField.GetComponent<UINewProjectRequiredField>().ShowError();
             }
 
-            if (string.IsNullOrEmpty(newProjectBidDateField.text))
+            if (newProjectBidDateField.text.Length != 10)
             {
                 newProjectBidDateField.GetComponent<UINewProjectRequiredField>().ShowError();
             }
@@ -282,8 +287,8 @@ public class UINewProjectValidator : MonoBehaviour
         }
         else
         {
-            // Copies are taken only after every required field passes. SetNewProjectBidDate may
-            // still show an error here without stopping the step.
+            // Copies are taken only after every required field passes, the bid date as a full
+            // yyyy-MM-dd date.
             SetNewProjectName(newProjectNameField.text);
             SetNewProjectAddress(newProjectAddressField.text);
             SetNewProjectBidDate(newProjectBidDateField.text);
@@ -518,6 +523,10 @@ public class UINewProjectValidator : MonoBehaviour
     public void OnCountryDropdownSelect(ListItem listItem)
     {
         selectedCountry = listItem;
+        statesField.text = "";
+        citiesField.text = "";
+        selectedState = null;
+        selectedCity = null;
         countriesField.text = selectedCountry.value;
         countriesDropdownListToggle.isOn = false;
         statesField.interactable = true;
@@ -528,6 +537,8 @@ public class UINewProjectValidator : MonoBehaviour
     public void OnStateDropdownSelect(ListItem listItem)
     {
         selectedState = listItem;
+        citiesField.text = "";
+        selectedCity = null;
         statesField.text = selectedState.value;
         statesDropdownListToggle.isOn = false;
         citiesField.interactable = true;
@@ -569,6 +580,7 @@ public class UINewProjectValidator : MonoBehaviour
         // request runs.
         ClearBuildingTypes();
         ListItem[] buildingTypes = await DORRATEC.UIManager.Instance.remoteDataService.GetBuildingTypeListAsync(buildingClassId);
+        if (selectedBuildingClass?.id.ToString() != buildingClassId) return;
         allBuildingTypes = new List<ListItem>(buildingTypes.ToList());
 
         foreach (ListItem buildingType in allBuildingTypes)

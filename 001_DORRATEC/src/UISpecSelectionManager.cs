@@ -692,9 +692,10 @@ public class UISpecSelectionManager : MonoBehaviour {
             var modDate = Utils.ConvertGMTTimeToLocal(DateTime.Parse(project.modifiedDate));
             modifiedDateText = modDate.ToString("yyyy/MM/dd HH:mm:ss");
         }
-        // Only the first building class is shown in the details line.
+        // Only the first building class is shown in the details line; a missing province, city or
+        // class is left blank.
         string detailsText = String.Format("{0} Specs | {1}, {2}, {3} | {4} | Last Update: {5}",
-            project.specs.Length, project.location.city.value, project.location.province.value, project.location.country.value, project.building.buildingClasses[0].value, modifiedDateText);
+            project.specs.Length, project.location.city?.value, project.location.province?.value, project.location.country.value, project.building?.buildingClasses?.FirstOrDefault()?.value, modifiedDateText);
         projectSelection.detailsText.text = detailsText;
         projectSelection.specs = new List<SpecId>(project.specs);
     }
@@ -1053,6 +1054,9 @@ public class UISpecSelectionManager : MonoBehaviour {
             }
         }
         else {
+            if (masters.building == null) {
+                masters.building = new BuildingClassContainer();
+            }
             masters.building.buildingClasses = new BuildingClassItem[0];
         }
 
@@ -1069,7 +1073,13 @@ public class UISpecSelectionManager : MonoBehaviour {
         }
 
         ProjectResult newProject = await UIManager.Instance.remoteDataService.CreateNewProject(projectInfo);
-        ProjectResult copiedProject = await UIManager.Instance.remoteDataService.CopyMasterToProject(mastersToEdit, newProject.id.ToString());
+        ProjectResult copiedProject = newProject == null ? null : await UIManager.Instance.remoteDataService.CopyMasterToProject(mastersToEdit, newProject.id.ToString());
+        if (copiedProject == null) {
+            Debug.Log("<color=orange>Something went wrong with copying <color=blue>" + mastersToEdit + "</color> to a new project</color>");
+            PopulateMastersList();
+            loadingPanel.SetActive(false);
+            return;
+        }
         SelectProject(copiedProject.id.ToString(), copiedProject.name, new List<SpecId>(copiedProject.specs), false);
         loadingPanel.SetActive(false);
     }

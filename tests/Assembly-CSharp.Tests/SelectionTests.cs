@@ -57,6 +57,14 @@ namespace AssemblyCSharp.Tests
                     ["drawings"] = new JsonArray(), ["createdDate"] = $"2023-01-{i + 1:00}T00:00:00.000Z", ["modifiedDate"] = "2023-01-01T00:00:00.000Z" });
         }
 
+        /// <summary>A country and a state whose names begin with another's, the state with a city.</summary>
+        void AddPrefixedNames()
+        {
+            ((JsonArray)Store.Lists["countries"]).Add(new JsonObject { ["id"] = 5854968, ["value"] = "United States Minor Outlying Islands" });
+            ((JsonArray)Store.Lists["states"]["3996063"]).Add(new JsonObject { ["id"] = 3523272, ["value"] = "Mexico" });
+            Store.Lists["cities"]["3523272"] = new JsonArray(new JsonObject { ["id"] = 3515302, ["value"] = "Toluca" });
+        }
+
         public override void Dispose()
         {
             VsbApplication.IsGuest = false;
@@ -74,6 +82,9 @@ namespace AssemblyCSharp.Tests
         public void SpecsProjectsAndMastersListPageAndSearch()
         {
             AddSpecs(3);
+            var school = Find(Store.Projects, 12);
+            school["location"]["province"] = null;
+            school["building"]["buildingClasses"] = new JsonArray();
             Enter(perPage: 3);
             Assert.Equal("1 - 3 of 7", Count);
             Assert.Equal(new[] { "1", "2", "3" }, M.pageButtons.Where(b => b.gameObject.activeSelf).Select(b => b.GetComponent<TMP_Text>().text));
@@ -109,6 +120,7 @@ namespace AssemblyCSharp.Tests
             var projects = Shown<UIProjectSelection>(M.projectListTransform);
             Assert.Equal(new[] { "Harbour Office Tower", "Riverside School" }, projects.Select(p => p.projectName.text));
             Assert.StartsWith("2 Specs | Toronto, Ontario, Canada | Office |", projects[0].detailsText.text);
+            Assert.StartsWith("1 Specs | Toronto, , Canada |  |", projects[1].detailsText.text);
             Do("type UISpecSelectionManager/searchField river");
             Assert.Equal("Riverside School", Shown<UIProjectSelection>(M.projectListTransform).Single().projectName.text);
             Do("click UISpecSelectionManager/mastersToggle");
@@ -248,17 +260,26 @@ namespace AssemblyCSharp.Tests
         [Fact]
         public void NewProjectFormChecksItsFieldsThenCreatesTheProjectAndEditsIt()
         {
+            AddPrefixedNames();
             Enter();
             const string form = "UISpecSelectionManager/NewProjectPanel/UINewProjectValidator";
             Do("click UISpecSelectionManager/newProjectButton");
             var v = Get<UINewProjectValidator>(form);
             Assert.Equal("Create New Project", v.panelTitle.text);
-            Assert.Equal(new[] { "Canada", "United States", "Mexico" }, Shown<UIRegistrationListItem>(v.countryItemListTransform).Select(i => i.listItemName.text));
+            Assert.Equal(new[] { "Canada", "United States", "Mexico", "United States Minor Outlying Islands" }, Shown<UIRegistrationListItem>(v.countryItemListTransform).Select(i => i.listItemName.text));
 
             Do($"click {form}/continueStepOne");
             foreach (var f in new[] { v.newProjectNameField, v.newProjectBidDateField, v.newProjectAreaField, v.countriesField, v.statesField, v.citiesField })
                 Assert.Equal("Required", f.GetComponent<UINewProjectRequiredField>().errorText.text);
             Assert.False(v.indexControllerStepTwo.expandPanel.activeSelf);
+
+            // Another country or state picked from the dropdown clears the fields below it.
+            Do($"type {form}/countriesField united states\ntype {form}/statesField california\ntype {form}/citiesField los angeles");
+            Click(Shown<UIRegistrationListItem>(v.countryItemListTransform)[1]);
+            Assert.Equal("|", v.statesField.text + "|" + v.citiesField.text);
+            Do($"type {form}/countriesField mexico\ntype {form}/statesField mexico\ntype {form}/citiesField toluca");
+            Click(Shown<UIRegistrationListItem>(v.stateItemListTransform)[0]);
+            Assert.Equal("Mexico City|", v.statesField.text + "|" + v.citiesField.text);
 
             Do($"type {form}/newProjectNameField Tower B\ntype {form}/newProjectBidDateField 2026-03-15\ntype {form}/newProjectAreaField 500\ntype {form}/countriesField Can");
             Assert.Equal("", v.newProjectNameField.GetComponent<UINewProjectRequiredField>().errorText.text);
@@ -270,6 +291,11 @@ namespace AssemblyCSharp.Tests
             Assert.True(v.datePickerManager.gameObject.activeInHierarchy);
             Assert.Equal("2026", v.datePickerManager.yearField.text);
             Assert.True(v.datePickerManager.monthToggles[2].isOn);
+            // A partial bid date opens the picker but does not pass step one.
+            Assert.Equal("", Exceptions($"type {form}/newProjectBidDateField 2026-0\nclick {form}/bidDateButton\ntype {form}/newProjectBidDateField 2026-1-\nclick {form}/bidDateButton\nclick {form}/continueStepOne\nwait 0.5"));
+            Assert.Equal("Required", v.newProjectBidDateField.GetComponent<UINewProjectRequiredField>().errorText.text);
+            Assert.False(v.indexControllerStepTwo.expandPanel.activeSelf);
+            Do($"type {form}/newProjectBidDateField 2026-03-15");
 
             Do($"click {form}/continueStepOne\nwait 0.5");
             Assert.Equal(new[] { "Office", "Education", "Healthcare", "Residential" }, v.buildingClassList.Select(b => b.text.text));
@@ -295,6 +321,12 @@ namespace AssemblyCSharp.Tests
             Assert.False(v.gameObject.activeInHierarchy);
             Assert.Equal("Tower B", Shown<UIProjectSelectionTab>(M.projectTabListTransform).Single(t => t.toggle.isOn).tabName.text);
 
+            // The form opened again starts with no building class chosen.
+            Do($"click UISpecSelectionManager/newProjectButton\ntype {form}/newProjectNameField Tower D\ntype {form}/newProjectBidDateField 2026-03-15\ntype {form}/newProjectAreaField 5");
+            Do($"type {form}/countriesField canada\ntype {form}/statesField ontario\ntype {form}/citiesField toronto\nclick {form}/continueStepOne\nwait 0.5\nclick {form}/continueStepTwo");
+            Assert.Equal("Required", v.buildingClassErrorText.text);
+            Do($"click {form}/closeButton");
+
             Do("click UISpecSelectionManager/projectsToggle");
             Click(Shown<UIProjectSelection>(M.projectListTransform).Single(p => p.projectName.text == "Tower B").editOptionsButton);
             Do("click UISpecSelectionManager/editProjectOptionsPanel/dialog/edit");
@@ -309,15 +341,26 @@ namespace AssemblyCSharp.Tests
         [Fact]
         public void NewMastersFormNeedsOnlyANameAndACountryThenCreatesAndEditsTheMaster()
         {
+            AddPrefixedNames();
             Enter();
             const string form = "UISpecSelectionManager/NewMastersPanel/UINewMastersValidator";
             Do("click UISpecSelectionManager/newMastersButton");
             var v = Get<UINewMastersValidator>(form);
             Assert.Equal("Create New Master", v.panelTitle.text);
+            // A partial bid date opens the picker; a country or state picked from the dropdown clears the fields below it.
+            Assert.Equal("", Exceptions($"type {form}/newProjectBidDateField 2026\nclick {form}/bidDateButton\ntype {form}/newProjectBidDateField 2026-1-\nclick {form}/bidDateButton"));
+            Assert.True(v.datePickerManager.gameObject.activeInHierarchy);
             Do($"click {form}/continueStepOne\ntype {form}/newProjectNameField Stall Set\ntype {form}/countriesField Atlantis\nclick {form}/continueStepOne");
             Assert.Equal("", v.newProjectNameField.GetComponent<UINewMastersRequiredField>().errorText.text);
             Assert.Equal("Required", v.countriesField.GetComponent<UINewMastersRequiredField>().errorText.text);
             Assert.False(v.indexControllerStepTwo.expandPanel.activeSelf);
+
+            Do($"type {form}/countriesField united states\ntype {form}/statesField california\ntype {form}/citiesField los angeles");
+            Click(Shown<UIMastersRegistrationListItem>(v.countryItemListTransform)[1]);
+            Assert.Equal("|", v.statesField.text + "|" + v.citiesField.text);
+            Do($"type {form}/countriesField mexico\ntype {form}/statesField mexico\ntype {form}/citiesField toluca");
+            Click(Shown<UIMastersRegistrationListItem>(v.stateItemListTransform)[0]);
+            Assert.Equal("Mexico City|", v.statesField.text + "|" + v.citiesField.text);
 
             Do($"type {form}/countriesField Mex");
             Click(Shown<UIMastersRegistrationListItem>(v.countryItemListTransform).Single());
@@ -351,10 +394,10 @@ namespace AssemblyCSharp.Tests
             master["location"]["province"] = null;
             master["building"]["buildingClasses"][0]["id"] = 0;
             Enter();
-            void Options()
+            void Options(string id = "15")
             {
                 Do("click UISpecSelectionManager/mastersToggle");
-                Click(Shown<UIMastersSelection>(M.mastersListTransform).Single(r => r.mastersId == "15").editOptionsButton);
+                Click(Shown<UIMastersSelection>(M.mastersListTransform).Single(r => r.mastersId == id).editOptionsButton);
             }
             Options();
             Do("click UISpecSelectionManager/editMastersOptionsPannel/dialog/duplicate\nwait 0.6");
@@ -396,6 +439,16 @@ namespace AssemblyCSharp.Tests
             Click(Shown<UIBuildingTypeButton>(form.buildingTypeListTransform)[0]);
             Do($"click {f}/continueStepTwo\nclick {f}/finish\nwait 0.6");
             Assert.Equal("Ottawa Ontario Canada", string.Join(" ", new[] { "city", "province", "country" }.Select(p => J.Str(project["location"][p]["value"]))));
+
+            // A master without building data is copied to a new project; a copy that fails hides the loading panel.
+            copy["building"] = null;
+            Options(J.Long(copy["id"]).ToString());
+            Do("click UISpecSelectionManager/editMastersOptionsPannel/dialog/copyToNewProject\nwait 0.6");
+            Assert.False(J.Bool(Record(Store.Projects, "Standard Washroom Masters (copy)")["isMaster"]));
+            Options();
+            Store.Projects.Remove(master);
+            Do("click UISpecSelectionManager/editMastersOptionsPannel/dialog/copyToNewProject\nwait 0.6");
+            Assert.False(M.loadingPanel.activeSelf);
         }
 
         [Fact]
@@ -441,6 +494,7 @@ namespace AssemblyCSharp.Tests
             Environment.SetEnvironmentVariable("API_BASE_URL", "http://127.0.0.1:9");
             Do("call StateManager.EnterStateTrigger Login\ncall StateManager.EnterStateTrigger ExploreVsbNavigation\nwait 0.6");
             Assert.True(e.NoInternetScreen.activeSelf);
+            Assert.False(e.LoadingPanel.activeSelf);
         }
     }
 }
