@@ -185,9 +185,9 @@ namespace DORRATEC.NetworkService
                 url += "?categoryId=" + categoryId;
             }
             DrawingValidateResponse response = JsonConvert.DeserializeObject<DrawingValidateResponse>(await GET(url), RequestQueries.jsonSerializerSettings);
-            // Both a null response and a null missing array are treated as a failed parse and give
-            // null.
-            if (response == null || response.payload.spec.missing == null)
+            // A null response, and a missing payload, spec or missing array, are treated as a failed
+            // parse and give null.
+            if (response == null || response.payload?.spec?.missing == null)
             {
                 Debug.Log("<color=#a10000> Something went wrong with deserialization </color>");
                 return null;
