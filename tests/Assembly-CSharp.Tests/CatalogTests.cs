@@ -100,8 +100,11 @@ namespace AssemblyCSharp.Tests
         [Fact]
         public void CategoryBrowseSearchesTheCategorysSeriesAndLoadsItsFilters()
         {
+            // Two product types with one image: each shows it.
+            Store.Categories["productCategories"][0]["productTypes"][1]["png"] = "img-cat-101";
             Open();
             Assert.Equal("CategoryBrowseManager", Front(Catalog.CategoryBrowseManager));
+            Assert.NotNull(Scene.Find("UIProductCatalogManager/CategoryBrowseManager/categoryContainer/Pilasters").GetComponentInChildren<Image>().sprite);
             Do("click \"UIProductCatalogManager/CategoryBrowseManager/categoryContainer/Toilet Partitions\"");
 
             Assert.Equal(new[] { "Stainless Partition S100" }, Cards());
