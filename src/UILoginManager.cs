@@ -336,9 +336,9 @@ public class UILoginManager : MonoBehaviour
 
         // Result codes: 0 is success, 1 is wrong credentials and shows the inline error, 2 is any
         // other failure and is only logged.
-        int index = await remoteDataService.Login(login.username, login.password);
+        int loginResult = await remoteDataService.Login(login.username, login.password);
 
-        switch (index)
+        switch (loginResult)
         {
             case 0:
                 SaveUsername();
