@@ -95,8 +95,8 @@ public class UIRegistrationManager : MonoBehaviour
         }
 
         // The country id is the key for fetching its states, so a country must be selected first.
-        ListItem[] listOfCountries = await uiLoginManager.remoteDataService.GetStatesListAsync(selectedCountry.id.ToString());
-        allStatesList = new List<ListItem>(listOfCountries.ToList());
+        ListItem[] listOfStates = await uiLoginManager.remoteDataService.GetStatesListAsync(selectedCountry.id.ToString());
+        allStatesList = new List<ListItem>(listOfStates.ToList());
         currentStatesList = new List<ListItem>(allStatesList);
 
         CleanStateList();
@@ -302,12 +302,12 @@ public class UIRegistrationManager : MonoBehaviour
         companyName = name;
     }
 
-    public void OnEndEditCompanyAddress(string name) {
-        companyAddress = name;
+    public void OnEndEditCompanyAddress(string address) {
+        companyAddress = address;
     }
 
-    public void OnEndEditCompanyPostcode(string name) {
-        companyPostcode = name;
+    public void OnEndEditCompanyPostcode(string postcode) {
+        companyPostcode = postcode;
     }
 
     public async void GetCompanyTypes() {
