@@ -191,9 +191,9 @@ public class UISettingsManager : MonoBehaviour
         List<string> keys = LocalizationManager.GetTermsList();
         // Random.Range with int arguments excludes the maximum, so the index stays in range. An
         // empty term list would throw.
-        int randomTerm = Random.Range(0, keys.Count);
-        string translatedText = LocalizationManager.GetTranslation(keys[randomTerm], overrideLanguage: LocalizationManager.CurrentLanguage);
-        print("Random Term from List :" + keys[randomTerm] + " [Translation is " + translatedText + "]");
+        int randomIndex = Random.Range(0, keys.Count);
+        string translatedText = LocalizationManager.GetTranslation(keys[randomIndex], overrideLanguage: LocalizationManager.CurrentLanguage);
+        print("Random Term from List :" + keys[randomIndex] + " [Translation is " + translatedText + "]");
     }
 
     public void OnToggleTutorialOnStartup(bool enable)
