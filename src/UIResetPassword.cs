@@ -122,11 +122,11 @@ public class UIResetPassword : MonoBehaviour
         SetNewPassword(newPasswordField.text);
 
         if (!string.IsNullOrEmpty(newPassword)) {
-            bool check = await DORRATEC.NetworkService.RemoteDataService.Instance.ResetPassword(hubspotKey, newPassword);
+            bool success = await DORRATEC.NetworkService.RemoteDataService.Instance.ResetPassword(hubspotKey, newPassword);
             resetPasswordPanel.SetActive(false);
             // Exactly one of the result panels is shown, based on what the server returned.
-            resetPasswordSuccessfulPanel.SetActive(check);
-            resetPasswordFailurePanel.SetActive(!check);
+            resetPasswordSuccessfulPanel.SetActive(success);
+            resetPasswordFailurePanel.SetActive(!success);
         }
     }
 
