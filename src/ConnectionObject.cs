@@ -13,14 +13,12 @@ public class ConnectionObject : MonoBehaviour
     /// </summary>
     public ConnectionInfo connectionInfo()
     {
-        ConnectionInfo info = new ConnectionInfo
+        return new ConnectionInfo
         {
             connectionTypeSO = connectionTypeSO,
             connectionLocation = gameObject.transform.localPosition,
             connectionAngle = gameObject.transform.localEulerAngles,
             connectionInUse = connectionInUse
         };
-
-        return info;
     }
 }
