@@ -38,9 +38,9 @@ namespace DORRATEC
         /// </summary>
         private void Init(){
 
-            foreach(UISettingsTabController utc in tabs){
-                if(utc.tabInfo.tabId == initialTab){
-                    ActivatePanel(utc.tabInfo);
+            foreach(UISettingsTabController tab in tabs){
+                if(tab.tabInfo.tabId == initialTab){
+                    ActivatePanel(tab.tabInfo);
                     return;
                 }
             }
