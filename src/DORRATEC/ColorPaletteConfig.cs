@@ -72,9 +72,9 @@ namespace DORRATEC
             string colorName = colorRef.colorName;
             // The category selects a public field of ColorPaletteResult by reflection, so it must
             // match a field name exactly, including case.
-            string jsonHex = (string)((JObject)typeof(ColorPaletteResult).GetField(category).GetValue(theme))[colorName];
+            string colorString = (string)((JObject)typeof(ColorPaletteResult).GetField(category).GetValue(theme))[colorName];
 
-            return stringToColor(jsonHex);
+            return stringToColor(colorString);
         }
 
         private static Color stringToColor(string s)
