@@ -127,7 +127,7 @@ public class UIExploreVsb : MonoBehaviour
 
         for (int i = 0; i < projects.Length; i++)
         {
-            bool isAdd = false;
+            bool matched = false;
             for (int j = 0; j < facilities.Count; j++)
             {
                 // Assumes buildingClasses has at least one entry; an empty array throws here.
@@ -137,13 +137,13 @@ public class UIExploreVsb : MonoBehaviour
                 {                
                     facilities[j].FacilityButton.interactable = true;
                     facilities[j].Init(projects[i], this, false);
-                    isAdd = true;
+                    matched = true;
                 }
             }
 
             // If there's no facility type button that matches the buildingClass, 
             // create a new one on the end and select it
-            if (!isAdd)
+            if (!matched)
             {
                 // Clones the first button as a template, so facilities must hold at least one
                 // entry from the scene.
