@@ -31,8 +31,7 @@ public class UIFacilityType : MonoBehaviour
         // text, which matching relies on.
         if(isAdd)
         {
-            var deserialized = project.building?.buildingClasses[0]?.value;
-            Label.text = deserialized;
+            Label.text = project.building?.buildingClasses[0]?.value;
         }
     }
 
