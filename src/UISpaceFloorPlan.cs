@@ -26,12 +26,12 @@ public class UISpaceFloorPlan : MonoBehaviour
 
     RoomDefinition roomDef;
 
-    public async Task Init(UICreateMySpace manager, RoomDefinitionJson roomDefJson, SpecSceneModel.RoomModel roomTemp)
+    public async Task Init(UICreateMySpace manager, RoomDefinitionJson roomDefJson, SpecSceneModel.RoomModel roomTemplate)
     {
         this.createMySpaceManager = manager; 
 
         this.roomDefinitionJson = roomDefJson;
-        this.roomTemplate = roomTemp; 
+        this.roomTemplate = roomTemplate; 
 
         List<WallProperties> walls = new List<WallProperties>();
         foreach (var json in roomDefJson.wallProperties)
@@ -71,10 +71,9 @@ public class UISpaceFloorPlan : MonoBehaviour
         // Waits one frame end before rendering the thumbnail, so the call does not run mid-frame.
         await new WaitForEndOfFrame();
 
-        var drawingDefWithThumb = await RoomManager.Instance.GetRoomDefinitionWithThumbnail(roomDef);
         // Replaces roomDef with the copy returned by the thumbnail call; the icon below is read
         // from it.
-        roomDef = drawingDefWithThumb; 
+        roomDef = await RoomManager.Instance.GetRoomDefinitionWithThumbnail(roomDef);
         //set label
         label.text = roomDefJson.roomName;
         labelToolTip.tooltipText = roomDefJson.roomName;
