@@ -350,8 +350,8 @@ public class UINewProjectValidator : MonoBehaviour
     async public void GetAllCities()
     {
         statesDropdownListToggle.isOn = false;
-        ListItem[] globalCountryList = await DORRATEC.UIManager.Instance.remoteDataService.GetCitiesListAsync(selectedState.id.ToString());
-        allCitiesList = new List<ListItem>(globalCountryList.ToList());
+        ListItem[] globalCityList = await DORRATEC.UIManager.Instance.remoteDataService.GetCitiesListAsync(selectedState.id.ToString());
+        allCitiesList = new List<ListItem>(globalCityList.ToList());
         if (!string.IsNullOrEmpty(specSelectionManager.projectToEdit))
         {
             OnEndEditCity(editedProject.location.city.value);
