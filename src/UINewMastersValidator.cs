@@ -135,9 +135,9 @@ public class UINewMastersValidator : MonoBehaviour
         countriesField.text = "";
         statesField.text = "";
         citiesField.text = "";
-        foreach (UIMastersBuildingTypeButton x in buildingTypeList)
+        foreach (UIMastersBuildingTypeButton button in buildingTypeList)
         {
-            x.OnButtonPressed(false);
+            button.OnButtonPressed(false);
         }
         buildingClassErrorText.text = "";
         buildingTypeErrorText.text = "";
@@ -314,10 +314,10 @@ public class UINewMastersValidator : MonoBehaviour
             
             // Every pooled item is refilled on each call, so an item can point to a different
             // ListItem after a search.
-            UIMastersRegistrationListItem scriptReference = countryItemList[i].GetComponent<UIMastersRegistrationListItem>();
-            scriptReference.listItem = list[i];
-            scriptReference.listItemName.text = list[i].value;
-            scriptReference.uiNewMastersRegistration = this;
+            UIMastersRegistrationListItem item = countryItemList[i].GetComponent<UIMastersRegistrationListItem>();
+            item.listItem = list[i];
+            item.listItemName.text = list[i].value;
+            item.uiNewMastersRegistration = this;
             countryItemList[i].SetActive(true);
         }
     }
@@ -331,10 +331,10 @@ public class UINewMastersValidator : MonoBehaviour
                 stateItemList.Add(Instantiate(stateListItemPrefab, stateItemListTransform));
             }
             
-            UIMastersRegistrationListItem scriptReference = stateItemList[i].GetComponent<UIMastersRegistrationListItem>();
-            scriptReference.listItem = list[i];
-            scriptReference.listItemName.text = list[i].value;
-            scriptReference.uiNewMastersRegistration = this;
+            UIMastersRegistrationListItem item = stateItemList[i].GetComponent<UIMastersRegistrationListItem>();
+            item.listItem = list[i];
+            item.listItemName.text = list[i].value;
+            item.uiNewMastersRegistration = this;
             stateItemList[i].SetActive(true);
         }
     }
@@ -343,18 +343,18 @@ public class UINewMastersValidator : MonoBehaviour
     {
         // Hiding rather than destroying keeps the pool. AddCountryList reactivates only the first
         // list.Count items.
-        foreach(GameObject x in countryItemList)
+        foreach(GameObject item in countryItemList)
         {
-            x.SetActive(false);
+            item.SetActive(false);
         }
 
     }
     
     void CleanStateList()
     {
-        foreach(GameObject x in stateItemList)
+        foreach(GameObject item in stateItemList)
         {
-            x.SetActive(false);
+            item.SetActive(false);
         }
     }
 
@@ -552,12 +552,12 @@ public class UINewMastersValidator : MonoBehaviour
         if (selectedBuildingClass?.id + "" != buildingClassId) return;
         allBuildingTypes = new List<ListItem>(buildingTypes.ToList());
 
-        foreach (ListItem bType in allBuildingTypes)
+        foreach (ListItem buildingType in allBuildingTypes)
         {
-            UIMastersBuildingTypeButton bTypeButton = Instantiate(buildingTypePrefab, buildingTypeListTransform).GetComponent<UIMastersBuildingTypeButton>();
-            bTypeButton.SetData(bType.value, bType.id, this);
-            bTypeButton.OnButtonPressed(false);
-            buildingTypeList.Add(bTypeButton);
+            UIMastersBuildingTypeButton buildingTypeButton = Instantiate(buildingTypePrefab, buildingTypeListTransform).GetComponent<UIMastersBuildingTypeButton>();
+            buildingTypeButton.SetData(buildingType.value, buildingType.id, this);
+            buildingTypeButton.OnButtonPressed(false);
+            buildingTypeList.Add(buildingTypeButton);
         }
 
         if (buildingTypeList.Count > 0)
@@ -682,9 +682,9 @@ public class UINewMastersValidator : MonoBehaviour
         if (!string.IsNullOrEmpty(specSelectionManager.mastersToEdit))
         {
             
-            foreach (var v in editedMaster.collaborators)
+            foreach (var collaborator in editedMaster.collaborators)
             {
-                AddCollaborator(v.email);
+                AddCollaborator(collaborator.email);
             }
         }
         
@@ -895,15 +895,15 @@ public class UINewMastersValidator : MonoBehaviour
             // The stored collaborators are replaced entirely by the current list, including their
             // permissions.
             editedMaster.collaborators = new CollaboratorData[0];
-            List<CollaboratorData> temp = new List<CollaboratorData>();
+            List<CollaboratorData> collaboratorData = new List<CollaboratorData>();
             for (int i = 0; i < collaborators.Count; i++)
             {
-                CollaboratorData btemp = new CollaboratorData();
-                btemp.email = collaborators[i].email;
-                btemp.specPermission = collaborators[i].specPermission;
-                temp.Add(btemp);
+                CollaboratorData collaborator = new CollaboratorData();
+                collaborator.email = collaborators[i].email;
+                collaborator.specPermission = collaborators[i].specPermission;
+                collaboratorData.Add(collaborator);
             }
-            editedMaster.collaborators = temp.ToArray();
+            editedMaster.collaborators = collaboratorData.ToArray();
             specSelectionManager.OnEditMastersButton(editedMaster);
             indexControllerStepOne.ResetToExpand();
             indexControllerStepTwo.ResetToCollapse(false);
