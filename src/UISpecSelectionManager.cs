@@ -219,10 +219,10 @@ public class UISpecSelectionManager : MonoBehaviour {
         }
         // With 10 per page, currentPage 2 and 7 results, the label reads "21 - 27 of 27". With no
         // results on page 0 it reads "0 - 0 of 0".
-        int minimumPage = specs.Length == 0 ? 0 : 1;
+        int firstItemOffset = specs.Length == 0 ? 0 : 1;
 
         navigationCountText.text =
-            string.Format("{0} - {1} of {2}", currentPage * maxItemsPerPage + minimumPage,
+            string.Format("{0} - {1} of {2}", currentPage * maxItemsPerPage + firstItemOffset,
                 currentPage * maxItemsPerPage + specs.Length, totalItems);
         CheckNavigationButtons();
     }
@@ -666,10 +666,10 @@ public class UISpecSelectionManager : MonoBehaviour {
             UIProjectSelection projectSelection = projectList[i];
             SetProjectSelectionInfo(projectSelection, project);
         }
-        int minimumPage = projects.Length == 0 ? 0 : 1;
+        int firstItemOffset = projects.Length == 0 ? 0 : 1;
 
         navigationCountText.text =
-            string.Format("{0} - {1} of {2}", currentPage * maxItemsPerPage + minimumPage,
+            string.Format("{0} - {1} of {2}", currentPage * maxItemsPerPage + firstItemOffset,
                 currentPage * maxItemsPerPage + projects.Length, totalItems);
         CheckNavigationButtons();
     }
@@ -810,7 +810,7 @@ public class UISpecSelectionManager : MonoBehaviour {
 
         List<SpecResult> specs = new List<SpecResult> ();
         int totalSpecs = mastersTab.toggle.isOn ? masterSpecs.Count : projectSpecs.Count;
-        int minimumPage = totalSpecs > 0 ? 1 : 0;
+        int firstItemOffset = totalSpecs > 0 ? 1 : 0;
         totalItems = totalSpecs;
         int specsOnPage;
         
@@ -825,7 +825,7 @@ public class UISpecSelectionManager : MonoBehaviour {
             Debug.Log("removing specs that don't match " + _nameToSearch);
             specs.RemoveAll(x => !x.name.ToLower().Contains(_nameToSearch.ToLower()));
             totalItems = specs.Count;
-            minimumPage = totalItems > 0 ? 1 : 0;
+            firstItemOffset = totalItems > 0 ? 1 : 0;
 
             loadingPanel.SetActive(false);
 
@@ -861,7 +861,7 @@ public class UISpecSelectionManager : MonoBehaviour {
         }
 
         navigationCountText.text =
-            string.Format("{0} - {1} of {2}", currentPage * maxItemsPerPage + minimumPage,
+            string.Format("{0} - {1} of {2}", currentPage * maxItemsPerPage + firstItemOffset,
                 currentPage * maxItemsPerPage + specsOnPage, totalItems);
         CheckNavigationButtons();
     }
@@ -940,10 +940,10 @@ public class UISpecSelectionManager : MonoBehaviour {
         for (int i = 0; i < masters.Length; i++) {
             mastersList[i].Init(this, masters[i]);
         }
-        int minimumPage = masters.Length == 0 ? 0 : 1;
+        int firstItemOffset = masters.Length == 0 ? 0 : 1;
 
         navigationCountText.text =
-            string.Format("{0} - {1} of {2}", currentPage * maxItemsPerPage + minimumPage,
+            string.Format("{0} - {1} of {2}", currentPage * maxItemsPerPage + firstItemOffset,
                 currentPage * maxItemsPerPage + masters.Length, totalItems);
         CheckNavigationButtons();
     }
