@@ -446,7 +446,7 @@ public class UIProductSearch : MonoBehaviour
         primarySearchFilter.SetText(primaryFilterData);
         UIManager.Instance.uiProductCatalogManager.SearchFilterOptions.ResetFilters();
 
-        var fitlerList = new List<UISearchFilter.FilterData>();
+        var filterList = new List<UISearchFilter.FilterData>();
         UISearchFilter.FilterData vsbData = (new UISearchFilter.FilterData()
         {
             filterTypeValue = "vsbData",
@@ -454,8 +454,8 @@ public class UIProductSearch : MonoBehaviour
             selectedFilterLabel = $"Show only options with visuals",
             selectedFilterValue = $"Show Vsb Data"
         });
-        fitlerList.Add(vsbData);
-        search.StartSearch(drawing.id, SearchType.Drawing, drawing.id, fitlerList);
+        filterList.Add(vsbData);
+        search.StartSearch(drawing.id, SearchType.Drawing, drawing.id, filterList);
     }
     public async void ValidateDrawingSearch(DORRATEC.DrawingObject currentDrawing, DORRATEC.NetworkService.SearchFilters filters, string category, long categoryId)
     {
@@ -471,29 +471,29 @@ public class UIProductSearch : MonoBehaviour
         primarySearchFilter.SetText(primaryFilterData);
         UIManager.Instance.uiProductCatalogManager.SearchFilterOptions.ResetFilters();
 
-        string validationurl;
+        string query;
         if (currentDrawing.drawing.useAccessibilityStandard)
         {
             var validResult = await UIManager.Instance.remoteDataService.ValidateDrawing(drawingId, categoryId.ToString());
             if (validResult?.missing[0]?.filters != null)
             {
-                validationurl = RequestQueries.CombineValidateFiltersWithCategoryFilters(validResult.missing[0].filters, GetDefaultCategorySearchFilters()); ;
+                query = RequestQueries.CombineValidateFiltersWithCategoryFilters(validResult.missing[0].filters, GetDefaultCategorySearchFilters()); ;
             }
             else
             {
-                validationurl = RequestQueries.ProductSearchByADAFilters("{ \"and\":[{\"category\":{\"eq\":-1}}]}");
+                query = RequestQueries.ProductSearchByADAFilters("{ \"and\":[{\"category\":{\"eq\":-1}}]}");
             }
         }else{
             // Without accessibility rules, the caller's filters are merged directly with the
             // default category filters.
-            validationurl = RequestQueries.CombineValidateFiltersWithCategoryFilters(filters, GetDefaultCategorySearchFilters());
+            query = RequestQueries.CombineValidateFiltersWithCategoryFilters(filters, GetDefaultCategorySearchFilters());
         }
 
         lastSearchType = SearchType.Drawing;
         // lastSearchType becomes Drawing, but the request runs as a Category search.
         // lastSearchQuery holds the serialized filters, so refresh logic sees a drawing search.
         lastSearchQuery = RequestQueries.ProductSearchByADAFilters(JsonConvert.SerializeObject(filters, RequestQueries.jsonSerializerSettings));
-        search.StartSearch(category, SearchType.Category, validationurl, GetDefaultSearchFilters());
+        search.StartSearch(category, SearchType.Category, query, GetDefaultSearchFilters());
         SetCategoryFilters(category, false);
     }
     public void DisplayProductSearchResults(string searchValue, SearchType searchType, ProductResult[] productResults, List<UISearchFilter.FilterData> filters)
@@ -552,11 +552,11 @@ public class UIProductSearch : MonoBehaviour
         for (int i = 0; i < categoryIDs.Length; i++)
         {
             var filters = await UIManager.Instance.remoteDataService.GetCategoryFiltersAsync(categoryIDs[i].ToString());
-            foreach (CategoryFilterResult fitler in filters)
+            foreach (CategoryFilterResult filter in filters)
             {
-                if (!categoryFilterResults.Contains(fitler))
+                if (!categoryFilterResults.Contains(filter))
                 {
-                    categoryFilterResults.Add(fitler);
+                    categoryFilterResults.Add(filter);
                 }
             }
         }
@@ -623,16 +623,16 @@ public class UIProductSearch : MonoBehaviour
             SetSearchExceptionReporter($"Drawing {drawingID} is Complete!", $"This is a complete drawing. Click the check mark to finalize your changes and add it to your spec", "complete");
         }
     }
-    private void SetSearchExceptionReporter(string NoProductsFoundTitle, string NoProductsFoundMessage, string iconResult)
+    private void SetSearchExceptionReporter(string title, string message, string iconResult)
     {
 
-        Sprite imgh = ConvertStatus(iconResult);
+        Sprite statusIcon = ConvertStatus(iconResult);
 
-        UIManager.Instance.uiProductCatalogManager.SearchIconDisplay.sprite = imgh ;
+        UIManager.Instance.uiProductCatalogManager.SearchIconDisplay.sprite = statusIcon ;
 
         UIManager.Instance.uiProductCatalogManager.SearchExceptionReporterTitle.transform.parent.SetAsLastSibling();
-        UIManager.Instance.uiProductCatalogManager.SearchExceptionReporterTitle.text = NoProductsFoundTitle;
-        UIManager.Instance.uiProductCatalogManager.SearchExceptionReporterDetails.text = NoProductsFoundMessage;
+        UIManager.Instance.uiProductCatalogManager.SearchExceptionReporterTitle.text = title;
+        UIManager.Instance.uiProductCatalogManager.SearchExceptionReporterDetails.text = message;
         // Every exception report also ends the search, which hides the loading screen and
         // re-enables the search bar.
         EndSearch(new List<UISearchFilter.FilterData>());
@@ -719,8 +719,8 @@ public class UIProductSearch : MonoBehaviour
    /// </summary>
    public List<CategoryFilterResult> GetDefaultCategorySearchFilters()
         {
-            List<CategoryFilterResult> fitlersList = new List<CategoryFilterResult>();
-            fitlersList.Add(new CategoryFilterResult()
+            List<CategoryFilterResult> filtersList = new List<CategoryFilterResult>();
+            filtersList.Add(new CategoryFilterResult()
             {
                 label = "Has Visuals",
                 value="vsbData",
@@ -729,6 +729,6 @@ public class UIProductSearch : MonoBehaviour
                     label="Show only options with visuals",}
                 }
             });
-            return fitlersList;
+            return filtersList;
         }
 }
