@@ -191,7 +191,7 @@ public class UIProductSearch : MonoBehaviour
                     // filter on category -1.
                     if (validResult?.missing[0]?.filters != null)
                     {
-                        query = RequestQueries.CombineValidateFiltersWithCategoryFilters(validResult.missing[0].filters, GetDefaultCategorySearchFilters()); ;
+                        query = RequestQueries.CombineValidateFiltersWithCategoryFilters(validResult.missing[0].filters, GetDefaultCategorySearchFilters());
                     }
                     else
                     {
@@ -385,7 +385,7 @@ public class UIProductSearch : MonoBehaviour
             var validResult = await UIManager.Instance.remoteDataService.ValidateDrawing(drawing.id, categoryNumber.ToString());
             if (validResult?.missing[0]?.filters != null)
             {
-                query = RequestQueries.CombineValidateFiltersWithCategoryFilters(validResult.missing[0].filters, GetDefaultCategorySearchFilters()); ;
+                query = RequestQueries.CombineValidateFiltersWithCategoryFilters(validResult.missing[0].filters, GetDefaultCategorySearchFilters());
             }
             else
             {
@@ -477,7 +477,7 @@ public class UIProductSearch : MonoBehaviour
             var validResult = await UIManager.Instance.remoteDataService.ValidateDrawing(drawingId, categoryId.ToString());
             if (validResult?.missing[0]?.filters != null)
             {
-                query = RequestQueries.CombineValidateFiltersWithCategoryFilters(validResult.missing[0].filters, GetDefaultCategorySearchFilters()); ;
+                query = RequestQueries.CombineValidateFiltersWithCategoryFilters(validResult.missing[0].filters, GetDefaultCategorySearchFilters());
             }
             else
             {
