@@ -370,21 +370,21 @@ public class UIRightProductResultDisplay : MonoBehaviour
     public async void CreateNewDrawing()
     {
         this.productToAdd = null; 
-        ProductResult[] productToAdd;
+        ProductResult[] productsToAdd;
         // The selected toggles are used even when none are on; with no match the first viable
         // product is used, as in the display path.
         if (viableProductsInSeries.Length > 1)
         {
             UIAttributeToggle[] selectedToggles = productSeriesOptions.GetAttributetogglesThatAreOn(true);
-            productToAdd = await productSeriesOptions.GetProductsBasedOnOptionsSelected(selectedToggles);
-            if (productToAdd.Length == 0) { productToAdd = viableProductsInSeries; }
+            productsToAdd = await productSeriesOptions.GetProductsBasedOnOptionsSelected(selectedToggles);
+            if (productsToAdd.Length == 0) { productsToAdd = viableProductsInSeries; }
         }
         else
         {
-            productToAdd = viableProductsInSeries;
+            productsToAdd = viableProductsInSeries;
         }
-        this.productToAdd = productToAdd[0];
-        if (ProductUtils.hasUnityData(productToAdd[0]))
+        this.productToAdd = productsToAdd[0];
+        if (ProductUtils.hasUnityData(productsToAdd[0]))
         {
             CompleteCreateNewDrawing();
         }
@@ -394,9 +394,9 @@ public class UIRightProductResultDisplay : MonoBehaviour
             UIManager.Instance.warningPopUp.gameObject.SetActive(true);
             UIManager.Instance.warningPopUp.OnWarningWindowContinue += CompleteCreateNewDrawing;
             UIManager.Instance.warningPopUp.OnWarningWindowClosed += UnsubscribeCompleteNewDrawing;
-            string keyIndivCut = "The selected product might not have proper assets associated. We are always updating records to keep up to date.\n\nPlease check back at a later time or report missing asset to info@company.example. Thank you.";
+            string warningMessage = "The selected product might not have proper assets associated. We are always updating records to keep up to date.\n\nPlease check back at a later time or report missing asset to info@company.example. Thank you.";
             UIManager.Instance.warningPopUp.Init(title:"Caution", 
-                warningMsgBody:keyIndivCut, 
+                warningMsgBody:warningMessage, 
                 continueButtonMsg:"Continue", 
                 allowCancel:true, 
                 yesLoseDataAction:null);
@@ -417,8 +417,8 @@ public class UIRightProductResultDisplay : MonoBehaviour
     protected async void CompleteCreateNewDrawing()
     {
         StateManager.Instance.EnterStateTrigger(VSBState.InitializeDrawingEditor);
-        bool test = await DrawingEditorManager.Instance.CreateDrawing();
-        if (test)
+        bool created = await DrawingEditorManager.Instance.CreateDrawing();
+        if (created)
         {
             CompleteAddProductToDrawing();
 
