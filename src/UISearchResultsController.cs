@@ -196,22 +196,22 @@ public class UISearchResultsController : MonoBehaviour
             pageDisplay.text = string.Format("{0}-{1} of {2}", start + 1, start + (((results-1)%cardCount)+1), results);
         }
         
-        int i2 = 0;
+        int resultIndex = 0;
         if (LastSeriesSearchResult == null)
         {
             foreach (string seriesName in ProductsToDisplay)
             {
-                if (i2 < start)
+                if (resultIndex < start)
                 {
                     //Hasn't reached the first card to display
                 }
                 else
                 {
-                    int i3 = (i2 - start);
-                    if (i3 < numOfCards)
+                    int cardIndex = (resultIndex - start);
+                    if (cardIndex < numOfCards)
                     {
-                        SearchResultsCards[i3].gameObject.SetActive(true); //reactivate the card to show product info
-                        SearchResultsCards[i3].PopulateCard(seriesName, LastProductSearchResult[seriesName]);
+                        SearchResultsCards[cardIndex].gameObject.SetActive(true); //reactivate the card to show product info
+                        SearchResultsCards[cardIndex].PopulateCard(seriesName, LastProductSearchResult[seriesName]);
                     }
                     else
                     {
@@ -219,24 +219,24 @@ public class UISearchResultsController : MonoBehaviour
                         break;
                     }
                 }
-                i2++;
+                resultIndex++;
             }
         }
         else
         {
             foreach (SeriesResult series in SeriesToDisplay)
             {
-                if (i2 < start)
+                if (resultIndex < start)
                 {
                     //Hasn't reached the first card to display
                 }
                 else
                 {
-                    int i3 = (i2 - start);
-                    if (i3 < numOfCards)
+                    int cardIndex = (resultIndex - start);
+                    if (cardIndex < numOfCards)
                     {
-                        SearchResultsCards[i3].gameObject.SetActive(true); //reactivate the card to show product info
-                        SearchResultsCards[i3].PopulateCard(series);
+                        SearchResultsCards[cardIndex].gameObject.SetActive(true); //reactivate the card to show product info
+                        SearchResultsCards[cardIndex].PopulateCard(series);
                         Debug.Log(string.Format("Displaying series {0}:{1} | vsb data : {2}", series.id, series.name, ProductUtils.hasUnityData(series)));
                     }
                     else
@@ -245,7 +245,7 @@ public class UISearchResultsController : MonoBehaviour
                         break;
                     }
                 }
-                i2++;
+                resultIndex++;
             }
         }
 
@@ -346,8 +346,8 @@ public class UISearchResultsController : MonoBehaviour
             MissingResponse missingResponse = JsonConvert.DeserializeObject<MissingResponse>(lastSearchedQuery, RequestQueries.jsonSerializerSettings);
             if (missingResponse != null)
             {
-                string filters = RequestQueries.CombineValidateFiltersWithCategoryFilters(missingResponse.filters, filtersSelected);
-                UIManager.Instance.uiProductCatalogManager.ProductSearch.search.StartSearch(lastSearchedCategory, UIProductSearch.SearchType.Category, filters, activeFilters);
+                string query = RequestQueries.CombineValidateFiltersWithCategoryFilters(missingResponse.filters, filtersSelected);
+                UIManager.Instance.uiProductCatalogManager.ProductSearch.search.StartSearch(lastSearchedCategory, UIProductSearch.SearchType.Category, query, activeFilters);
             }
             else
             {
@@ -514,7 +514,7 @@ public class UISearchResultsController : MonoBehaviour
         filters = filters.GroupBy(x => x.filterTypeValue, System.StringComparer.OrdinalIgnoreCase).SelectMany(x => x).ToList();
 
         string prevFilter = string.Empty;
-        List<AttributeFilterResult> brands = new List<AttributeFilterResult>();
+        List<AttributeFilterResult> groupValues = new List<AttributeFilterResult>();
 
         for (int i = 0; i < filters.Count; i++)
         {
@@ -522,12 +522,12 @@ public class UISearchResultsController : MonoBehaviour
             // type joins its group.
             if (string.Equals(prevFilter, filters[i].filterTypeValue, System.StringComparison.OrdinalIgnoreCase)) //Filter is not new
             {
-                AttributeFilterResult brand = new AttributeFilterResult
+                AttributeFilterResult filterValue = new AttributeFilterResult
                 {
                     value = filters[i].selectedFilterValue
                 };
 
-                brands.Add(brand);
+                groupValues.Add(filterValue);
             }
             else
             {
@@ -535,24 +535,24 @@ public class UISearchResultsController : MonoBehaviour
                 //Check if this is the first filter
                 if (prevFilter != string.Empty)
                 {
-                    //There's still another filter, wrap up current brands into another filter
+                    //There's still another filter, wrap up current values into another filter
                     CategoryFilterResult cFilter = new CategoryFilterResult
                     {
                         value = prevFilter,
-                        values = brands.ToArray()
+                        values = groupValues.ToArray()
                     };
 
                     result.Add(cFilter);
                 }
 
-                //Start of a new brand filter
+                //Start of a new filter group
                 prevFilter = filters[i].filterTypeValue;
-                brands.Clear();
-                AttributeFilterResult brand = new AttributeFilterResult
+                groupValues.Clear();
+                AttributeFilterResult filterValue = new AttributeFilterResult
                 {
                     value = filters[i].selectedFilterValue
                 };
-                brands.Add(brand);
+                groupValues.Add(filterValue);
                 
             }
         }
@@ -564,7 +564,7 @@ public class UISearchResultsController : MonoBehaviour
             CategoryFilterResult cFilter = new CategoryFilterResult
             {
                 value = prevFilter,
-                values = brands.ToArray()
+                values = groupValues.ToArray()
             };
             result.Add(cFilter);
         }
