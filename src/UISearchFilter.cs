@@ -36,8 +36,7 @@ public class UISearchFilter : MonoBehaviour
         // Tags are stripped so the label cannot inject TextMeshPro rich text formatting into the
         // filter text.
         selectedFilter.selectedFilterLabel = RemoveRichText(selectedFilter.selectedFilterLabel);
-        string labelText = filterData.filterTypeLabel + " \uF054 " + filterData.selectedFilterLabel;
-        filter.text = labelText;
+        filter.text = filterData.filterTypeLabel + " \uF054 " + filterData.selectedFilterLabel;
     }
 
     public void SetText(string searchValue)
@@ -45,8 +44,7 @@ public class UISearchFilter : MonoBehaviour
         
         this.filterData.selectedFilterValue = RemoveRichText(searchValue);
         this.filterData.selectedFilterLabel = filterData.selectedFilterValue;
-        string labelText = filterData.filterTypeLabel + " \uF054 " + filterData.selectedFilterLabel  ;
-        filter.text = labelText;
+        filter.text = filterData.filterTypeLabel + " \uF054 " + filterData.selectedFilterLabel  ;
 
     }
 
