@@ -212,15 +212,15 @@ namespace DORRATEC
             else
                 targetContainer = containerColumn1;
 
-            GameObject prefab = Instantiate(ui_prefab_ProductData, targetContainer);
+            GameObject row = Instantiate(ui_prefab_ProductData, targetContainer);
             // The row prefab must carry a UIProductDataController with header and data texts set.
-            TextMeshProUGUI textHeader = prefab.GetComponent<UIProductDataController>().headerText;
-            TextMeshProUGUI textDataText = prefab.GetComponent<UIProductDataController>().dataText;
+            TextMeshProUGUI textHeader = row.GetComponent<UIProductDataController>().headerText;
+            TextMeshProUGUI textDataText = row.GetComponent<UIProductDataController>().dataText;
 
             textHeader.text = productDataHeader;
             textDataText.text = productDataTexts;
 
-            productDataUIItems.Add(prefab);
+            productDataUIItems.Add(row);
             count++;
         }
 
@@ -248,23 +248,23 @@ namespace DORRATEC
 
         public void OnCopyButtonPressed()
         {
-            string tempText = "";
+            string clipboardText = "";
 
             // The clipboard text is title, number, maker and price, one per line, then a Features
             // heading, then each header and body pair followed by a blank line.
-            tempText += productTitle.text + "\n" + productNumber.text + "\n" + manufacturerName.text + "\n" + priceForProduct.text + "\n\n";
-            tempText += "Features" + "\n\n";
+            clipboardText += productTitle.text + "\n" + productNumber.text + "\n" + manufacturerName.text + "\n" + priceForProduct.text + "\n\n";
+            clipboardText += "Features" + "\n\n";
 
             foreach (var data in currentProductData)
             {
-                tempText += data.Item1 + "\n" + data.Item2 + "\n\n";
+                clipboardText += data.Item1 + "\n" + data.Item2 + "\n\n";
             }
 
             // Copies through a TextEditor's select-all and copy rather than the CopyPasteWriter
             // import.
             TextEditor copyText = new TextEditor
             {
-                text = tempText
+                text = clipboardText
             };
 
             copyText.SelectAll();
