@@ -140,8 +140,8 @@ public class UIFilterOption : MonoBehaviour
 
     public CategoryFilterResult GetActiveFilters()
     {
-        // filterData is a shared reference if CategoryFilterResult is a class, so replacing values
-        // here would also shrink the stored group data.
+        // filterData is a shared reference (CategoryFilterResult is a class), so replacing values
+        // here also shrinks the stored group data.
         CategoryFilterResult activeFilters = filterData;
         List<AttributeFilterResult> activeFilterValues = new List<AttributeFilterResult>();
         for (int i = 0; i < optionsToggle.Count; i++)
