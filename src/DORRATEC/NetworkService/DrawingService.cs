@@ -63,7 +63,7 @@ namespace DORRATEC.NetworkService
             string url = string.Format(ApiConfig.API_SPEC_DRAWING, specID);
             // The body is a fixed placeholder object; the server is left to fill in the new
             // drawing's fields.
-            string content = "{ \"__PLACEHOLDER__\":\"__PLACEHOLDER__\" }";
+            string content = RequestQueries.NewDrawingQuery;
             SetRequestHeader(RequestQueries.HEADER_TOKEN, authToken);
             SetRequestHeader(RequestQueries.HEADER_APP_ID, ApiConfig.APP_ID);
             SetRequestHeader(RequestQueries.HEADER_CONTENT_TYPE, RequestQueries.CONTENT_TYPE_JSON);
@@ -116,11 +116,11 @@ namespace DORRATEC.NetworkService
             if (missing == null) return (null, null);
 
             // Search querystring for wall compatibility
-            string pName = RequestQueries.FormatSearchFilters(missing.missing[0].filters);
+            string filterString = RequestQueries.FormatSearchFilters(missing.missing[0].filters);
             // A null filter string means no usable filters, so no search is made.
-            if (pName is null) return (null, null);
-            Debug.Log($"Validated drawing {drawingID}, resulting filterstring is {pName}");
-            SeriesResult[] searchResults = await RemoteDataService.Instance.SearchSeriesAsync(pName, ct);
+            if (filterString is null) return (null, null);
+            Debug.Log($"Validated drawing {drawingID}, resulting filterstring is {filterString}");
+            SeriesResult[] searchResults = await RemoteDataService.Instance.SearchSeriesAsync(filterString, ct);
             // An empty result is still returned with the validation, so callers can tell "no
             // match" apart from the null pair returned on failure.
             if (searchResults.Length == 0)
@@ -151,10 +151,10 @@ namespace DORRATEC.NetworkService
             if (missing == null) return (null, null);
 
             // Search querystring for wall compatibility
-            string pName = RequestQueries.FormatSearchFilters(missing.missing[0].filters);
-            if (pName is null) return (null, null);
-            Debug.Log($"Validated drawing {drawingID}, resulting filterstring is {pName}");
-            SeriesResult[] searchResults = await RemoteDataService.Instance.SearchSeriesAsync(pName, ct);
+            string filterString = RequestQueries.FormatSearchFilters(missing.missing[0].filters);
+            if (filterString is null) return (null, null);
+            Debug.Log($"Validated drawing {drawingID}, resulting filterstring is {filterString}");
+            SeriesResult[] searchResults = await RemoteDataService.Instance.SearchSeriesAsync(filterString, ct);
             if (searchResults.Length == 0)
             {
                 Debug.LogWarning($"Drawing {drawingID} is incomplete! Search results found no compatible products.");
