@@ -38,16 +38,16 @@ namespace DORRATEC.NetworkService
         /// <param name="url"></param>
         public async void DownloadRevitFileAsync(string token, string fileName, string url)
         {
-            using UnityWebRequest w = UnityWebRequest.Get(url);
-            w.SetRequestHeader(RequestQueries.HEADER_TOKEN, token);
-            w.SetRequestHeader(RequestQueries.HEADER_APP_ID, ApiConfig.APP_ID);
-            await w.SendWebRequest();
-            if (NetworkUtils.IsNetworkError(w))
+            using UnityWebRequest request = UnityWebRequest.Get(url);
+            request.SetRequestHeader(RequestQueries.HEADER_TOKEN, token);
+            request.SetRequestHeader(RequestQueries.HEADER_APP_ID, ApiConfig.APP_ID);
+            await request.SendWebRequest();
+            if (NetworkUtils.IsNetworkError(request))
             {
-                Debug.LogError($"Failed downloading revit file: {url} failed, responseCode: {w.responseCode}, error: {w.error}");
+                Debug.LogError($"Failed downloading revit file: {url} failed, responseCode: {request.responseCode}, error: {request.error}");
                 return;
             }
-            byte[] results = w.downloadHandler.data;
+            byte[] results = request.downloadHandler.data;
             // The file name comes from the caller, so it may contain relative segments; the check
             // below resolves it before writing.
             var filePath = revitFilesPath + fileName;
@@ -68,17 +68,17 @@ namespace DORRATEC.NetworkService
 
         public async void DownloadSpecSheetAsync(string token, string fileName, string url)
         {
-            using UnityWebRequest w = UnityWebRequest.Get(url);
-            w.SetRequestHeader(RequestQueries.HEADER_TOKEN, token);
-            w.SetRequestHeader(RequestQueries.HEADER_APP_ID, ApiConfig.APP_ID);
-            await w.SendWebRequest();
-            if (NetworkUtils.IsNetworkError(w))
+            using UnityWebRequest request = UnityWebRequest.Get(url);
+            request.SetRequestHeader(RequestQueries.HEADER_TOKEN, token);
+            request.SetRequestHeader(RequestQueries.HEADER_APP_ID, ApiConfig.APP_ID);
+            await request.SendWebRequest();
+            if (NetworkUtils.IsNetworkError(request))
             {
                 // This message says "revit file" although it is logged for a spec sheet download.
-                Debug.LogError($"Failed downloading revit file: {url} failed, responseCode: {w.responseCode}, error: {w.error}");
+                Debug.LogError($"Failed downloading revit file: {url} failed, responseCode: {request.responseCode}, error: {request.error}");
                 return;
             }
-            byte[] results = w.downloadHandler.data;
+            byte[] results = request.downloadHandler.data;
             var filePath = specSheetsPath + fileName;
             if (!IsInsideFolder(specSheetsPath, filePath))
             {
