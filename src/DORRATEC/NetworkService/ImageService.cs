@@ -36,10 +36,10 @@ namespace DORRATEC.NetworkService
             return null;
         }
 
-        public Texture2D GetCategoryImage(string productId, Action<string, Texture2D> callback = null)
+        public Texture2D GetCategoryImage(string categoryId, Action<string, Texture2D> callback = null)
         {
-            if (IsCategoryImageInMemoryCache(productId))
-                return categoryImages[productId];
+            if (IsCategoryImageInMemoryCache(categoryId))
+                return categoryImages[categoryId];
 
             return null;
         }
@@ -380,7 +380,7 @@ namespace DORRATEC.NetworkService
             uwr.Dispose();
         }
 
-        private async Task<Texture2D> GetCategoryImageFromCache(string productId, string fileId)
+        private async Task<Texture2D> GetCategoryImageFromCache(string categoryId, string fileId)
         {
             string cacheFile = "file://" + Path.Combine(AssetPathCommon.GetCategoryImagesCachePath(), fileId + "_" + RequestQueries.IMAGE_ICON_SIZE + ".png");
             UnityWebRequest uwr = UnityWebRequestTexture.GetTexture(cacheFile);
@@ -404,18 +404,18 @@ namespace DORRATEC.NetworkService
 
             if (texture != null)
             {
-                Debug.Log($"Loaded Category {productId}'s image from cache {cacheFile}: {texture.width}x{texture.height}");
+                Debug.Log($"Loaded Category {categoryId}'s image from cache {cacheFile}: {texture.width}x{texture.height}");
                 return texture;
             }
             else
             {
-                Debug.Log("Category " + productId + "'s image was not found in cache");
+                Debug.Log("Category " + categoryId + "'s image was not found in cache");
                 uwr.Dispose();
                 return null;
             }
         }
 
-        private void SaveCategoryImageToCache(Texture2D texture, string productId, string fileId)
+        private void SaveCategoryImageToCache(Texture2D texture, string categoryId, string fileId)
         {
             string filePath = Path.Combine(AssetPathCommon.GetCategoryImagesCachePath(), fileId + "_" + RequestQueries.IMAGE_ICON_SIZE + ".png");
             AssetPathCommon.EnsureDirectoryExists(AssetPathCommon.GetCategoryImagesCachePath());
