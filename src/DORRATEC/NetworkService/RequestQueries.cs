@@ -202,14 +202,14 @@ namespace DORRATEC.NetworkService
         public static string SearchSpecsByProjectAndName(string projectId, int limit, int offset, string name)
         {
             Debug.Log(projectId);
-            long specParse,proParse;
+            long parsedProjectId,parsedSpecId;
             return
             "{\r\n" +
             "\t\t\t\t\"filters\":{\r\n" +
             "                  \"and\":[\r\n" +
             "\t\t\t\t\t{\r\n" +
             "\t\t\t\t\t\t\"projectId\":{\r\n" +
-            "\t\t\t\t\t\t   \"eq\": " + (long.TryParse(projectId, out specParse) ? projectId : "\"\"") + "\r\n" +
+            "\t\t\t\t\t\t   \"eq\": " + (long.TryParse(projectId, out parsedProjectId) ? projectId : "\"\"") + "\r\n" +
             "                        }\r\n" +
             "                    },\r\n" +
             "\t\t\t\t    {\r\n" +
@@ -221,7 +221,7 @@ namespace DORRATEC.NetworkService
             "\t\t\t\t\t     },\r\n" +
             "\t\t\t\t\t     {\r\n" +
             "\t\t\t\t\t\t    \"id\":{ \r\n" +
-             "\t\t\t\t\t\t       \"eq\": " + (long.TryParse(name, out proParse) ? name : "\"\"") + "\r\n" +
+             "\t\t\t\t\t\t       \"eq\": " + (long.TryParse(name, out parsedSpecId) ? name : "\"\"") + "\r\n" +
             "\t\t\t\t\t\t    }\r\n" +
             "\t\t\t\t\t     }\r\n" +
             "\t\t\t\t      ]\r\n" +
@@ -871,7 +871,7 @@ namespace DORRATEC.NetworkService
                 }
                 // Drops the comma after the last product id. With no products the array stays
                 // "[]".
-                if(spec.drawings[i].products.Length != 0) //removed the extra comma
+                if(spec.drawings[i].products.Length != 0) //drops the extra comma
                 {
                     requestQuery = requestQuery.Remove(requestQuery.Length - 1);
                 }
@@ -1159,7 +1159,7 @@ namespace DORRATEC.NetworkService
 
             // The output is two statements: a SELECT of the whole table followed by the INSERT.
             // The runner must accept more than one statement.
-            string installerStr = "SELECT * FROM " + GetDatabase(env) + ".vsb_mounting_offsets; INSERT INTO " + GetDatabase(env) + ".vsb_mounting_offsets (";
+            string insertStr = "SELECT * FROM " + GetDatabase(env) + ".vsb_mounting_offsets; INSERT INTO " + GetDatabase(env) + ".vsb_mounting_offsets (";
             string middle = ") VALUES (";
             string columnStr = "";
             string valueStr = "";
@@ -1216,7 +1216,7 @@ namespace DORRATEC.NetworkService
             valueStr = valueStr.Trim(',');
             valueStr += ");";
 
-            return (installerStr + columnStr + middle + valueStr);
+            return (insertStr + columnStr + middle + valueStr);
         }
 
 
