@@ -40,9 +40,9 @@ namespace DORRATEC
         {
             // Rounds to whole inches first, so 1 m gives 39 in, which is 3 ft 3 in. Negative input
             // gives a negative remainder from %.
-            int inchesOnly = Mathf.RoundToInt(metres * 39.37f);
-            inches = inchesOnly % 12;
-            feet = (inchesOnly - inches) / 12;
+            int totalInches = Mathf.RoundToInt(metres * 39.37f);
+            inches = totalInches % 12;
+            feet = (totalInches - inches) / 12;
         }
 
         public static float FootAndInchToMetre(float feet, float inches)
@@ -165,12 +165,12 @@ namespace DORRATEC
         /// Names must match exactly and are case sensitive. On no match the current level stays as
         /// it is.
         /// </summary>
-        public static void SetQualityByName(string qlevel)
+        public static void SetQualityByName(string levelName)
         {
             string[] names = QualitySettings.names;
             for (int i = 0; i < names.Length; i++)
             {
-                if (qlevel == names[i])
+                if (levelName == names[i])
                 {
                     QualitySettings.SetQualityLevel(i, true);
                     return;
@@ -274,7 +274,7 @@ namespace DORRATEC
             {
                 // Maps a negative n onto its index counted from the front. With 2 occurrences, -1
                 // becomes (2-1)%2 = 1, the last one.
-                nthOccurrence = (int)((occurrenceTracker + nthOccurrence) % occurrenceTracker);
+                nthOccurrence = (occurrenceTracker + nthOccurrence) % occurrenceTracker;
 
                 for (int i = 0; i < length; i++)
                 {
