@@ -151,8 +151,7 @@ namespace VSBCommon.Remote {
       Debug.Log("<color=#22AAFF>Json converted to DrawingValidateResponse:</color> " + JsonConvert.SerializeObject(result.payload.spec.missing[0],jsonSerializerSettings));
 
       // Only the first missing entry is used; any others are left for a later call.
-      string queryString = RequestQueries.FormatSearchFilters(result.payload.spec.missing[0].filters);
-      return queryString;
+      return RequestQueries.FormatSearchFilters(result.payload.spec.missing[0].filters);
     }
 
     /// <summary>

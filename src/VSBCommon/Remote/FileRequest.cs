@@ -26,8 +26,7 @@ namespace VSBCommon.Remote {
       Debug.Log("FileRequest.Download url " + url);
       HttpWebResponse response = this.GET(url);
       if(response != null) {
-        Stream fileContent = response.GetResponseStream();
-        return fileContent;
+        return response.GetResponseStream();
       }
 
       return null;
@@ -35,8 +34,8 @@ namespace VSBCommon.Remote {
 
     public String Upload(String uri, String file) {
       // Every upload goes under the form field "vsb" typed as a zip, whatever the file is.
-      Request.UploadFile uf = new Request.UploadFile("vsb", Path.GetFileName(file), file, "application/zip");
-      UploadFile[] uploadFiles = new UploadFile[] { uf };
+      Request.UploadFile upload = new Request.UploadFile("vsb", Path.GetFileName(file), file, "application/zip");
+      UploadFile[] uploadFiles = new UploadFile[] { upload };
 
       HttpWebResponse response = this.POST(uri, uploadFiles, null);
       String responseString = new StreamReader(response.GetResponseStream()).ReadToEnd();
