@@ -10,12 +10,12 @@ namespace VSBCommon.Remote {
   /// </summary>
   public static class SqlRequest {
     public static string DebugSeriesStatus(ENVIRONMENT env, string seriesName) {
-      string connection = Environment.GetEnvironmentVariable("ASSET_PIPELINE_DB");
-      if (String.IsNullOrEmpty(connection)) {
+      string connectionString = Environment.GetEnvironmentVariable("ASSET_PIPELINE_DB");
+      if (String.IsNullOrEmpty(connectionString)) {
         return "Series " + seriesName + " did not pass, and no asset pipeline database is set (ASSET_PIPELINE_DB) to tell why.";
       }
       try {
-        using (var db = new MySqlConnection(connection)) {
+        using (var db = new MySqlConnection(connectionString)) {
           db.Open();
           var command = new MySqlCommand(RequestQueries.CheckSeriesByName(env, seriesName), db);
           var report = new StringBuilder("Series " + seriesName + " in " + env + ":");
