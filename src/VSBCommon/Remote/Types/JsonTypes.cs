@@ -96,8 +96,8 @@ namespace VSBCommon.Remote.Types
                 // Serializing to a string and reading it back converts one JToken subtree into the
                 // typed class with the shared settings applied.
                 string data = JsonConvert.SerializeObject(attrib);
-                ProductAttributeData pa_data = JsonConvert.DeserializeObject<ProductAttributeData>(data, RequestQueries.jsonSerializerSettings);
-                adlist.Add(pa_data);
+                ProductAttributeData attributeData = JsonConvert.DeserializeObject<ProductAttributeData>(data, RequestQueries.jsonSerializerSettings);
+                adlist.Add(attributeData);
             }
             return adlist.ToArray();
         }
@@ -358,26 +358,26 @@ namespace VSBCommon.Remote.Types
         /// </summary>
         public ProductResult.FileUnityMountingOffsets[] GetMountingOffsets()
         {
-            List<ProductResult.FileUnityMountingOffsets> adlist = new List<ProductResult.FileUnityMountingOffsets>();
+            List<ProductResult.FileUnityMountingOffsets> offsets = new List<ProductResult.FileUnityMountingOffsets>();
             // A missing file block, or missing or empty offsets, give an empty array, never null.
             if (file == null || file.unity == null || file.unity.mountingOffsets == null || file.unity.mountingOffsets.Count == 0)
             {
                 Debug.Log($"No mounting offsets to deserialize in series {id}:{name}");
-                return adlist.ToArray();
+                return offsets.ToArray();
             }
 
             // Children().Children() goes through each property to its value, so only object-valued
             // children map to offset fields.
-            foreach (var attrib in file.unity.mountingOffsets.Children().Children())
+            foreach (var offsetToken in file.unity.mountingOffsets.Children().Children())
             {
-                string data = JsonConvert.SerializeObject(attrib);
+                string data = JsonConvert.SerializeObject(offsetToken);
                 Debug.Log("Deserializing mounting offsets: " + data);
                 // Uses the shared serializer settings, not the lenient local ones. How a failing
                 // field behaves therefore depends on those settings.
-                ProductResult.FileUnityMountingOffsets moffset = JsonConvert.DeserializeObject<ProductResult.FileUnityMountingOffsets>(data, RequestQueries.jsonSerializerSettings);
-                adlist.Add(moffset);
+                ProductResult.FileUnityMountingOffsets offset = JsonConvert.DeserializeObject<ProductResult.FileUnityMountingOffsets>(data, RequestQueries.jsonSerializerSettings);
+                offsets.Add(offset);
             }
-            return adlist.ToArray();
+            return offsets.ToArray();
         }
         /// <summary>
         /// Marks every deserialization error as handled so a bad field leaves its default value and
