@@ -44,14 +44,14 @@ namespace DORRATEC
         /// </summary>
         public static bool hasUnityData(ProductResult product)
         {
-            bool success = (product.file != null && product.file.unity != null);
-            if (success)
+            bool hasData = (product.file != null && product.file.unity != null);
+            if (hasData)
             {
-                success = (product.file.unity.windows != null
+                hasData = (product.file.unity.windows != null
                     && !string.IsNullOrEmpty(product.file.unity.windows.assetBundle)
                     && !string.IsNullOrEmpty(product.file.unity.windows.assetBundleVersion));
             }
-            return success;
+            return hasData;
         }
 
         /// <summary>
@@ -59,14 +59,14 @@ namespace DORRATEC
         /// </summary>
         public static bool hasUnityData(SeriesResult series)
         {
-            bool success = (series.file != null && series.file.unity != null);
-            if (success)
+            bool hasData = (series.file != null && series.file.unity != null);
+            if (hasData)
             {
-                success = (series.file.unity.windows != null
+                hasData = (series.file.unity.windows != null
                     && !string.IsNullOrEmpty(series.file.unity.windows.assetBundle)
                     && !string.IsNullOrEmpty(series.file.unity.windows.assetBundleVersion));
             }
-            return success;
+            return hasData;
         }
     }
 }
