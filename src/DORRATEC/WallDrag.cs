@@ -48,12 +48,12 @@ namespace DORRATEC
                 mainCam = roomEditorCamera;
                 myCanvas = mainCanvas;
                 dimensionValue = dimensions;
-                id = followPointCount + 1 - 1;
+                id = followPointCount;
                 name = "Wall Drag Point";
             }
         }
 
-        private void CalulateFollowPointOffsets()
+        private void CalculateFollowPointOffsets()
         {
             Vector3 offset = Vector3.zero;
             // A press without a drag gets no OnEndDrag, so old offsets are cleared here too.
@@ -70,8 +70,7 @@ namespace DORRATEC
 
         public override void OnBeginDrag(PointerEventData eventData)
         {
-            //wall drag BUG, started at 5 and followed all other points once the dimensions were modified
-            //wall drag would still have a dimensions value of 5
+            // Takes the editor's current dimensions, which may have changed since Init.
             dimensionValue = UIRoomEditor.instance.dimensions;
             UIRoomEditor.instance.HideDeletePointOption();
             UIRoomEditor.instance.HideDeleteWallDecorOption();
@@ -133,7 +132,7 @@ namespace DORRATEC
             Selected();
             // Must run after worldLocation is set on the lines above, and before any OnDrag uses
             // followPointOffset.
-            CalulateFollowPointOffsets();
+            CalculateFollowPointOffsets();
 
             foreach (UIFollowPoint follow in linkedWallPoints)
             {
