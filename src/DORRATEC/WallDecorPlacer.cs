@@ -151,7 +151,7 @@ namespace DORRATEC
             heldObj = wallDecor;
             // The decor's own wall, not the last one hovered while other decor was held.
             lastHitWall = wallDecor.transform.parent.gameObject;
-            Debug.Log(heldObj.gameObject.name);
+            Debug.Log(heldObj.name);
             draggingWallObj = true;
             // Taken out of MeshCreator while it is dragged and added back in
             // PlaceDraggedWallDecor.
@@ -223,7 +223,7 @@ namespace DORRATEC
 
         void UpdateWallDecorLocation(Vector3 worldLocation, GameObject hitObj)
         {
-            if (hitObj.transform.gameObject.tag == "BackWall")
+            if (hitObj.tag == "BackWall")
             {
                 // Reparenting to the hit wall and zeroing the rotation lines the decor up with
                 // that wall's direction.
@@ -238,30 +238,30 @@ namespace DORRATEC
             {
                 (Vector2 worldPointA, Vector2 worldPointB) = MeshCreator.instance.GetWallPoints(lastHitWall);
                 Vector2 dir = worldPointB - worldPointA;
-                float maxx = dir.magnitude;
+                float maxDistance = dir.magnitude;
                 BoxCollider box = heldObj.GetComponentInChildren<BoxCollider>();
                 //this gets the x size of the collider in local space.  Multiplys it by the scale and divids it by two
                 //so it becomes half the width
                 float halfObjDist = (box.size.x * box.transform.localScale.x) / 2 + padding;
                 //so it doesn't go off the end of the line
-                if (maxx - halfObjDist > 0)
+                if (maxDistance - halfObjDist > 0)
                 {
-                    maxx -= halfObjDist;
+                    maxDistance -= halfObjDist;
                 }
                 else
                 {
                     // On a wall shorter than the decor, the upper bound falls to 0.01, below
                     // halfObjDist. Mathf.Clamp then returns the upper bound of 0.01, which puts
                     // the decor close to point A.
-                    maxx = .01f;
+                    maxDistance = .01f;
                 }
                 dir.Normalize();
 
                 // Projects the cursor's XZ position onto the wall line, giving the distance from
                 // point A along the wall.
-                float mdx = Vector2.Dot(new Vector2(worldLocation.x, worldLocation.z) - worldPointA, dir);
-                mdx = Mathf.Clamp(mdx, halfObjDist, maxx);
-                Vector2 pos = worldPointA + dir * mdx;
+                float distanceAlongWall = Vector2.Dot(new Vector2(worldLocation.x, worldLocation.z) - worldPointA, dir);
+                distanceAlongWall = Mathf.Clamp(distanceAlongWall, halfObjDist, maxDistance);
+                Vector2 pos = worldPointA + dir * distanceAlongWall;
                 // The height is set to 0 in world space. The decor sits on the wall's line in the
                 // floor plane.
                 heldObj.transform.position = new Vector3(pos.x, 0, pos.y);
