@@ -388,9 +388,9 @@ namespace DORRATEC
                     continue;
                 }
 
-                bool _defaultExist = defaultConfigurations.Find(x => x.attributeKey == productAttributeKey) != null;
+                bool defaultExists = defaultConfigurations.Find(x => x.attributeKey == productAttributeKey) != null;
 
-                if (_defaultExist)
+                if (defaultExists)
                 {
                     continue;
                 }
