@@ -53,12 +53,12 @@ namespace DORRATEC
                     if (show)
                     {
                         // Nested surfaces go back to the layer they captured in their own Awake.
-                        RoomSurface room = childObject.GetComponent<RoomSurface>();
+                        RoomSurface childSurface = childObject.GetComponent<RoomSurface>();
 
                         //if cannot find, means this is something not part of construction, must be furniture, return to default layer
-                        if (room != null)
+                        if (childSurface != null)
                         {
-                            childObject.gameObject.layer = (int)room.originalLayer;                        
+                            childObject.gameObject.layer = (int)childSurface.originalLayer;                        
                         }
                         else
                         {
