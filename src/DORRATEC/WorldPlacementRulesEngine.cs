@@ -60,7 +60,7 @@ namespace DORRATEC
             pos.y = Utils.InchToMetre(product.GetCurrentOffsetHeightValue());
         }
 
-        private void KeepPositionInsideWorld(DrawingObject obj, RayHitMetadata rayHitMetadata)
+        private void KeepPositionInsideWorld(DrawingObject drawing, RayHitMetadata rayHitMetadata)
         {
             if(rayHitMetadata == null)
             {
@@ -69,7 +69,7 @@ namespace DORRATEC
 
             // The combined bounds of all colliders give the product's footprint; with no colliders
             // the position is left unclamped.
-            var cols = obj.mainProduct.colliders;
+            var cols = drawing.mainProduct.colliders;
 
             Bounds productColliderBounds = default;
 
