@@ -154,8 +154,8 @@ namespace DORRATEC
             uiSpecDrawingPopulate = GetComponentInParent<UIMySpecManager>();
 
             // int.Parse throws if the quantity text is not a whole number.
-            int productQuantity = int.Parse(drawing.DrawingProductQuantity);
-            bool isActive = UIManager.Instance.ecommerceButton.activeInHierarchy && productQuantity > 0;
+            int productCount = int.Parse(drawing.DrawingProductQuantity);
+            bool isActive = UIManager.Instance.ecommerceButton.activeInHierarchy && productCount > 0;
             addToCartButton.gameObject.SetActive(isActive);
             UpdateCartStatus(UIEcommerceManager.Instance.CheckIfDrawingIsInCart(this));
 
@@ -248,7 +248,7 @@ namespace DORRATEC
         {
             // Parses the quantity before the await, so the count used for the warning is the one
             // present when the call started.
-            int productQuantity = int.Parse(drawing.DrawingProductQuantity);
+            int productCount = int.Parse(drawing.DrawingProductQuantity);
             ProductObject mainProduct = SpecBuilder.Instance.GetMainProduct(drawing.DrawingID);
 
             //Validate the drawing
@@ -273,7 +273,7 @@ namespace DORRATEC
 
             missingVSBDataImage.SetActive(ProductMissingUnityData());
 
-            noProductsImage.SetActive(productQuantity < 1);
+            noProductsImage.SetActive(productCount < 1);
             missingMainProductImage.SetActive(mainProduct == null);
 
             // The incomplete icon is shown whenever the tooltip has any text, including the header
@@ -493,13 +493,13 @@ namespace DORRATEC
 
             for (int i = 0; i < specProductControllers.Length; i++)
             {
-                // setActive is true for slots outside the page; with 4 per page, page 2 shows
+                // offPage is true for slots outside the page; with 4 per page, page 2 shows
                 // indices 4 to 7.
-                bool setActive = !(i >= (slotOne - 1) && i < ((slotOne + productsPerPage) - 1));
+                bool offPage = !(i >= (slotOne - 1) && i < ((slotOne + productsPerPage) - 1));
                 // The object is toggled only when its state differs from the wanted one.
-                if (specProductControllers[i].gameObject.activeSelf == setActive)
+                if (specProductControllers[i].gameObject.activeSelf == offPage)
                 {
-                    specProductControllers[i].gameObject.SetActive(!setActive);
+                    specProductControllers[i].gameObject.SetActive(!offPage);
                 }
             }
 
@@ -544,9 +544,7 @@ namespace DORRATEC
         {
             flashImg.color = flashColor;
             t = 0;
-            var co = Fadeback();
-            
-            StartCoroutine(co);
+            StartCoroutine(Fadeback());
         }
 
         /// <summary>
