@@ -44,8 +44,8 @@ public class UIProductEditorControllerManager : MonoBehaviour
 
         for(int i = 0; i < products.Length; i++)
         {
-            var prefab = Instantiate(productEditorPrefab, productEditorsContainer.transform);
-            var controller = prefab.GetComponent<UIProductEditorController>();
+            var editorObject = Instantiate(productEditorPrefab, productEditorsContainer.transform);
+            var controller = editorObject.GetComponent<UIProductEditorController>();
             controller.SetProduct(products[i], this);
             controllers.Add(controller);
         }
@@ -56,8 +56,8 @@ public class UIProductEditorControllerManager : MonoBehaviour
     /// <param name="product"></param>
     public void AddProduct(ProductResult product)
     {
-        var prefab = Instantiate(productEditorPrefab, productEditorsContainer.transform);
-        var controller = prefab.GetComponent<UIProductEditorController>();
+        var editorObject = Instantiate(productEditorPrefab, productEditorsContainer.transform);
+        var controller = editorObject.GetComponent<UIProductEditorController>();
         controller.SetProduct(product, this);
         controllers.Add(controller);
     }
@@ -105,8 +105,8 @@ public class UIProductEditorControllerManager : MonoBehaviour
             // editors.
             for (int i = 0; i < validateResponse.missing.Length; i++)
             {
-                var prefab = Instantiate(productEditorAddPrefab, productEditorsContainer.transform);
-                var controller = prefab.GetComponent<UIProductEditorAddController>();
+                var iconObject = Instantiate(productEditorAddPrefab, productEditorsContainer.transform);
+                var controller = iconObject.GetComponent<UIProductEditorAddController>();
                 controller.Init(validateResponse.missing[i], this);
                 addIcons.Add(controller);
             }

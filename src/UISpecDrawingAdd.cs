@@ -72,9 +72,7 @@ public class UISpecDrawingAdd : MonoBehaviour, IPointerEnterHandler
         // The state change is triggered before the drawing is created, so a failure leaves that
         // state to be undone by the caller.
         StateManager.Instance.EnterStateTrigger(VSBState.InitializeDrawingEditor);
-        var result = await DrawingEditorManager.Instance.CreateDrawing();
-
-        return result;
+        return await DrawingEditorManager.Instance.CreateDrawing();
     }
 
     public void OnPointerEnter(PointerEventData eventData)

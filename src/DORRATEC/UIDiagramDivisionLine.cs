@@ -28,9 +28,9 @@ namespace DORRATEC
             }
             else
             {
-                int inch; int foot;
-                Utils.MetreToFootAndInch(height, out foot, out inch);
-                divisionLabel.text = string.Format("{0}' {1}\"",inch, foot);
+                int feet; int inches;
+                Utils.MetreToFootAndInch(height, out inches, out feet);
+                divisionLabel.text = string.Format("{0}' {1}\"",feet, inches);
             }
 
             // Returns the unrounded height in metres whatever the unit setting.
