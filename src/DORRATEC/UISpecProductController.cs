@@ -27,12 +27,12 @@ namespace DORRATEC
             if (underline)
             {
                 // OR sets underline without changing other styles.
-                productName.fontStyle = productName.fontStyle |= TMPro.FontStyles.Underline;
+                productName.fontStyle |= TMPro.FontStyles.Underline;
             }
             else
             {
                 // XOR toggles underline, so this removes it only if it is currently set.
-                productName.fontStyle = productName.fontStyle ^= TMPro.FontStyles.Underline;
+                productName.fontStyle ^= TMPro.FontStyles.Underline;
             }
         }
     }
