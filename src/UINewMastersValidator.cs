@@ -240,8 +240,8 @@ public class UINewMastersValidator : MonoBehaviour
             newProject.cityValue = null;
         }
         GetAllBuildingClasses();
-        indexControllerStepOne.Expand();
-        indexControllerStepTwo.Collapse();
+        indexControllerStepOne.Collapse();
+        indexControllerStepTwo.Expand();
     }
 
     public async void GetAllCountries()
@@ -689,7 +689,7 @@ public class UINewMastersValidator : MonoBehaviour
         }
         
         //Go to last page
-        indexControllerStepTwo.Expand();
+        indexControllerStepTwo.Collapse();
 
     }
 

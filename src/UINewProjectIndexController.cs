@@ -29,17 +29,17 @@ public class UINewProjectIndexController : MonoBehaviour
         collapsePanel.SetActive(enable);
     }
 
-    public void Expand(bool enable = true)
-    {
-        StartCoroutine(I_Expand(enable));
-    }
-
     public void Collapse(bool enable = true)
     {
         StartCoroutine(I_Collapse(enable));
     }
 
-    IEnumerator I_Expand(bool enable)
+    public void Expand(bool enable = true)
+    {
+        StartCoroutine(I_Expand(enable));
+    }
+
+    IEnumerator I_Collapse(bool enable)
     {
         // With the defaults: (460 - 100) / 30 = 12 steps, so each step waits 0.2 / 12 ≈ 0.017
         // seconds.
@@ -66,9 +66,9 @@ public class UINewProjectIndexController : MonoBehaviour
         buildingInfoScrollbar.value = 1;
     }
 
-    IEnumerator I_Collapse(bool enable)
+    IEnumerator I_Expand(bool enable)
     {
-        // This uses the same step count as I_Expand, but the height grows from collapseHeight to
+        // This uses the same step count as I_Collapse, but the height grows from collapseHeight to
         // expandHeight.
         var stepDuration = animationDuration / ((expandHeight - collapseHeight) / animationStep);
         collapsePanel.SetActive(false);

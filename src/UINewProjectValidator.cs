@@ -302,8 +302,8 @@ public class UINewProjectValidator : MonoBehaviour
             // Starts the async class load and moves on at once, so the step-two panel opens before
             // the class buttons are filled.
             GetAllBuildingClasses();
-            indexControllerStepOne.Expand(true);
-            indexControllerStepTwo.Collapse(true);
+            indexControllerStepOne.Collapse(true);
+            indexControllerStepTwo.Expand(true);
         }
     }
 
@@ -671,7 +671,7 @@ public class UINewProjectValidator : MonoBehaviour
                 }
             }
 
-            indexControllerStepTwo.Expand(true);
+            indexControllerStepTwo.Collapse(true);
         }
     }
 
