@@ -42,7 +42,7 @@ public class UIRightProductResultDisplay : MonoBehaviour
     private VSBCommon.Remote.Types.SeriesResult series;
     private UIProductEditorController productToReplace;
 
-    public UIProductEditorController _productToReplace => productToReplace;
+    public UIProductEditorController ProductToReplace => productToReplace;
 
     private List<(string type, string value)> consistentSeriesAttributeData = new List<(string type, string value)>();
 
@@ -177,7 +177,7 @@ public class UIRightProductResultDisplay : MonoBehaviour
         // on, or no match, the first viable product is used.
         if (viableProductsInSeries.Length > 1)
         {
-            UIAttributeToggle[] selectedToggles = productSeriesOptions.GetAttributetogglesThatAreOn(true);
+            UIAttributeToggle[] selectedToggles = productSeriesOptions.GetAttributeTogglesThatAreOn(true);
             if (selectedToggles.Length == 0)
             {
                 Debug.LogWarning($"<color=orange>Warning! Found {viableProductsInSeries.Length} viable products but no attribute differences! Check data for duplicates</color>\nDefault adding product <color=yellow>{viableProductsInSeries[0].productNumber}</color>");
@@ -270,7 +270,7 @@ public class UIRightProductResultDisplay : MonoBehaviour
 
         if (viableProductsInSeries.Length > 1)
         {
-            UIAttributeToggle[] selectedToggles = productSeriesOptions.GetAttributetogglesThatAreOn(true);
+            UIAttributeToggle[] selectedToggles = productSeriesOptions.GetAttributeTogglesThatAreOn(true);
             if (selectedToggles.Length == 0)
             {
                 Debug.LogWarning($"<color=orange>Warning! Found {viableProductsInSeries.Length} viable products but no attribute differences! Check data for duplicates</color>\nDefault adding product <color=yellow>{viableProductsInSeries[0].productNumber}</color>");
@@ -375,7 +375,7 @@ public class UIRightProductResultDisplay : MonoBehaviour
         // product is used, as in the display path.
         if (viableProductsInSeries.Length > 1)
         {
-            UIAttributeToggle[] selectedToggles = productSeriesOptions.GetAttributetogglesThatAreOn(true);
+            UIAttributeToggle[] selectedToggles = productSeriesOptions.GetAttributeTogglesThatAreOn(true);
             productsToAdd = await productSeriesOptions.GetProductsBasedOnOptionsSelected(selectedToggles);
             if (productsToAdd.Length == 0) { productsToAdd = viableProductsInSeries; }
         }

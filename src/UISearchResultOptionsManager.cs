@@ -69,7 +69,7 @@ public class UISearchResultOptionsManager : MonoBehaviour
         display.UpdateProductDisplay();
     }
 
-    public UIAttributeToggle[] GetAttributetogglesThatAreOn(bool isOn)
+    public UIAttributeToggle[] GetAttributeTogglesThatAreOn(bool isOn)
     {
         return toggles.Where(t => t.toggle.isOn == isOn).ToArray();
     }

@@ -142,12 +142,12 @@ public class UISettingsManager : MonoBehaviour
         }
     }
     [ContextMenu("English")]
-    public void Test()
+    public void SetEnglish()
     {
         OnToggleEnglishLanguage(true);
     }
     [ContextMenu("French")]
-    public void Test1()
+    public void SetFrench()
     {
         OnToggleEnglishLanguage(false);
     }

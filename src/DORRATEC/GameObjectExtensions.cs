@@ -7,7 +7,7 @@ namespace DORRATEC
         /// <summary>
         /// The object's component of that type, added first if it has none.
         /// </summary>
-        public static T _GetOrAddComponent<T>(this GameObject gameObject) where T : Component
+        public static T GetOrAddComponent<T>(this GameObject gameObject) where T : Component
         {
             T component = gameObject.GetComponent<T>();
             return component != null ? component : gameObject.AddComponent<T>();

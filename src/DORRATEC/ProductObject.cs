@@ -68,7 +68,7 @@ namespace DORRATEC
 
             // Reuses an existing BoxCollider, so repeated calls resize it rather than stacking
             // colliders.
-            BoxCollider boxCollider = gameObject._GetOrAddComponent<BoxCollider>();
+            BoxCollider boxCollider = gameObject.GetOrAddComponent<BoxCollider>();
             boxCollider.center = bounds.center;
             boxCollider.size = bounds.size;
 

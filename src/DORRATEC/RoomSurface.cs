@@ -33,7 +33,7 @@ namespace DORRATEC
             // leave the hidden layer recorded as the original.
             originalLayer = (Layer)this.gameObject.layer;
 
-            this.gameObject._GetOrAddComponent<GlowObjectCmd>();
+            this.gameObject.GetOrAddComponent<GlowObjectCmd>();
             // Tiling always starts at 1 by 1 here, overriding any serialized value.
             tilingScale = new Vector2(1, 1);
         }

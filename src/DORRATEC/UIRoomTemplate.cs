@@ -39,7 +39,7 @@ namespace DORRATEC
             UIManager.Instance.warningPopUp.OnWarningWindowContinue += ExecuteTemplateChange;
             // Closing the popup removes both handlers, so a later popup shown for another purpose
             // will not also trigger this template change.
-            UIManager.Instance.warningPopUp.OnWarningWindowClosed += UnsubscribeCompleteNewDrawing;
+            UIManager.Instance.warningPopUp.OnWarningWindowClosed += UnsubscribeTemplateChange;
 
             // Init runs after the handlers are attached, so a Continue press can only reach
             // handlers that are already subscribed.
@@ -57,10 +57,10 @@ namespace DORRATEC
         }
 
         // Unsubscribe the Delegates
-        protected void UnsubscribeCompleteNewDrawing()
+        protected void UnsubscribeTemplateChange()
         {
             UIManager.Instance.warningPopUp.OnWarningWindowContinue -= ExecuteTemplateChange;
-            UIManager.Instance.warningPopUp.OnWarningWindowClosed -= UnsubscribeCompleteNewDrawing;
+            UIManager.Instance.warningPopUp.OnWarningWindowClosed -= UnsubscribeTemplateChange;
 		}
 
         public void EditRoom()

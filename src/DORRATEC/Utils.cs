@@ -310,7 +310,7 @@ namespace DORRATEC
         }
 
         /// <summary>
-        /// Stays zero until GetUTCOffset has been called, and then conversion leaves times
+        /// Stays zero until SetUTCOffset has been called; until then conversion leaves times
         /// unchanged.
         /// </summary>
         private static TimeSpan utcOffset;
@@ -318,7 +318,7 @@ namespace DORRATEC
         /// <summary>
         /// Set the local UTC offset
         /// </summary>
-        public static void GetUTCOffset()
+        public static void SetUTCOffset()
         {
             // The offset is captured once at call time, so a later daylight saving change is not
             // reflected.

@@ -39,7 +39,7 @@ namespace DORRATEC
         private void Start()
         {
             ConfigRequest request = new ConfigRequest(RequestQueries.HEADER_APP_ID, ApiConfig.APP_ID);
-            ConfigResult config = request.GetConfigAsync(ApiConfig.API_AUTH_CONFIG, RequestQueries.AuthConfigURLRequestBody(whiteLabelUrl));
+            ConfigResult config = request.GetConfig(ApiConfig.API_AUTH_CONFIG, RequestQueries.AuthConfigURLRequestBody(whiteLabelUrl));
             ColorPaletteResult defaultPalette = JsonConvert.DeserializeObject<ColorPaletteResult>(Resources.Load<TextAsset>("DefaultPalette").text);
 
             WhiteLabelConfig.PopulateColorPalette(config, defaultPalette);

@@ -54,10 +54,10 @@ namespace DORRATEC.NetworkService
             Texture2D texture = null;
 #if UNITY_ANDROID
             string path = AssetPathCommon.GetProductImageCachePath();
-            string pngPath_new = Path.Combine(path, fileId + "_" + RequestQueries.IMAGE_ICON_SIZE + ".png");
-            if (File.Exists(pngPath_new))
+            string pngPath = Path.Combine(path, fileId + "_" + RequestQueries.IMAGE_ICON_SIZE + ".png");
+            if (File.Exists(pngPath))
             {
-                byte[] imgByte = System.IO.File.ReadAllBytes(pngPath_new);
+                byte[] imgByte = System.IO.File.ReadAllBytes(pngPath);
                 texture = new Texture2D(0,0);
                 texture.LoadImage(imgByte);
             }
@@ -390,10 +390,10 @@ namespace DORRATEC.NetworkService
             Texture2D texture = null;
 #if UNITY_ANDROID
             string path = AssetPathCommon.GetCategoryImagesCachePath();
-            string pngPath_new = Path.Combine(path, fileId + "_" + RequestQueries.IMAGE_ICON_SIZE + ".png");
-            if (File.Exists(pngPath_new))
+            string pngPath = Path.Combine(path, fileId + "_" + RequestQueries.IMAGE_ICON_SIZE + ".png");
+            if (File.Exists(pngPath))
             {
-                byte[] imgByte = System.IO.File.ReadAllBytes(pngPath_new);
+                byte[] imgByte = System.IO.File.ReadAllBytes(pngPath);
                 texture = new Texture2D(0,0);
                 texture.LoadImage(imgByte);
             }

@@ -17,7 +17,7 @@ namespace VSBCommon.Remote {
       this.SetRequestHeader(headerAppId, appId);
     }
 
-    public ConfigResult GetConfigAsync(string url, string query) {
+    public ConfigResult GetConfig(string url, string query) {
       Debug.Log("Trying to get a config part 1");
       // Missing arguments are only logged; the request still goes out and any failure lands in the
       // catch below.
